@@ -1,0 +1,6 @@
+using UI;
+
+public class HelpInfoScreenViewInfo : IViewInfo
+{
+	public HelpScreen.Origins screenOrigin;
+}

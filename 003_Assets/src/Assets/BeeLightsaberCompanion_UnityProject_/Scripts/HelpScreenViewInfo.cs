@@ -1,0 +1,7 @@
+using System;
+using UI;
+
+public class HelpScreenViewInfo : IViewInfo
+{
+	public Type previousScreenType;
+}

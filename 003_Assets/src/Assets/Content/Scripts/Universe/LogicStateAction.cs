@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Logic
+{
+    public abstract class LogicStateAction : ScriptableComponent
+    {
+        public abstract void Play(GameObject root);
+    }
+}

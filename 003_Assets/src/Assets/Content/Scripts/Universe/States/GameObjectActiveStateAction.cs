@@ -1,0 +1,41 @@
+using UnityEngine;
+
+namespace Logic
+{
+    public class GameObjectActiveStateAction : LogicStateAction
+    {
+        public string path;
+        public bool activate;
+
+        public override void Play(GameObject root)
+        {
+            var list = path.Split('/');
+            Transform t = root.transform;
+            for(int i = 0 ; i < list.Length ; i++)
+            {
+                if(list[i] == "..")
+                {
+                    if(t.parent != null)
+                    {
+                        t = t.parent;
+                    }
+                }
+                else
+                {
+                    Transform sub = t.Find(list[i]);
+                    if(sub != null)
+                    {
+                        t = sub;
+                    }
+                }
+            }
+
+            if(t == null)
+            {
+                return;
+            }
+
+            t.gameObject.SetActive(activate);
+        }
+    }
+}

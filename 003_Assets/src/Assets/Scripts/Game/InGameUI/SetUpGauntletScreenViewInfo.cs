@@ -1,0 +1,6 @@
+using UI;
+
+public class SetUpGauntletScreenViewInfo : IViewInfo
+{
+    public bool settingOrigin;
+}

@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using Audio;
+using UnityEngine;
+
+namespace Managers
+{
+    public class HeroAudioManager : Manager<HeroAudioManager>
+    {
+        private List<AudioObject> managedAudio;
+
+        private void Awake()
+        {
+            managedAudio = new List<AudioObject>();
+            this.gameObject.AddComponent<AudioListener>();
+        }
+        
+        private void Start()
+        {
+            AudioManager.SetCurrentAudioListener(this.GetComponent<AudioListener>());
+        }
+
+        public AudioObject Play(AudioItem audioItem, bool applyTimeScale)
+        {
+
+            var obj = AudioManager.Play(audioItem);
+
+            if(applyTimeScale)
+            {
+                managedAudio.Add(obj);
+            }
+            return obj;
+        }
+
+        public AudioObject Play(AudioItem audioItem, Vector3 position, bool applyTimeScale)
+        {
+
+            var obj = AudioManager.Play(audioItem, position);
+
+            if (applyTimeScale)
+            {
+                managedAudio.Add(obj);
+            }
+            return obj;
+        }
+
+        public AudioObject Play(AudioItem audioItem, Transform parentObj, bool applyTimeScale)
+        {
+
+            var obj = AudioManager.Play(audioItem, parentObj);
+
+            if (applyTimeScale)
+            {
+                managedAudio.Add(obj);
+            }
+            return obj;
+        }
+
+        public AudioObject PlayMusic(AudioItem instanceMusic, bool applyTimeScale)
+        {
+            var obj = AudioManager.PlayMusic(instanceMusic);
+            if (applyTimeScale)
+            {
+                managedAudio.Add(obj);
+            }
+            return obj;
+        }
+
+
+
+
+        private void Update()
+        {
+
+            for(int i = 0; i < managedAudio.Count; i++)
+            {
+               var managed = managedAudio[i];
+                if (!managed || !managed.audio)
+                {
+                    managedAudio.RemoveAt(i);
+                    i--;
+                    continue;
+                }
+                managed.audio.pitch = Manager<TimeManager>.Instance.TimeScale;
+            } 
+
+
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Localization
+{
+    public class SupportedLocales : ScriptableObject
+    {
+        public string[] locales;
+    }
+}

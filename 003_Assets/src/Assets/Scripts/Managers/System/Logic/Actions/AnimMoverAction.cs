@@ -1,0 +1,68 @@
+namespace Logic
+{
+    using Inspector;
+    using UnityEngine;
+
+    [AdvancedInspector, AddComponentMenu(""), Descriptor(Name = "Anim Mover")]
+    public class AnimMoverAction : LogicAction
+    {
+        [Inspect, SerializeField]
+        private LogicReference target;
+        [Inspect, SerializeField, Descriptor(1f, 0f, 0f)]
+        private AnimationCurve xPosition = AnimationCurve.Linear(0f, 0f, 1f, 0f);
+        [Inspect, SerializeField, Descriptor(0f, 1f, 0f)]
+        private AnimationCurve yPosition = AnimationCurve.Linear(0f, 0f, 1f, 0f);
+        [Inspect, SerializeField, Descriptor(0f, 0f, 1f)]
+        private AnimationCurve zPosition = AnimationCurve.Linear(0f, 0f, 1f, 0f);
+        private float time;
+        private float maxTime;
+        private Vector3 originPosition = new Vector3();
+
+        public override void Enable()
+        {
+            this.time = 0f;
+            float t1 = this.xPosition.keys[this.xPosition.keys.Length - 1].time;
+            float t2 = this.yPosition.keys[this.yPosition.keys.Length - 1].time;
+            float t3 = this.zPosition.keys[this.zPosition.keys.Length - 1].time;
+
+            if (t1 > t2 && t1 > t3)
+            {
+                this.maxTime = t1;
+            }
+            else if (t2 > t1 && t2 > t3)
+            {
+                this.maxTime = t2;
+            }
+            else
+            {
+                this.maxTime = t3;
+            }
+
+            if (target == null)
+            {
+                return;
+            }
+
+            GameObject obj = (GameObject)this.target;
+            if (obj != null)
+            {
+                this.originPosition = obj.transform.position;
+            }
+        }
+
+        public override bool Play()
+        {
+            GameObject obj = (GameObject)this.target;
+            if (obj == null)
+            {
+                return true;
+            }
+
+            this.time += Time.deltaTime;
+
+            obj.transform.position = this.originPosition + new Vector3(this.xPosition.Evaluate(this.time), this.yPosition.Evaluate(this.time), this.zPosition.Evaluate(this.time));
+
+            return this.time >= this.maxTime;
+        }
+    }
+}

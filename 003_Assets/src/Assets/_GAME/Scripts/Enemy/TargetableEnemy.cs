@@ -1,0 +1,8 @@
+using HeroVisionCore.Engine.Targetable;
+
+public class TargetableEnemy : TargetableObject
+{
+    protected override void Done()
+    {
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+
+public class AutoShooting : TimingShooting
+{
+    [SerializeField]
+    private int damageAutoGun = 25;
+
+    #region Private methods
+
+    /// <summary>
+    /// Spawn the missile.
+    /// </summary>
+    protected override void Firing()
+    {
+        Animators.Play(Hand.attackAnimation);
+
+        var targetPos = new GameObject();
+
+        targetPos.transform.position = ProjectilePositionUp.position +
+                           MyCamera.transform.forward * 20f;
+
+        FireProjectile(damageAutoGun, targetPos.transform, 0);
+    }
+
+    #endregion
+
+}

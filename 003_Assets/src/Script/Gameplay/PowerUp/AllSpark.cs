@@ -1,0 +1,78 @@
+using HeroVisionCore.Engine.Manager;
+using HeroVisionCore.Engine.PowerUp;
+using System;
+using UnityEngine;
+
+namespace Gameplay.Powerup
+{
+    [CreateAssetMenu(fileName = "AllSpark", menuName = "HeroVision/Weapons/AllSpark")]
+    public class AllSpark : WeaponPowerUp
+    {
+        public override void EffectActivated(Action callback)
+        {
+            PlayTokenActivated();
+
+            ((BumblebeeHud)HudScreen.instance).ActivateWeaponScreen(PowerUpName, Type);
+
+            AbstractScopedManager<PowerupManager>.Instance.StartCoroutine(WaitActivation(3f, callback));
+        }
+
+        public override void EffectBegin(PowerUpRepresentation representation)
+        {
+            AbstractScopedManager<GameplayManager>.Instance.ItemCollected = 0;
+
+            HandMapTargetListener.instance.ChangeWeapon(WeaponType.ALLSPARK, null);
+
+            AbstractScopedManager<EnemyManager>.Instance.IsAllSpark = true;
+
+            AbstractScopedManager<EnemyManager>.Instance.StartCount();
+
+            ((BumblebeeHud)HudScreen.instance).ShowWeapon(Type, EffectTime);
+        }
+
+        public override void EffectEnd()
+        {
+            if (tokenEnd != null)
+            {
+                Audio.AudioManager.Play(tokenEnd);
+            }
+
+            if (HudScreen.instance != null)
+                ((BumblebeeHud)HudScreen.instance).WeaponPowerDone();
+
+            if (HandMapTargetListener.instance != null)
+            {
+                HandMapTargetListener.instance.ChangeWeapon(WeaponType.GUN, null);
+            }
+
+            if (Manager<WeaponManager>.Instance != null)
+                Manager<WeaponManager>.Instance.UpdateWeaponList(this);
+
+            if (AbstractScopedManager<EnemyManager>.Instance != null && AbstractScopedManager<GameplayManager>.Instance != null)
+            {
+                int hit = AbstractScopedManager<EnemyManager>.Instance.StopCount();
+
+                if (hit >= 3)
+                {
+                    PlayUseGood();
+                }
+                else if (hit == 2)
+                {
+                    PlayUseMedium();
+                }
+                else
+                {
+                    PlayUseBad();
+                }
+            }
+        }
+
+        public override Vector3 SpawnPosition
+        {
+            get
+            {
+                return AbstractScopedManager<PowerupManager>.Instance.PowerUpPosition;
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using HeroVisionCore.Engine.Targetable;
+using UI;
+using UnityEngine;
+
+public class VRButton : TargetableButton
+{
+    
+	private void OnEnable()
+	{
+        Reset();
+	}
+}

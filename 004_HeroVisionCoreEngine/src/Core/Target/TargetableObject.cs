@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace HeroVisionCore.Engine.Targetable
+{
+    public abstract class TargetableObject : BaseTargetableObject
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections;
+using UnityEngine;
+
+
+namespace HeroVisionCore.Engine.Core
+{
+	class CoroutineRunner : MonoBehaviour, ICoroutineRunner
+	{
+		Coroutine ICoroutineRunner.StartCoroutine(IEnumerator routine) => base.StartCoroutine(routine);
+
+		void ICoroutineRunner.StopCoroutine(IEnumerator routine) => base.StopCoroutine(routine);
+	}
+}

@@ -1,0 +1,11 @@
+using System.Collections;
+
+namespace HeroVisionCore.Engine.Enemy
+{
+	public interface IEnemyWaveSpawner : IEnumerator
+	{
+		EnemyWaveId Id { get; }
+
+		void RemoveAllSpawned();
+	}
+}
