@@ -89,7 +89,8 @@ namespace Torrotor.Framework.AssetBundle
         {
             var manifestInstance = new ManifestInstance(SourceUrl.Combine(version.VersionName).Url);
             yield return StartCoroutine(manifestInstance.Load());
-            var filesToKeep              = new List<string>(manifestInstance.GetAllAssetBundles()){version.VersionName, VersionData.GetFileName(gameVersion)};
+            var versionData              = VersionData.LoadLocal(PersistentPath, gameVersion);
+            var filesToKeep              = new List<string>(manifestInstance.GetAllAssetBundles().Select(a => a + "_" + versionData.GetChecksum(a))){version.VersionName, VersionData.GetFileName(gameVersion)};
             var pathFullName             = persistentPathFullName.Replace("\\", "/") + "/";
             var requiredAssetbundleNames = filesToKeep.ToDictionary(a => a, a => true);
             var unusedFiles              = PersistentPath.GetFiles("*.*", SearchOption.AllDirectories).Where(a => requiredAssetbundleNames.ContainsKey(a.FullName.Replace("\\","/").Replace(pathFullName,string.Empty)) == false);
@@ -331,7 +332,7 @@ namespace Torrotor.Framework.AssetBundle
                 var missingFiles     = GetMissingFiles(manifestInstance, sourceUrl, 
                     persistentPathFullName, fileFilterPredicate, checkFileIntegrity, integrityChecker, versionData);
 
-                var filesToKeep      = new List<string>(manifestInstance.GetAllAssetBundles()){versionName, VersionData.GetFileName(versionData.GameVersion)};
+                var filesToKeep      = new List<string>(manifestInstance.GetAllAssetBundles().Select(a => a + "_" + versionData.GetChecksum(a))){versionName, VersionData.GetFileName(versionData.GameVersion)};
                 ClearUnusedFiles(filesToKeep);
 
                 manifestInstance.Unload();

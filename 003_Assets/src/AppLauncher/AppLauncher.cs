@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using AppLaunch.Updater;
 using Torrotor.Framework.AssetBundle;
-using Constants;
 using DG.Tweening;
 using HeroVisionCore.Engine.Core;
 using Managers;

@@ -1,7 +1,7 @@
 using Audio;
 using Torrotor.Framework.AssetBundle;
-using HeroCore;
 using HeroVisionCore.Engine.Enemy;
+using EndlessTimedEnemyWaveChunk = HeroVisionCore.Engine.Enemy.EnemyWaveChunk;
 using HeroVisionCore.Engine.Manager;
 using UnityEngine;
 using System.Linq;
@@ -526,9 +526,9 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 		}
 		else if (currentNumberOfWave == totalNumberOfWave && !GameplayManager.Instance.tauntBeforeLastWaveSound[Manager<GameManager>.Instance.CurrentLevel].IsNullOrEmpty()) {
 			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.tauntBeforeLastWaveSound[levelNumber], 1, () => {
-				HudScreen.instance.ShowGeneral(GameplayManager.Instance.LevelGeneral(Manager<GameManager>.Instance.CurrentLevel));
+				((BumblebeeHud)HudScreen.instance).ShowGeneral(GameplayManager.Instance.LevelGeneral(Manager<GameManager>.Instance.CurrentLevel));
 			}, () => {
-				HudScreen.instance.HideTransformersPanel();
+				((BumblebeeHud)HudScreen.instance).HideTransformersPanel();
 			}));
 			this.enemySpawner.OnWaveDone -= OnWaveDone;
 			needToRemoveEvent = false;

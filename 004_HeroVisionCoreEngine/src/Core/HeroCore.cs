@@ -2,6 +2,7 @@ using System.Collections;
 using Torrotor.Framework.AssetBundle;
 using HeroVisionCore.Engine.Achievement;
 using HeroVisionCore.Engine.Core;
+using CoroutineRunner = HeroVisionCore.Engine.Core.CoroutineRunner;
 using HeroVisionCore.Engine.Enemy;
 using HeroVisionCore.Engine.PowerUp;
 using HeroVisionCore.Engine.Progression;

@@ -154,7 +154,7 @@ namespace Torrotor.Framework.Diagnostics
 
         public static void Log(string message, UnityEngine.Object context)
         {
-            internalLogger.Log(LogType.Log, message, context);
+            internalLogger.Log(LogType.Log, (object)message, context);
         }
 
         public static void LogFormat(string message, params object[] args)
@@ -174,7 +174,7 @@ namespace Torrotor.Framework.Diagnostics
 
         public static void LogWarning(string message, UnityEngine.Object context)
         {
-            internalLogger.Log(LogType.Warning, message, context);
+            internalLogger.Log(LogType.Warning, (object)message, context);
         }
 
         public static void LogWarningFormat(string message, params object[] args)
@@ -194,7 +194,7 @@ namespace Torrotor.Framework.Diagnostics
 
         public static void LogError(string message, UnityEngine.Object context)
         {
-            internalLogger.Log(LogType.Error, message, context);
+            internalLogger.Log(LogType.Error, (object)message, context);
         }
 
         public static void LogErrorFormat(string message, params object[] args)

@@ -42,7 +42,7 @@ namespace HeroVisionCore.Engine.Achievement
         
         public int Progression => progression;
 
-        public bool AddProgression(int progressed)
+        public bool AddProgression(int progressed = 1)
         {
             if(!Claimable() && !claimed)
             {

@@ -212,7 +212,7 @@ namespace HeroVisionCore.Engine.Enemy
 
 		public override void RemoveAllSpawned()
 		{
-			for (int i = 0; i < spawnedInstance.Count; i++)
+			for (int i = spawnedInstance.Count - 1; i >= 0; i--)
 			{
 				spawnedInstance[i].RemoveSpawned();
 			}

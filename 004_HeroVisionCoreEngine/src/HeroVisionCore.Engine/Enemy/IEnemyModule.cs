@@ -2,8 +2,8 @@ namespace HeroVisionCore.Engine.Enemy
 {
 	public interface IEnemyModule
 	{
-		IEnemyWaveSpawner CreateEnemySpawner(EnemyWaveId waveId, bool isEndless, bool isPortal,
-		                                     float chanceE, float chanceM);
+		IEnemyWaveSpawner CreateEnemySpawner(EnemyWaveId waveId, bool isEndless = false, bool isPortal = false,
+		                                     float chanceE = 0f, float chanceM = 0f);
 		
 		EnemyTemplate GetEnemyTemplate(EnemyId enemyId);
 

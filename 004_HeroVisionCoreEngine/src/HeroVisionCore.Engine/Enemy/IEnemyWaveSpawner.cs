@@ -6,6 +6,10 @@ namespace HeroVisionCore.Engine.Enemy
 	{
 		EnemyWaveId Id { get; }
 
+		BaseEnemyWaveChunk CurrentChunk { get; }
+		int NumberOfWave { get; }
+		event EnemyWaveSpawner.StandarEventHandler OnWaveDone;
+
 		void RemoveAllSpawned();
 	}
 }

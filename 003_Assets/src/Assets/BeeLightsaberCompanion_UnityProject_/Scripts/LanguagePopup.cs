@@ -4,7 +4,7 @@ using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Preference;
+using static Preference;
 using Localization;
 
 public class LanguagePopup : View

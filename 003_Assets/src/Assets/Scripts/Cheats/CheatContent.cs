@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using Framework;
 using TMPro;
 using UI;
 using UnityEngine;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
-public class CheatManager : Framework.Manager<CheatManager>
+public class CheatManager : Manager<CheatManager>
 {
 	public class CheatInfo
 	{

@@ -19,7 +19,7 @@ public class CheatMode : MonoBehaviour {
 
     void Start()
     {
-        if (!Framework.Manager<CheatManager>.Instance.cheatManagerEnabled)
+        if (!Manager<CheatManager>.Instance.cheatManagerEnabled)
             Destroy(transform.gameObject);
         
     }

@@ -1,4 +1,3 @@
-using Com.HeroGames.u3d.Analytics;
 using HeroVisionCore.Engine.Manager;
 using UnityEngine;
 using UnityEngine.UI;
@@ -61,7 +60,7 @@ public class CheatPopup : MonoBehaviour
         canvas = GetComponent<Canvas>();
         canvas.enabled = false;
         
-        isEndlessModeEnabled = Framework.Manager<GameManager>.Instance.EndlessModeUnlocked;
+        isEndlessModeEnabled = Manager<GameManager>.Instance.EndlessModeUnlocked;
 
         InitButtons();
 
@@ -135,7 +134,7 @@ public class CheatPopup : MonoBehaviour
     {
         int level = 0;
         int.TryParse(levelSelector.text, out level);
-        Framework.Manager<GameManager>.Instance.SetLevelCheats(level);
+        Manager<GameManager>.Instance.SetLevelCheats(level);
     }
 
     public void OnPlayerInvincibleClicked()
@@ -172,7 +171,7 @@ public class CheatPopup : MonoBehaviour
 
     public void Upgrade(int item)    
     {
-        PlayerInfo playerInfo = Framework.Manager<PlayerManager>.Instance.PlayerInformation;
+        PlayerInfo playerInfo = Manager<PlayerManager>.Instance.PlayerInformation;
         switch (item)
         {
             case 0: // Weapon
@@ -204,7 +203,7 @@ public class CheatPopup : MonoBehaviour
         isSfxEnabled = !isSfxEnabled;
         
         ChangeChildBtnText(isSfxEnabled);
-        Framework.Manager<Audio.AudioManager>.Instance.MusicEnabled = isSfxEnabled;
+        Manager<Audio.AudioManager>.Instance.MusicEnabled = isSfxEnabled;
     }
 
     public void OnFPSClicked()
@@ -221,9 +220,9 @@ public class CheatPopup : MonoBehaviour
 
     public void OnVibraniumClicked()
     {
-        if(Framework.Manager<PlayerManager>.Instance != null)
+        if(Manager<PlayerManager>.Instance != null)
         {
-            PlayerInfo playerInfo = Framework.Manager<PlayerManager>.Instance.PlayerInformation;
+            PlayerInfo playerInfo = Manager<PlayerManager>.Instance.PlayerInformation;
             
             if(playerInfo != null)
             {
@@ -236,9 +235,9 @@ public class CheatPopup : MonoBehaviour
 
     public void OnEnergyClicked()
     {
-        if(Framework.Manager<PlayerManager>.Instance != null)
+        if(Manager<PlayerManager>.Instance != null)
         {
-            PlayerInfo playerInfo = Framework.Manager<PlayerManager>.Instance.PlayerInformation;
+            PlayerInfo playerInfo = Manager<PlayerManager>.Instance.PlayerInformation;
             
             if(playerInfo != null)
             {
@@ -251,14 +250,14 @@ public class CheatPopup : MonoBehaviour
 
     public void OnDoubleDamageClicked()
     {
-        var powerUpTemplate = HeroCore.PowerUpModule.GetPowerUpTemplate<HeroVisionCore.Engine.PowerUp.PowerUpTemplate>(new HeroVisionCore.Engine.PowerUp.PowerUpId("doubledamage" + (Framework.Manager<PlayerManager>.Instance.PlayerInformation.LevelUpgrade(3) - 1)));
+        var powerUpTemplate = HeroCore.PowerUpModule.GetPowerUpTemplate<HeroVisionCore.Engine.PowerUp.PowerUpTemplate>(new HeroVisionCore.Engine.PowerUp.PowerUpId("doubledamage" + (Manager<PlayerManager>.Instance.PlayerInformation.LevelUpgrade(3) - 1)));
         var powerUp = new HeroVisionCore.Engine.PowerUp.PowerUpGroup.PowerUpInstance(powerUpTemplate, true);
         Debug.Log("OnDoubleDamageClicked");
     }
 
     public void OnDefenseRepairClicked()
     {
-        var powerUpTemplate = HeroCore.PowerUpModule.GetPowerUpTemplate<HeroVisionCore.Engine.PowerUp.PowerUpTemplate>(new HeroVisionCore.Engine.PowerUp.PowerUpId("fixarmor" + (Framework.Manager<PlayerManager>.Instance.PlayerInformation.LevelUpgrade(2)- 1)));
+        var powerUpTemplate = HeroCore.PowerUpModule.GetPowerUpTemplate<HeroVisionCore.Engine.PowerUp.PowerUpTemplate>(new HeroVisionCore.Engine.PowerUp.PowerUpId("fixarmor" + (Manager<PlayerManager>.Instance.PlayerInformation.LevelUpgrade(2)- 1)));
         var powerUp = new HeroVisionCore.Engine.PowerUp.PowerUpGroup.PowerUpInstance(powerUpTemplate, true);
         Debug.Log("OnDefenseRepairClicked");
     }
@@ -267,10 +266,10 @@ public class CheatPopup : MonoBehaviour
     {
         if (!isEndlessModeEnabled)
         {
-            if(Framework.Manager<GameManager>.Instance != null)
+            if(Manager<GameManager>.Instance != null)
             {
                 ChangeChildBtnText(isEndlessModeEnabled);
-                Framework.Manager<GameManager>.Instance.UnlockEndless();
+                Manager<GameManager>.Instance.UnlockEndless();
                 isEndlessModeEnabled = !isEndlessModeEnabled;
             }
         }

@@ -1,11 +1,6 @@
 using HeroVisionCore.Engine;
-using HeroVisionCore.Engine.Interaction.ExtendedInputMapping;
-using HeroVisionCore.Engine.Interaction.ExtendedInputMapping.DataTypes;
 using HeroVisionCore.Engine.Manager;
 using HeroVisionCore.Engine.PowerUp;
-using HeroVisionCore.Unity.Helpers;
-using Holoville.HOTween;
-using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 

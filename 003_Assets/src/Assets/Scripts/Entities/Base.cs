@@ -5,7 +5,6 @@ using Torrotor.Framework.AssetBundle;
 using Managers;
 using HeroVisionCore.Engine.Manager;
 using Audio;
-using Analytic;
 using Inspector;
 using Achievement;
 

@@ -6,8 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
-using HeroCore;
-using Torrotor.Framework.Graphic.UI;
 
 using HeroVisionCore.Engine.Manager;
 using HeroVisionCore.Engine.Save;

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Linq;
-using HeroVision;
 using UnityEngine;
 using System.Collections.Generic;
 using Torrotor.Framework.AssetBundle;

@@ -189,7 +189,7 @@ public class HandMapTargetListener : MapTargetListener
         {
             hand.transform.localPosition = Vector3.zero;
             hand.transform.localRotation = Quaternion.identity;
-            if (Manager<GameManager>.Instance.GloveSide == GameManager.HandSide.L)
+            if (Manager<GameManager>.Instance.GloveSide == GameManager.HandSide.LEFT)
             {
                 hand.transform.localScale = new Vector3(-1f, 1f, 1f);
             }

@@ -517,6 +517,11 @@ namespace UI
                 return;
             }
 
+            if(singleClickOnly && hasSingleClicked)
+            {
+                return;
+            }
+
             base.OnPointerClick(eventData);
 
             if(!Interactable)

@@ -2,10 +2,8 @@ using System.Collections;
 using Audio;
 using Torrotor.Framework.AssetBundle;
 using HeroVisionCore.Engine.Manager;
-using Manager;
 using UI;
 using Utils;
-using Yielders = Utils.Yielders;
 
 public class GauntletDetectedScreenViewInfo : IViewInfo
 {

@@ -71,7 +71,7 @@ public class GenericPopup : View
     private int secondsToRetry = 10;
     public void GotItPresses()
     {
-        Manager.Manager<GameManager>.Instance.PlayTapSound();
+        Manager<GameManager>.Instance.PlayTapSound();
 
         switch (reason)
         {
@@ -83,7 +83,7 @@ public class GenericPopup : View
             case REASON_POPUP.IMPORTANT:
                 break;
             case REASON_POPUP.AIRPLANE_MODE:
-                Manager.Manager<GameManager>.Instance.SendTouchTimePlayedAnalytics();
+                Manager<GameManager>.Instance.SendTouchTimePlayedAnalytics();
                 TransitionScreenInfo viewInfo = new TransitionScreenInfo()
                 {
                     goInGame = true,
@@ -129,7 +129,7 @@ public class GenericPopup : View
 
     public void Retry() 
     {
-        Manager.Manager<GameManager>.Instance.PlayTapSound();
+        Manager<GameManager>.Instance.PlayTapSound();
         StartCoroutine(this.GetComponent<AppLauncher>().CheckUpdate());
         UIManager.CloseView(this);
     }
@@ -144,14 +144,14 @@ public class GenericPopup : View
             callback = ((GenericPopupInfo)viewInfo).callback;
         }
 
-        Manager.Manager<GameManager>.Instance.PlayPopUpSound();
+        Manager<GameManager>.Instance.PlayPopUpSound();
 
         switch (reason)
         {
             case REASON_POPUP.MANDATORY_BREAK:
                 title.text = mandatoryTitle;
                 description.text = mandatoryDesc;
-                Manager.Manager<PlayerManager>.Instance.PlayerInformation.HasSeenMandatoryBreak = true;
+                Manager<PlayerManager>.Instance.PlayerInformation.HasSeenMandatoryBreak = true;
                 break;
             case REASON_POPUP.MUTE:
                 title.text = muteTitle;
@@ -199,7 +199,7 @@ public class GenericPopup : View
                 break;
             case REASON_POPUP.SIMULATION:
                 title.text = simulationTitle;
-                description.text = string.Format((string)simulationDesc, Manager.Manager<GameManager>.Instance.CurrentLevel);
+                description.text = string.Format((string)simulationDesc, Manager<GameManager>.Instance.CurrentLevel);
                 break;
             case REASON_POPUP.NEED_CAMERA:
                 title.text = "Camera Required";

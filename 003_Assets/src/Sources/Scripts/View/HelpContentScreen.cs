@@ -125,7 +125,7 @@ public class HelpContentScreen : View
     public void BackPressed()
     {
         buttonPressed = true;
-        Manager.Manager<GameManager>.Instance.PlayCloseTapSound();
+        Manager<GameManager>.Instance.PlayCloseTapSound();
 
         if (kindScreen == HelpContentScreenViewKind.PRIVACY_POLICY || kindScreen == HelpContentScreenViewKind.TERM_OF_USE)
         {
@@ -141,7 +141,7 @@ public class HelpContentScreen : View
 
     public void OnBuyClicked()
     {
-        Manager.Manager<GameManager>.Instance.PlayTapSound();
+        Manager<GameManager>.Instance.PlayTapSound();
 
         if (kindScreen == HelpContentScreenViewKind.PRIVACY_POLICY)
         {

@@ -10,25 +10,25 @@ public class PortalPoint : MonoBehaviour
 
 
 	[SerializeField]
-	EnemyId portalEasy = null;
+	EnemyId portalEasy = default;
 	[SerializeField]
-	EnemyId portalMedium = null;
+	EnemyId portalMedium = default;
 	[SerializeField]
-	EnemyId portalHard = null;
+	EnemyId portalHard = default;
 
 	[SerializeField]
-	EnemyId levelPortalEasy = null;
+	EnemyId levelPortalEasy = default;
 	[SerializeField]
-	EnemyId levelPortalMedium = null;
+	EnemyId levelPortalMedium = default;
 	[SerializeField]
-	EnemyId levelPortalHard = null;
+	EnemyId levelPortalHard = default;
 
 	[SerializeField]
-	EnemyId levelPortalEasy2 = null;
+	EnemyId levelPortalEasy2 = default;
 	[SerializeField]
-	EnemyId levelPortalMedium2 = null;
+	EnemyId levelPortalMedium2 = default;
 	[SerializeField]
-	EnemyId levelPortalHard2 = null;
+	EnemyId levelPortalHard2 = default;
 
 	[SerializeField]
 	AssetPath opThanosPortalDestroyedPath = null;

@@ -27,7 +27,7 @@ public class PowerupManager : AbstractScopedManager<PowerupManager>
     public void StartPowerUpSpawn()
     {
         var unlockedPowerUps = UnlockedPowerUp();
-        var maxPowerUpTaken = Manager<GameManager>.Instance.GetDifficulty == GameManager.Difficulty.BASE ? Manager<GameManager>.Instance.CurrentLevel : 10;
+        var maxPowerUpTaken = Manager<GameManager>.Instance.GetDifficulty == GameManager.Difficulty.NORMAL ? Manager<GameManager>.Instance.CurrentLevel : 10;
         var templates = UnlockedWeapon().Concat(unlockedPowerUps);
         powerUpSpawner = powerUpModule.CreatePowerUpSpawner(templates, Manager<GameManager>.Instance.IsEndlessMode);
         Manager<WeaponManager>.Instance.WeaponsAvailables = null;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using HeroVisionCore.Engine.Manager;
-using Analytic;
 using Achievement;
 using System.Collections.Generic;
 

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using HeroVisionCore.Engine;
 using HeroVisionCore.Engine.Manager;
 using TMPro;
+using Audio;
 
 [System.Serializable]
 public sealed class SettingsData

@@ -11,12 +11,15 @@ using Audio;
 
 public enum WeaponType
 {
-    AUTO,
-    SUPER,
     ALLSPARK,
-    ENERGON,
+    AUTO,
     BEAM,
     BLACK,
+    ENERGON,
+    GUN,
+    ROLEPLAYSWORD,
+    SUPER,
+    CYBER_SWORD,
 }
 
 

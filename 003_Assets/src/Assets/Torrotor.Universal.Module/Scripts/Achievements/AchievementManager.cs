@@ -8,7 +8,7 @@ using UnityEngine;
 public class AchievementManager : Manager<AchievementManager>
 {
     [Serializable]
-    private class Achievement : Inspector.UDictionary<int, TextID> { }
+    public class Achievement : Inspector.UDictionary<int, TextID> { public const int TECH_100_SHARDS = 11, TECH_FIRST_UPGRADE = 12, TECH_MAXED_UPGRADE = 13; }
 
     [SerializeField] private Achievement achievement;
     [SerializeField] private Achievement achievementTitle;

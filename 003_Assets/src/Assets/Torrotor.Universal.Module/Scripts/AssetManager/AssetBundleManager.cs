@@ -1,5 +1,6 @@
 using Torrotor.Framework.AssetBundle;
 using HeroVisionCore.Engine.Core;
+using CoroutineRunner = Torrotor.Framework.AssetBundle.CoroutineRunner;
 using UnityEngine;
 
 namespace Managers

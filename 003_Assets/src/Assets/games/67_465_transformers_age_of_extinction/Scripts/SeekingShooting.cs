@@ -21,7 +21,7 @@ public class SeekingShooting : TimingShooting
 
         var index = Random.Range(0, EnemyManager.Instance.Enemies.Count + Manager<BaseManager>.Instance.ActiveEnemyPoints.Count);
 
-        this.Animators.Play(this.Hand.attackAnimation);
+        this.Animators.Play(Hand.attackAnimation);
         FiredSeekingMissiles(index < EnemyManager.Instance.Enemies.Count ? EnemyManager.Instance.Enemies[index].transform : Manager<BaseManager>.Instance.ActiveEnemyPoints[index - EnemyManager.Instance.Enemies.Count].transform);
     }
 

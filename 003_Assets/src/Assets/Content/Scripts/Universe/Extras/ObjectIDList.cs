@@ -90,7 +90,7 @@ namespace Logic
         {
             if (Application.isPlaying)
             {
-                if (objects == null || objects.Count == 0)
+                if (objects == null || !objects.ContainsKey(id))
                 {
                     Refresh();
                 }

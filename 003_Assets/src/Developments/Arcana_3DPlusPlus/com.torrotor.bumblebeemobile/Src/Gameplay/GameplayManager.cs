@@ -10,7 +10,6 @@ using HeroVisionCore.Engine.Manager;
 using Localization;
 using UnityEngine;
 using Utils.Control;
-using Yielders = Utils.Coroutine.Yielders;
 
 public class GameplayManager : AbstractScopedManager<GameplayManager>
 {

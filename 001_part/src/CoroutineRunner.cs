@@ -1,0 +1,8 @@
+using System.Collections;
+
+namespace Torrotor.Framework.AssetBundle
+{
+    using UnityEngine;
+
+    public delegate Coroutine CoroutineRunner(IEnumerator routine);
+}

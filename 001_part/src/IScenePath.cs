@@ -1,0 +1,9 @@
+namespace Torrotor.Framework.AssetBundle
+{
+    public interface IScenePath
+    {
+        string AssetBundle { get; }
+
+        string SceneName { get; }
+    }
+}

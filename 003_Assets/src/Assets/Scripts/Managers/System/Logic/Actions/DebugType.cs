@@ -1,0 +1,9 @@
+namespace Logic
+{
+    public enum DebugType
+    {
+        Log,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// A serialized reference to a prefab.
+[System.Serializable]
+public class GameObjectRef : UWeakReference<GameObject>
+{
+}

@@ -1,0 +1,5 @@
+// Stand-in for Unity's UnityEngine.Rendering enums that the project names.
+namespace UnityEngine.Rendering
+{
+	public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+}

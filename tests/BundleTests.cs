@@ -1,0 +1,331 @@
+// Issue 3: the updater (L2), the persistent bundle mirror (L5) and loading from bundles (L6), on bundles that the tests
+// build with the stand-in's writer and serve from a temp folder on 127.0.0.1.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Threading.Tasks;
+using AppLaunch.Updater;
+using HeroVisionCore.Engine.Core;
+using HeroVisionCore.Engine.Enemy;
+using HeroVisionCore.Engine.PowerUp;
+using Managers;
+using Torrotor.Framework.AssetBundle;
+using UnityEditor;
+using UnityEngine;
+using Xunit;
+
+namespace BundleTesting;
+
+using Assert = Xunit.Assert;
+using Debug = UnityEngine.Debug;
+using Logger = Torrotor.Framework.AssetBundle.Logger;
+using Object = UnityEngine.Object;
+
+public class BundleData : ScriptableObject
+{
+	public int power;
+	public BundleData next;
+}
+
+public class BundleProbe : MonoBehaviour
+{
+	public string label;
+	public Transform muzzle;
+}
+
+public class BundlePowerUp : PowerUpTemplate
+{
+	public override void EffectActivated(Action callback) => callback();
+	public override void EffectBegin(PowerUpRepresentation representation) { }
+	public override void EffectEnd() { }
+	public override bool TrySpawn(float deltaTime, bool isEndless) => false;
+	public override Vector3 SpawnPosition => Vector3.zero;
+}
+
+public class BundleTests : EngineTest
+{
+	// Serves the files of a folder, 404 for anything else.
+	sealed class Server : IDisposable
+	{
+		readonly HttpListener listener = new HttpListener();
+		readonly string folder;
+		public readonly string Url;
+
+		public Server(string folder)
+		{
+			this.folder = folder;
+			Url = "http://127.0.0.1:" + FreePort();
+			listener.Prefixes.Add(Url + "/");
+			listener.Start();
+			Task.Run(Serve);
+		}
+
+		async Task Serve()
+		{
+			while (listener.IsListening)
+			{
+				HttpListenerContext context;
+				try { context = await listener.GetContextAsync(); } catch (Exception) { return; }
+				var file = Path.Combine(folder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/'));
+				var body = File.Exists(file) ? File.ReadAllBytes(file) : null;
+				context.Response.StatusCode = body == null ? 404 : 200;
+				if (body != null) await context.Response.OutputStream.WriteAsync(body);
+				context.Response.Close();
+			}
+		}
+
+		public void Dispose() => listener.Close();
+	}
+
+	class Runner : MonoBehaviour { }
+
+	readonly string served = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "HeroVisionTests", "served-" + Guid.NewGuid().ToString("N"))).FullName;
+	readonly Server server;
+	readonly Runner runner;
+
+	public BundleTests()
+	{
+		server = new Server(served);
+		runner = new GameObject("runner").AddComponent<Runner>();
+	}
+
+	public override void Dispose()
+	{
+		server.Dispose();
+		base.Dispose();
+		Directory.Delete(served, true);
+	}
+
+	static int FreePort()
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return port;
+	}
+
+	static string Platform => PlatformNameUtil.GetPlatformForAssetBundles(Application.platform);
+	static string Local => Path.Combine(Application.persistentDataPath, "AssetBundles", Platform);
+	static string Md5(string file) => Convert.ToHexString(MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+
+	// A version as the server holds it in dir: <bundle>_<md5>, the manifest bundle named after the version, the versioning file.
+	static void Publish(string dir, params (string name, Object[] assets)[] bundles)
+	{
+		var checksums = new List<string>();
+		foreach (var (name, assets) in bundles)
+		{
+			var path = Path.Combine(dir, name);
+			AssetBundleWriter.Write(path, assets);
+			var md5 = Md5(path);
+			checksums.Add($"{{\"assetBundleName\":\"{name}\",\"fileSize\":{new FileInfo(path).Length},\"checksum\":\"{md5}\"}}");
+			File.Move(path, path + "_" + md5);
+		}
+		AssetBundleWriter.WriteManifest(Path.Combine(dir, "v1"), bundles.Select(b => b.name).ToArray());
+		File.WriteAllText(Path.Combine(dir, VersionData.GetFileName("1.0")), $"{{\"gameVersion\":\"1.0\",\"assetbundleVersion\":\"v1\",\"checksums\":[{string.Join(",", checksums)}]}}");
+	}
+
+	// Bundle "data" holds two linked BundleData, bundle "props" a prefab with a BundleProbe pointing at its child.
+	static void PublishContent(string dir)
+	{
+		var first = ScriptableObject.CreateInstance<BundleData>();
+		first.name = "Data";
+		first.power = 7;
+		first.next = ScriptableObject.CreateInstance<BundleData>();
+		first.next.power = 8;
+		var probe = Host.Prefab("Probe", typeof(BundleProbe)).GetComponent<BundleProbe>();
+		probe.label = "ready";
+		probe.muzzle = Host.Prefab("Muzzle").transform;
+		probe.muzzle.SetParent(probe.transform, false);
+		Publish(dir, ("data", new Object[] { first }), ("props", new Object[] { probe.gameObject }));
+	}
+
+	bool Run(IEnumerator routine)
+	{
+		var done = false;
+		runner.StartCoroutine(Then(routine, () => done = true));
+		return Host.RunUntil(() => done);
+	}
+
+	static IEnumerator Then(object wait, Action end)
+	{
+		yield return wait;
+		end();
+	}
+
+	AppConfig Config(string serverUrl) => new AppConfig("{\"serverUrl\":\"" + serverUrl + "\",\"environment\":\"prod\",\"gameVersion\":\"1.0\",\"assetBundleVersion\":\"\"}");
+
+	string ServerFolder => Directory.CreateDirectory(Path.Combine(served, "prod", "AssetBundles", Platform)).FullName;
+
+	PersistentAssetbundle Mirror() => new PersistentAssetbundle(runner.StartCoroutine, new ServerUrl(server.Url), Debug.unityLogger, Logger.LogLevel.None, true);
+
+	static void Sync(PersistentAssetbundle mirror)
+	{
+		var sync = mirror.SyncLocalFiles(new AssetBundleVersion("v1"), "1.0", 1, true);
+		Assert.True(Host.RunUntil(() => sync.Complete));
+		Assert.True(sync.Success, string.Join("; ", sync.Error));
+	}
+
+	[Fact]
+	public void PersistentAssetbundle_MirrorsTheServerVersion()
+	{
+		PublishContent(Directory.CreateDirectory(Path.Combine(served, Platform)).FullName);
+		var mirror = Mirror();
+		var version = new AssetBundleVersion("v1");
+		var fetches = new[] { mirror.FetchVersioningInfo("1.0", 1), mirror.FetchManifest(1, version) };
+		Assert.True(Host.RunUntil(() => fetches.All(f => f.Complete)) && fetches.All(f => f.Success));
+		var before = mirror.HasVersion(version, "1.0", true, 1, true);
+		Assert.True(Host.RunUntil(() => before.Complete));
+		Assert.False(before.HasVersion);
+		var stale = Path.Combine(mirror.PersistentPath.FullName, "old_bundle");
+		File.WriteAllText(stale, "old");
+
+		Sync(mirror);
+		var after = mirror.HasVersion(version, "1.0", true, 1, true);
+		Assert.True(Host.RunUntil(() => after.Complete));
+		Assert.True(after.HasVersion);
+		Assert.False(File.Exists(stale));
+		File.WriteAllText(stale, "old");
+		Assert.True(Run(mirror.ClearUnusedFiles(version, "1.0")));
+		var files = Directory.GetFiles(Path.Combine(served, Platform)).Select(Path.GetFileName).OrderBy(a => a);
+		Assert.Equal(files, mirror.PersistentPath.GetFiles().Select(f => f.Name).OrderBy(a => a));
+	}
+
+	[Fact]
+	public void PersistentAssetbundle_ResyncReplacesOnlyTheCorruptBundle()
+	{
+		var dir = Directory.CreateDirectory(Path.Combine(served, Platform)).FullName;
+		PublishContent(dir);
+		var mirror = Mirror();
+		var fetch = mirror.FetchVersioningInfo("1.0", 1);
+		Assert.True(Host.RunUntil(() => fetch.Complete));
+		Sync(mirror);
+		var bundles = Directory.GetFiles(dir, "*_*").Where(f => !f.EndsWith(".json")).Select(Path.GetFileName).ToArray();
+		File.WriteAllText(Path.Combine(mirror.PersistentPath.FullName, bundles[0]), "corrupt");
+
+		Sync(mirror);
+		foreach (var bundle in bundles)
+			Assert.Equal(Md5(Path.Combine(dir, bundle)), Md5(Path.Combine(mirror.PersistentPath.FullName, bundle)));
+	}
+
+	GameUpdate Download()
+	{
+		var config = Config(server.Url);
+		var update = new GameUpdate(() => config, null, true);
+		Assert.True(Run(update.Update()));
+		return update;
+	}
+
+	[Fact]
+	public void GameUpdate_DownloadsMissingAndCorruptBundles()
+	{
+		PublishContent(ServerFolder);
+		var bundles = Directory.GetFiles(ServerFolder, "*_*").Where(f => !f.EndsWith(".json")).ToArray();
+		Directory.CreateDirectory(Local);
+		File.WriteAllText(Path.Combine(Local, Path.GetFileName(bundles[0])), "corrupt");
+		var config = Config(server.Url);
+		var update = new GameUpdate(() => config, null, true);
+		var loaded = false;
+		update.OnVersionDataLoaded += () => loaded = true;
+		Assert.True(Run(update.LoadVersionData()));
+		Assert.True(loaded);
+		Assert.Equal(bundles.Sum(f => new FileInfo(f).Length), update.TotalFileSize());
+
+		var done = false;
+		var progress = new List<(double p, long bytes, long total)>();
+		update.OnDownloadDone += () => done = true;
+		update.OnProgressUpdate += (p, bytes, total) => progress.Add((p, bytes, total));
+		Assert.True(Run(update.Update()));
+		Assert.Null(update.Error);
+		Assert.True(done);
+		foreach (var bundle in bundles) Assert.Equal(Md5(bundle), Md5(Path.Combine(Local, Path.GetFileName(bundle))));
+		Assert.True(File.Exists(Path.Combine(Local, "integrity_v1")));
+		Assert.Equal(1.0, progress.Last().p, 3);
+		Assert.Contains(progress, e => e.bytes == e.total && e.total == bundles.Sum(f => new FileInfo(f).Length));
+	}
+
+	[Fact]
+	public void GameUpdate_WithoutServer_FailsWithCode1()
+	{
+		var update = new GameUpdate(() => Config("http://127.0.0.1:" + FreePort()), null, true);
+		var loaded = false;
+		update.OnVersionDataLoaded += () => loaded = true;
+		Assert.True(Run(update.LoadVersionData()));
+		Assert.False(loaded);
+		Assert.Equal(1, update.Error.ErrorCode);
+	}
+
+	[Fact]
+	public void GameUpdate_OfflineWithoutVersioningFile_NeedsInternet()
+	{
+		Host.InternetReachability = NetworkReachability.NotReachable;
+		var update = new GameUpdate(() => Config(server.Url), null, true);
+		var needed = false;
+		update.needInternet += () => needed = true;
+		Assert.True(Run(update.Update()));
+		Assert.True(needed);
+		Assert.Equal(601, update.Error.ErrorCode);
+	}
+
+	[Fact]
+	public void GameUpdate_BundleNotMatchingItsChecksum_FailsWithoutIntegrityFlag()
+	{
+		PublishContent(ServerFolder);
+		var bundle = Directory.GetFiles(ServerFolder, "props_*").Single();
+		File.AppendAllText(bundle, " ");
+		var update = Download();
+		Assert.Equal(1, update.Error.ErrorCode);
+		Assert.False(File.Exists(Path.Combine(Local, Path.GetFileName(bundle))));
+		Assert.False(File.Exists(Path.Combine(Local, "integrity_v1")));
+	}
+
+	AssetBundleManager InitManager()
+	{
+		var update = Download();
+		Assert.Null(update.Error);
+		var manager = new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+		Assert.True(Run(Then(manager.Init(new ServerUrl("file:///" + Local), update.VersionData), () => { })));
+		return manager;
+	}
+
+	[Fact]
+	public void AssetBundleManager_GetsScriptableObjectsAndPrefabsOfDownloadedBundles()
+	{
+		PublishContent(ServerFolder);
+		var manager = InitManager();
+		var data = manager.GetAsset<BundleData>(new AssetPath("Data", "data"));
+		var prefab = AssetBundleManager.Instance.GetAsset<GameObject>(new AssetPath("Probe", "props"));
+		Assert.True(Run(Then(data, () => { })) && Run(Then(prefab, () => { })));
+		Assert.Equal(7, data.Asset.power);
+		Assert.Equal(8, data.Asset.next.power);
+		var probe = Object.Instantiate(prefab.Asset).GetComponent<BundleProbe>();
+		Assert.Equal("ready", probe.label);
+		Assert.Same(probe.transform, probe.muzzle.parent);
+		Assert.Null(manager.GetAsset<BundleData>(new AssetPath("", "data")));
+	}
+
+	[Fact]
+	public void HeroCore_Init_LoadsItsConfigsThroughAssetBundleManager()
+	{
+		var shield = ScriptableObject.CreateInstance<BundlePowerUp>();
+		typeof(PowerUpTemplate).GetField("powerUpId", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(shield, new PowerUpId("shield"));
+		var powerUps = ScriptableObject.CreateInstance(typeof(PowerUpTemplate).Assembly.GetType("HeroVisionCore.Engine.PowerUp.PowerUpConfig"));
+		powerUps.name = "PowerUpConfig";
+		powerUps.GetType().GetField("database", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(powerUps, new PowerUpTemplate[] { shield });
+		var enemies = ScriptableObject.CreateInstance<EnemyModuleConfig>();
+		enemies.name = "EnemyModuleConfig";
+		Publish(ServerFolder, ("core", new Object[] { powerUps, enemies }));
+		var config = ScriptableObject.CreateInstance<HeroCoreConfig>();
+		JsonUtility.FromJsonOverwrite("{\"powerUpConfig\":{\"assetBundle\":\"core\",\"assetName\":\"PowerUpConfig\"},\"enemyConfig\":{\"assetBundle\":\"core\",\"assetName\":\"EnemyModuleConfig\"},\"progressionConfig\":{\"maxProgressionCount\":3}}", config);
+
+		InitManager();
+		Assert.True(Run(Then(HeroCore.Init(config, AssetBundleManager.Instance), () => { })));
+		Assert.Equal(new[] { new PowerUpId("shield") }, HeroCore.PowerUpModule.AllPowerUpIds);
+		Assert.Equal(0, HeroCore.EnemyModule.NbLevel);
+	}
+}
