@@ -29,27 +29,6 @@ public class FwInfo : IViewInfo { }
 
 public class FrameworkTests : EngineTest
 {
-	public FrameworkTests()
-	{
-		// UIManager, LocalizationManager and Preference keep app-wide static state that a fresh engine does not clear.
-		ResetStatics(typeof(UIManager));
-		ResetStatics(typeof(LocalizationManager), "arabicLanguages");
-		ResetStatics(typeof(Preference));
-		ResetStatics(typeof(View));
-	}
-
-	static void ResetStatics(Type t, params string[] keep)
-	{
-		foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-		{
-			if (f.IsLiteral || f.IsInitOnly || keep.Contains(f.Name)) continue;
-			var v = f.GetValue(null);
-			var clear = v is Delegate ? null : v?.GetType().GetMethod("Clear", Type.EmptyTypes);
-			if (clear != null) clear.Invoke(v, null);
-			else f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-		}
-	}
-
 	// What the inspector sets on serialized fields.
 	static void Set(object o, string field, object value)
 	{

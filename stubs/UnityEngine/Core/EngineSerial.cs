@@ -34,6 +34,9 @@ namespace UnityEngine
 			return fieldCache[type] = l.ToArray();
 		}
 
+		// A stand-in class in a game's field is serialized only where Unity's is (Coroutine, tweens... are not).
+		static bool Serializable(Type t) => t != null && !Sys(t) && ((t.Attributes & TypeAttributes.Serializable) != 0 || Serializable(t.BaseType));
+
 		internal static Kind KindOf(Type t, bool stub)
 		{
 			if (kindCache.TryGetValue((t, stub), out var k)) return k;
@@ -43,7 +46,7 @@ namespace UnityEngine
 				: typeof(Object).IsAssignableFrom(t) ? Kind.Ref
 				: e != null ? (KindOf(e, stub) == Kind.Skip || t.IsArray && t.GetArrayRank() != 1 ? Kind.Skip : t.IsArray ? Kind.Array : Kind.List)
 				: typeof(IDictionary).IsAssignableFrom(t) ? (stub || !Sys(t) ? Kind.Dict : Kind.Skip)
-				: Sys(t) || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || !(stub || Stub(t) || (t.Attributes & TypeAttributes.Serializable) != 0) ? Kind.Skip
+				: Sys(t) || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || !(stub || Stub(t) && (t.IsValueType || Serializable(t)) || (t.Attributes & TypeAttributes.Serializable) != 0) ? Kind.Skip
 				: t.IsValueType && Fields(t).All(f => KindOf(f.FieldType, Stub(f.DeclaringType)) == Kind.Plain) ? Kind.Plain
 				: Kind.Deep;
 			return kindCache[(t, stub)] = k;

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
-	public class GUIStyle { }
+	[System.Serializable] public class GUIStyle { }
 
 	public static class GUI
 	{
