@@ -115,7 +115,7 @@ public class BundleTests : EngineTest
 	static string Md5(string file) => Convert.ToHexString(MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
 
 	// A version as the server holds it in dir: <bundle>_<md5>, the manifest bundle named after the version, the versioning file.
-	static void Publish(string dir, params (string name, Object[] assets)[] bundles)
+	internal static void Publish(string dir, params (string name, Object[] assets)[] bundles)
 	{
 		var checksums = new List<string>();
 		foreach (var (name, assets) in bundles)

@@ -15,6 +15,7 @@ using Torrotor.Framework.AssetBundle;
 using Torrotor.Framework.Diagnostics;
 using UnityEngine;
 using HeroVisionCore.Engine.Zappar;
+using Managers;
 using Xunit;
 using Assert = Xunit.Assert;
 using Object = UnityEngine.Object;
@@ -23,22 +24,6 @@ using Object = UnityEngine.Object;
 public class CoreTests : EngineTest
 {
 	[Serializable] public class Slot { public int level; public string name; }
-
-	// A loader that hands out objects the test made (until the bundles test moves HeroCore onto AssetBundleManager).
-	class TestLoader : IAssetLoader
-	{
-		public readonly Dictionary<AssetPath, Object> Assets = new Dictionary<AssetPath, Object>();
-		public IAssetRequest<T> GetAsset<T>(AssetPath path) where T : Object => new Request<T>((T)Assets[path]);
-		class Request<T> : IAssetRequest<T>
-		{
-			public Request(T asset) { Asset = asset; }
-			public T Asset { get; }
-			public object Current => null;
-			public bool MoveNext() => false;
-			public void Reset() { }
-			public void Unload() { }
-		}
-	}
 
 	public class TestPowerUp : PowerUpTemplate
 	{
@@ -94,16 +79,31 @@ public class CoreTests : EngineTest
 		return config;
 	}
 
-	readonly TestLoader loader = new TestLoader();
+	readonly string served = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "HeroVisionTests", "core-" + Guid.NewGuid().ToString("N"))).FullName;
 
-	void InitCore(Object powerUpConfig = null, Object enemyConfig = null, int slots = 3)
+	public override void Dispose()
 	{
-		var config = Json<HeroCoreConfig>("{\"powerUpConfig\":{\"assetBundle\":\"core\",\"assetName\":\"powerups\"},\"enemyConfig\":{\"assetBundle\":\"core\",\"assetName\":\"enemies\"},\"progressionConfig\":{\"maxProgressionCount\":" + slots + "}}");
-		loader.Assets[config.PowerUpConfig] = powerUpConfig ?? PowerUps();
-		loader.Assets[config.EnemyConfig] = enemyConfig ?? Enemies();
-		HeroCore.Init(config, loader);
-		Host.Step();
-		Assert.True(HeroCore.EnemyModule != null, string.Join("\n", Host.Logs));
+		base.Dispose();
+		Directory.Delete(served, true);
+	}
+
+	// HeroCore started as the launch starts it: its configs in bundle "core" (prefabs in bundle "props") read by AssetBundleManager.
+	void InitCore(ScriptableObject powerUpConfig = null, EnemyModuleConfig enemyConfig = null, params Object[] props)
+	{
+		powerUpConfig = powerUpConfig ?? PowerUps();
+		enemyConfig = enemyConfig ?? Enemies();
+		powerUpConfig.name = "powerups";
+		enemyConfig.name = "enemies";
+		BundleTesting.BundleTests.Publish(served, ("core", new Object[] { powerUpConfig, enemyConfig }), ("props", props));
+		var manager = new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+		var config = Json<HeroCoreConfig>("{\"powerUpConfig\":{\"assetBundle\":\"core\",\"assetName\":\"powerups\"},\"enemyConfig\":{\"assetBundle\":\"core\",\"assetName\":\"enemies\"},\"progressionConfig\":{\"maxProgressionCount\":3}}");
+		new GameObject("launcher").AddComponent<Runner>().StartCoroutine(Launch());
+		System.Collections.IEnumerator Launch()
+		{
+			yield return manager.Init(new ServerUrl("file:///" + served), VersionData.LoadLocal(new DirectoryInfo(served), "1.0"));
+			yield return HeroCore.Init(config, manager);
+		}
+		Assert.True(Host.RunUntil(() => HeroCore.EnemyModule != null, 100), string.Join("\n", Host.Logs));
 	}
 
 	[Fact]
@@ -184,8 +184,7 @@ public class CoreTests : EngineTest
 	public void G6_EnemyWaveSpawnsChunkEnemiesAndMovesOnWhenKilled()
 	{
 		var prefab = Host.Prefab("drone", typeof(BaseEnemy));
-		var level = Json<EnemyTemplateLevel>("{\"prefab\":{\"assetBundle\":\"enemies\",\"assetName\":\"drone\"},\"hitPoint\":3}");
-		loader.Assets[new AssetPath("drone", "enemies")] = prefab;
+		var level = Json<EnemyTemplateLevel>("{\"prefab\":{\"assetBundle\":\"props\",\"assetName\":\"drone\"},\"hitPoint\":3}");
 		var template = ScriptableObject.CreateInstance<EnemyTemplate>();
 		var id = new EnemyId("drone");
 		Set(template, "enemyId", id);
@@ -206,7 +205,7 @@ public class CoreTests : EngineTest
 		var wave = ScriptableObject.CreateInstance<EnemyWave>();
 		Set(wave, "waveId", new EnemyWaveId("level1"));
 		Set(wave, "waveChunks", new BaseEnemyWaveChunk[] { Chunk(2), Chunk(1) });
-		InitCore(enemyConfig: Enemies(template, wave));
+		InitCore(enemyConfig: Enemies(template, wave), props: prefab);
 
 		var spawner = HeroCore.EnemyModule.CreateEnemySpawner(HeroCore.EnemyModule.GetEnemyWaveIdByOrder(0));
 		int wavesDone = 0;
@@ -232,9 +231,8 @@ public class CoreTests : EngineTest
 	public void G12_PowerUpSpawnsActivatesAndEnds()
 	{
 		var prefab = Host.Prefab("token", typeof(PowerUpRepresentation));
-		var template = Json<TestPowerUp>("{\"inGameRepresentation\":{\"assetBundle\":\"powerups\",\"assetName\":\"token\"},\"effectTime\":2,\"despawnTime\":5,\"isActivatable\":true}");
-		loader.Assets[template.InGameRepresentation] = prefab;
-		InitCore(powerUpConfig: PowerUps(template));
+		var template = Json<TestPowerUp>("{\"inGameRepresentation\":{\"assetBundle\":\"props\",\"assetName\":\"token\"},\"effectTime\":2,\"despawnTime\":5,\"isActivatable\":true}");
+		InitCore(powerUpConfig: PowerUps(template), props: prefab);
 
 		var spawner = HeroCore.PowerUpModule.CreatePowerUpSpawner(new IPowerUp[] { template }, false);
 		var runner = new GameObject("runner").AddComponent<Runner>();
