@@ -57,7 +57,7 @@ public class MarkerInfoScreen : View
         if (info != null && info.settingOrigin)
             UIManager.ShowView<SettingsScreen>(ViewLayers.Main);
         else
-            UIManager.ShowView<HomeScreen>(ViewLayers.Main);
+            Manager<GameManager>.Instance.ShowHomeScreen();
     }
 
     public void HelpClicked()
