@@ -49,48 +49,13 @@ public class BundlePowerUp : PowerUpTemplate
 
 public class BundleTests : EngineTest
 {
-	// Serves the files of a folder, 404 for anything else.
-	sealed class Server : IDisposable
-	{
-		readonly HttpListener listener = new HttpListener();
-		readonly string folder;
-		public readonly string Url;
-
-		public Server(string folder)
-		{
-			this.folder = folder;
-			Url = "http://127.0.0.1:" + FreePort();
-			listener.Prefixes.Add(Url + "/");
-			listener.Start();
-			Task.Run(Serve);
-		}
-
-		async Task Serve()
-		{
-			while (listener.IsListening)
-			{
-				HttpListenerContext context;
-				try { context = await listener.GetContextAsync(); } catch (Exception) { return; }
-				var file = Path.Combine(folder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/'));
-				var body = File.Exists(file) ? File.ReadAllBytes(file) : null;
-				context.Response.StatusCode = body == null ? 404 : 200;
-				if (body != null) await context.Response.OutputStream.WriteAsync(body);
-				context.Response.Close();
-			}
-		}
-
-		public void Dispose() => listener.Close();
-	}
-
 	class Runner : MonoBehaviour { }
 
-	readonly string served = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "HeroVisionTests", "served-" + Guid.NewGuid().ToString("N"))).FullName;
-	readonly Server server;
+	readonly BundleServer server = new BundleServer();
 	readonly Runner runner;
 
 	public BundleTests()
 	{
-		server = new Server(served);
 		runner = new GameObject("runner").AddComponent<Runner>();
 	}
 
@@ -98,37 +63,10 @@ public class BundleTests : EngineTest
 	{
 		server.Dispose();
 		base.Dispose();
-		Directory.Delete(served, true);
-	}
-
-	static int FreePort()
-	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		return port;
 	}
 
 	static string Platform => PlatformNameUtil.GetPlatformForAssetBundles(Application.platform);
 	static string Local => Path.Combine(Application.persistentDataPath, "AssetBundles", Platform);
-	static string Md5(string file) => Convert.ToHexString(MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
-
-	// A version as the server holds it in dir: <bundle>_<md5>, the manifest bundle named after the version, the versioning file.
-	internal static void Publish(string dir, params (string name, Object[] assets)[] bundles)
-	{
-		var checksums = new List<string>();
-		foreach (var (name, assets) in bundles)
-		{
-			var path = Path.Combine(dir, name);
-			AssetBundleWriter.Write(path, assets);
-			var md5 = Md5(path);
-			checksums.Add($"{{\"assetBundleName\":\"{name}\",\"fileSize\":{new FileInfo(path).Length},\"checksum\":\"{md5}\"}}");
-			File.Move(path, path + "_" + md5);
-		}
-		AssetBundleWriter.WriteManifest(Path.Combine(dir, "v1"), bundles.Select(b => b.name).ToArray());
-		File.WriteAllText(Path.Combine(dir, VersionData.GetFileName("1.0")), $"{{\"gameVersion\":\"1.0\",\"assetbundleVersion\":\"v1\",\"checksums\":[{string.Join(",", checksums)}]}}");
-	}
 
 	// Bundle "data" holds two linked BundleData, bundle "props" a prefab with a BundleProbe pointing at its child.
 	static void PublishContent(string dir)
@@ -142,7 +80,7 @@ public class BundleTests : EngineTest
 		probe.label = "ready";
 		probe.muzzle = Host.Prefab("Muzzle").transform;
 		probe.muzzle.SetParent(probe.transform, false);
-		Publish(dir, ("data", new Object[] { first }), ("props", new Object[] { probe.gameObject }));
+		BundleServer.Publish(dir, ("data", new Object[] { first }), ("props", new Object[] { probe.gameObject }));
 	}
 
 	bool Run(IEnumerator routine)
@@ -160,7 +98,7 @@ public class BundleTests : EngineTest
 
 	AppConfig Config(string serverUrl) => new AppConfig("{\"serverUrl\":\"" + serverUrl + "\",\"environment\":\"prod\",\"gameVersion\":\"1.0\",\"assetBundleVersion\":\"\"}");
 
-	string ServerFolder => Directory.CreateDirectory(Path.Combine(served, "prod", "AssetBundles", Platform)).FullName;
+	string ServerFolder => server.VersionFolder("prod");
 
 	PersistentAssetbundle Mirror() => new PersistentAssetbundle(runner.StartCoroutine, new ServerUrl(server.Url), Debug.unityLogger, Logger.LogLevel.None, true);
 
@@ -174,7 +112,7 @@ public class BundleTests : EngineTest
 	[Fact]
 	public void PersistentAssetbundle_MirrorsTheServerVersion()
 	{
-		PublishContent(Directory.CreateDirectory(Path.Combine(served, Platform)).FullName);
+		PublishContent(Directory.CreateDirectory(Path.Combine(server.Folder, Platform)).FullName);
 		var mirror = Mirror();
 		var version = new AssetBundleVersion("v1");
 		var fetches = new[] { mirror.FetchVersioningInfo("1.0", 1), mirror.FetchManifest(1, version) };
@@ -192,14 +130,14 @@ public class BundleTests : EngineTest
 		Assert.False(File.Exists(stale));
 		File.WriteAllText(stale, "old");
 		Assert.True(Run(mirror.ClearUnusedFiles(version, "1.0")));
-		var files = Directory.GetFiles(Path.Combine(served, Platform)).Select(Path.GetFileName).OrderBy(a => a);
+		var files = Directory.GetFiles(Path.Combine(server.Folder, Platform)).Select(Path.GetFileName).OrderBy(a => a);
 		Assert.Equal(files, mirror.PersistentPath.GetFiles().Select(f => f.Name).OrderBy(a => a));
 	}
 
 	[Fact]
 	public void PersistentAssetbundle_ResyncReplacesOnlyTheCorruptBundle()
 	{
-		var dir = Directory.CreateDirectory(Path.Combine(served, Platform)).FullName;
+		var dir = Directory.CreateDirectory(Path.Combine(server.Folder, Platform)).FullName;
 		PublishContent(dir);
 		var mirror = Mirror();
 		var fetch = mirror.FetchVersioningInfo("1.0", 1);
@@ -210,7 +148,7 @@ public class BundleTests : EngineTest
 
 		Sync(mirror);
 		foreach (var bundle in bundles)
-			Assert.Equal(Md5(Path.Combine(dir, bundle)), Md5(Path.Combine(mirror.PersistentPath.FullName, bundle)));
+			Assert.Equal(BundleServer.Md5(Path.Combine(dir, bundle)), BundleServer.Md5(Path.Combine(mirror.PersistentPath.FullName, bundle)));
 	}
 
 	GameUpdate Download()
@@ -243,7 +181,7 @@ public class BundleTests : EngineTest
 		Assert.True(Run(update.Update()));
 		Assert.Null(update.Error);
 		Assert.True(done);
-		foreach (var bundle in bundles) Assert.Equal(Md5(bundle), Md5(Path.Combine(Local, Path.GetFileName(bundle))));
+		foreach (var bundle in bundles) Assert.Equal(BundleServer.Md5(bundle), BundleServer.Md5(Path.Combine(Local, Path.GetFileName(bundle))));
 		Assert.True(File.Exists(Path.Combine(Local, "integrity_v1")));
 		Assert.Equal(1.0, progress.Last().p, 3);
 		Assert.Contains(progress, e => e.bytes == e.total && e.total == bundles.Sum(f => new FileInfo(f).Length));
@@ -252,7 +190,7 @@ public class BundleTests : EngineTest
 	[Fact]
 	public void GameUpdate_WithoutServer_FailsWithCode1()
 	{
-		var update = new GameUpdate(() => Config("http://127.0.0.1:" + FreePort()), null, true);
+		var update = new GameUpdate(() => Config("http://127.0.0.1:" + BundleServer.FreePort()), null, true);
 		var loaded = false;
 		update.OnVersionDataLoaded += () => loaded = true;
 		Assert.True(Run(update.LoadVersionData()));
@@ -319,7 +257,7 @@ public class BundleTests : EngineTest
 		powerUps.GetType().GetField("database", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(powerUps, new PowerUpTemplate[] { shield });
 		var enemies = ScriptableObject.CreateInstance<EnemyModuleConfig>();
 		enemies.name = "EnemyModuleConfig";
-		Publish(ServerFolder, ("core", new Object[] { powerUps, enemies }));
+		BundleServer.Publish(ServerFolder, ("core", new Object[] { powerUps, enemies }));
 		var config = ScriptableObject.CreateInstance<HeroCoreConfig>();
 		JsonUtility.FromJsonOverwrite("{\"powerUpConfig\":{\"assetBundle\":\"core\",\"assetName\":\"PowerUpConfig\"},\"enemyConfig\":{\"assetBundle\":\"core\",\"assetName\":\"EnemyModuleConfig\"},\"progressionConfig\":{\"maxProgressionCount\":3}}", config);
 

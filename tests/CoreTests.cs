@@ -94,7 +94,7 @@ public class CoreTests : EngineTest
 		enemyConfig = enemyConfig ?? Enemies();
 		powerUpConfig.name = "powerups";
 		enemyConfig.name = "enemies";
-		BundleTesting.BundleTests.Publish(served, ("core", new Object[] { powerUpConfig, enemyConfig }), ("props", props));
+		BundleServer.Publish(served, ("core", new Object[] { powerUpConfig, enemyConfig }), ("props", props));
 		var manager = new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
 		var config = Json<HeroCoreConfig>("{\"powerUpConfig\":{\"assetBundle\":\"core\",\"assetName\":\"powerups\"},\"enemyConfig\":{\"assetBundle\":\"core\",\"assetName\":\"enemies\"},\"progressionConfig\":{\"maxProgressionCount\":3}}");
 		new GameObject("launcher").AddComponent<Runner>().StartCoroutine(Launch());

@@ -88,8 +88,15 @@ namespace UnityEngine.SceneManagement
 			return true;
 		}
 
-		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Load(Host.scenes.FindIndex(s => s.name == sceneName), sceneName, mode);
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneBuildIndex, null, mode);
+		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Request(() => Load(Host.scenes.FindIndex(s => s.name == sceneName), sceneName, mode));
+		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Request(() => Load(sceneBuildIndex, null, mode));
+
+		// Unity loads it in a later frame: asked for while a scene is built (from an Awake), after that scene's objects started.
+		static void Request(Action load)
+		{
+			if (building == 0) load(); else EngineLoop.Later(() => EngineLoop.Later(load));
+		}
+
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Async(() => LoadScene(sceneName, mode), true);
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Async(() => LoadScene(sceneBuildIndex, mode), true);
 		public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
