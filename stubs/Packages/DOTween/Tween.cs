@@ -29,11 +29,18 @@ namespace DG.Tweening
 			bool done = time >= duration - 1e-5f;
 			elapsed = done ? duration : Mathf.Max(0, time);
 			Apply(elapsed);
-			if (onUpdate != null) onUpdate();
+			Safe(onUpdate);
 			if (!done || completed) return;
 			completed = true;
-			if (onComplete != null) onComplete();
+			Safe(onComplete);
 			if (parent == null) Kill();
+		}
+
+		// DOTween's safe mode: an exception in a callback is logged, the tweens go on.
+		internal static void Safe(TweenCallback callback)
+		{
+			try { if (callback != null) callback(); }
+			catch (Exception e) { Debug.LogException(e); }
 		}
 
 		public void Kill(bool complete = false)
@@ -105,7 +112,7 @@ namespace DG.Tweening
 				{
 					var callback = callbacks[i];
 					callbacks[i] = null;
-					callback();
+					Safe(callback);
 				}
 			}
 		}

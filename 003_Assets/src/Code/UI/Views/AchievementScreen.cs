@@ -105,10 +105,10 @@ public class AchievementScreen : UI.View
         
         Audio.AudioManager.Play(claimSound);
 
+        progressionBar_Claimeds[tempNb].SetActive(true);
         progressionBar_Claimeds[tempNb].GetComponentInChildren<UI.UButton>().gameObject.GetComponentInChildren<Image>().gameObject.SetActive(false);
         progressionBar_Claimeds[tempNb].GetComponentInChildren<TextMeshProUGUI>().text = txtNumbers[tempNb].text;
         progressionBar_fulls[tempNb].SetActive(false);
-        progressionBar_Claimeds[tempNb].SetActive(true);
         progressionBars[tempNb].transform.parent.gameObject.SetActive(false);
         txtProgressions[tempNb].text = string.Empty;
         currency.text = Manager<PlayerManager>.Instance.PlayerInformation.Currency.ToString();
