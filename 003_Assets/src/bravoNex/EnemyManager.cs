@@ -188,6 +188,9 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 		if(IsAllSpark) {
 			enemy.IsAllSpark = true;
 		}
+		if(IsEnergon) {
+			enemy.IsEnergon = true;
+		}
 
 		if(enemySpawner != null && currentChuckIndex != enemySpawner.CurrentChunk) {
 			currentChuckIndex = enemySpawner.CurrentChunk;
