@@ -251,10 +251,10 @@ public class BundleTests : EngineTest
 	public void HeroCore_Init_LoadsItsConfigsThroughAssetBundleManager()
 	{
 		var shield = ScriptableObject.CreateInstance<BundlePowerUp>();
-		typeof(PowerUpTemplate).GetField("powerUpId", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(shield, new PowerUpId("shield"));
+		Set(shield, "powerUpId", new PowerUpId("shield"));
 		var powerUps = ScriptableObject.CreateInstance(typeof(PowerUpTemplate).Assembly.GetType("HeroVisionCore.Engine.PowerUp.PowerUpConfig"));
 		powerUps.name = "PowerUpConfig";
-		powerUps.GetType().GetField("database", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(powerUps, new PowerUpTemplate[] { shield });
+		Set(powerUps, "database", new PowerUpTemplate[] { shield });
 		var enemies = ScriptableObject.CreateInstance<EnemyModuleConfig>();
 		enemies.name = "EnemyModuleConfig";
 		BundleServer.Publish(ServerFolder, ("core", new Object[] { powerUps, enemies }));

@@ -26,15 +26,6 @@ public class CombatTests : EngineTest
 {
 	const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-	static FieldInfo Field(object o, string name)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-			if (t.GetField(name, All) is FieldInfo f) return f;
-		throw new MissingFieldException(name);
-	}
-	static void Set(object o, string name, object value) => Field(o, name).SetValue(o, value);
-	static T Get<T>(object o, string name) => (T)Field(o, name).GetValue(o);
-
 	// Wires a prefab's field to value in place of its placeholder.
 	static void Put(Component c, string name, object value)
 	{
@@ -42,13 +33,6 @@ public class CombatTests : EngineTest
 		var go = old is Component p ? p.gameObject : old as GameObject;
 		if (go != null && go.transform.parent == c.transform) Object.DestroyImmediate(go);
 		Set(c, name, value);
-	}
-
-	static T Json<T>(string json) where T : ScriptableObject
-	{
-		var o = ScriptableObject.CreateInstance<T>();
-		JsonUtility.FromJsonOverwrite(json, o);
-		return o;
 	}
 
 	// A prefab of T with blank placeholders, the game's own components among them with theirs (an abstract type gets its

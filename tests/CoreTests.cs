@@ -43,23 +43,6 @@ public class CoreTests : EngineTest
 
 	public class Scoped : AbstractScopedManager<Scoped> { protected override void Initialize() { } }
 
-	static void Set(object target, string field, object value)
-	{
-		for (var t = target.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-			if (f != null) { f.SetValue(target, value); return; }
-		}
-		throw new MissingFieldException(field);
-	}
-
-	static T Json<T>(string json) where T : ScriptableObject
-	{
-		var o = ScriptableObject.CreateInstance<T>();
-		JsonUtility.FromJsonOverwrite(json, o);
-		return o;
-	}
-
 	static readonly Type PowerUpConfig = typeof(PowerUpTemplate).Assembly.GetType("HeroVisionCore.Engine.PowerUp.PowerUpConfig");
 
 	static ScriptableObject PowerUps(params PowerUpTemplate[] templates)

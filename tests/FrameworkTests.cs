@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Audio;
 using Localization;
 using LocalyticsUnity;
@@ -29,17 +28,6 @@ public class FwInfo : IViewInfo { }
 
 public class FrameworkTests : EngineTest
 {
-	// What the inspector sets on serialized fields.
-	static void Set(object o, string field, object value)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(o, value); return; }
-		}
-		throw new MissingFieldException(field);
-	}
-
 	static UIManager NewUIManager()
 	{
 		var prefab = Host.Prefab<UIManager>();
@@ -51,8 +39,6 @@ public class FrameworkTests : EngineTest
 	{
 		Host.RegisterResource("UI/" + typeof(T).Name + "/" + typeof(T).Name, Host.Prefab(typeof(T).Name, typeof(Canvas), typeof(CanvasGroup), typeof(T)));
 	}
-
-	static bool Shown<T>() where T : IView => UIManager.GetInstance<T>() != null && !UIManager.Transitioning;
 
 	static AudioItem Item(string name, float length, AudioPickSubItemMode mode = AudioPickSubItemMode.Random, int clips = 1)
 	{
@@ -85,7 +71,7 @@ public class FrameworkTests : EngineTest
 		RegisterView<FwScreenA>();
 		RegisterView<FwScreenB>();
 		string tag = null;
-		View.OnShowView += t => tag = t;
+		UI.View.OnShowView += t => tag = t;
 		IView shown = null, closed = null;
 		UIManager.OnShowedView += (v, i) => shown = v;
 		UIManager.OnClosedView += (v, i) => closed = v;

@@ -29,22 +29,9 @@ public class GameplayTests : EngineTest
 	// What the inspector sets on serialized fields.
 	static T Set<T>(T o, string field, object value)
 	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, All | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(o, f.FieldType == typeof(GameObject) && value is Component c ? c.gameObject : value); return o; }
-		}
-		throw new MissingFieldException(field);
-	}
-
-	static object Get(object o, string field)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, All | BindingFlags.DeclaredOnly);
-			if (f != null) return f.GetValue(o);
-		}
-		throw new MissingFieldException(field);
+		var f = Field(o, field);
+		f.SetValue(o, f.FieldType == typeof(GameObject) && value is Component c ? c.gameObject : value);
+		return o;
 	}
 
 	static GameObject Child(Component parent, string name, params Type[] types)
@@ -277,7 +264,7 @@ public class GameplayTests : EngineTest
 	{
 		foreach (var field in fields)
 		{
-			var old = Get(owner, field);
+			var old = Get<object>(owner, field);
 			var go = old as GameObject ?? (old as Component)?.gameObject;
 			if (go != null && go.transform.parent == owner.transform) Object.DestroyImmediate(go);
 			Set(owner, field, null);
@@ -372,7 +359,7 @@ public class GameplayTests : EngineTest
 			general.gameObject.SetActive(false);
 		}
 		Host.Prefab<EnemyIndicator>().transform.SetParent(hud.transform, false);
-		((GameObject)Get(hud, "weaponScreen")).SetActive(false);
+		Get<GameObject>(hud, "weaponScreen").SetActive(false);
 		Scene(hud);
 
 		var ui = Host.Prefab<InGameUI>();
@@ -403,9 +390,9 @@ public class GameplayTests : EngineTest
 		Set(ui, "resultScreenPrefab", Host.Prefab("Result"));
 		var result = Buttons(Host.Prefab<ResultScreen>());
 		Voice(result);
-		result.transform.SetParent(((GameObject)Get(ui, "resultScreenPrefab")).transform, false);
+		result.transform.SetParent(Get<GameObject>(ui, "resultScreenPrefab").transform, false);
 		Set(ui, "removeGogglePrefab", Host.Prefab("RemoveGoggle"));
-		Host.Prefab<RemoveGogglePopup>().transform.SetParent(((GameObject)Get(ui, "removeGogglePrefab")).transform, false);
+		Host.Prefab<RemoveGogglePopup>().transform.SetParent(Get<GameObject>(ui, "removeGogglePrefab").transform, false);
 		Scene(ui);
 
 		var handListener = Host.Prefab<HandMapTargetListener>();
@@ -449,16 +436,16 @@ public class GameplayTests : EngineTest
 	public void G1_LevelStartsFromGauntletAndBaseMarkersToRunning()
 	{
 		var gameplay = Level(2, g => g.IsVoiceOverEnabled = false);
-		var setup = (HudSetup)Get(InGameUI.instance, "hudSetup");
+		var setup = Get<HudSetup>(InGameUI.instance, "hudSetup");
 		Assert.True(RunTo(GameplayManager.EGameState.ScanSetupGauntlet), Logs);
-		Assert.True(((GameObject)Get(setup, "scanGauntlet")).activeSelf);
+		Assert.True(Get<GameObject>(setup, "scanGauntlet").activeSelf);
 		See(HandMap);
 		Assert.True(Host.RunUntil(() => gameplay.GameState != GameplayManager.EGameState.ScanSetupGauntlet, 1000), Logs);
 		Assert.Equal(GameplayManager.EGameState.GauntletFound, gameplay.GameState);
 		Assert.True(HandMapTargetListener.instance.IsHandActive);
-		Assert.True(((GameObject)Get(((GameObject)Get(setup, "scanGauntlet")).GetComponent<InGameScanGauntlet>(), "gauntletFound")).activeSelf);
+		Assert.True(Get<GameObject>(Get<GameObject>(setup, "scanGauntlet").GetComponent<InGameScanGauntlet>(), "gauntletFound").activeSelf);
 		Assert.True(RunTo(GameplayManager.EGameState.ScanSetupMarker), Logs);
-		Assert.True(((GameObject)Get(setup, "scanMarker")).activeSelf);
+		Assert.True(Get<GameObject>(setup, "scanMarker").activeSelf);
 		See(0);
 		Assert.True(RunTo(GameplayManager.EGameState.Running), Logs);
 		Assert.Equal(1, gameplay.NbMarkerFound);
@@ -474,8 +461,8 @@ public class GameplayTests : EngineTest
 		See(HandMap);
 		Assert.True(RunTo(GameplayManager.EGameState.ScanSetupMarker), Logs);
 		var marker = Object.FindObjectOfType<InGameScanMarker>();
-		var option = ((GameObject)Get(marker, "optionSelection")).GetComponent<OptionSelectionPopUp>();
-		var timeUp = ((GameObject)Get(marker, "tryAgain")).GetComponent<TimeUpPopUp>();
+		var option = Get<GameObject>(marker, "optionSelection").GetComponent<OptionSelectionPopUp>();
+		var timeUp = Get<GameObject>(marker, "tryAgain").GetComponent<TimeUpPopUp>();
 		Host.RunSeconds(19f);
 		Assert.False(option.gameObject.activeSelf);
 		Assert.True(Host.RunUntil(() => option.gameObject.activeSelf, 60), Logs);
@@ -483,10 +470,10 @@ public class GameplayTests : EngineTest
 		Assert.False(gameplay.canDetectBase);
 
 		Host.RunSeconds(2f);
-		Gaze((HeroVisionCore.Engine.Targetable.TargetableButton)Get(option, "buttonGotIt"), () => !option.gameObject.activeSelf);
+		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(option, "buttonGotIt"), () => !option.gameObject.activeSelf);
 		Assert.True(Manager<PlayerManager>.Instance.PlayerInformation.HasSeenArOption);
 		Assert.True(timeUp.gameObject.activeSelf);
-		Gaze((HeroVisionCore.Engine.Targetable.TargetableButton)Get(timeUp, "buttonRestart"), () => marker.gameObject.activeSelf);
+		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(timeUp, "buttonRestart"), () => marker.gameObject.activeSelf);
 		Assert.False(timeUp.gameObject.activeSelf);
 		Assert.True(gameplay.canDetectBase);
 
@@ -529,8 +516,8 @@ public class GameplayTests : EngineTest
 		{
 			var playing = GameplayManager.Instance.CurrentAudioItem;
 			if (playing != null && playing.IsPlaying && voices.LastOrDefault() != playing.AudioItem.name) voices.Add(playing.AudioItem.name);
-			var screen = (GeneralScreen)Get(HudScreen.instance, "currentShownGeneral");
-			var portrait = screen == null ? -1 : Array.FindIndex((GameObject[])Get(screen, "portraits"), p => p.activeSelf);
+			var screen = Get<GeneralScreen>(HudScreen.instance, "currentShownGeneral");
+			var portrait = screen == null ? -1 : Array.FindIndex(Get<GameObject[]>(screen, "portraits"), p => p.activeSelf);
 			if (portrait >= 0 && screen.gameObject.activeSelf && (generals.Count == 0 || (int)generals.Last() != portrait)) generals.Add((GameplayManager.EGenerals)portrait);
 			return done();
 		}, frames), Logs);
@@ -575,10 +562,10 @@ public class GameplayTests : EngineTest
 		Manager<GameManager>.Instance.IsVoiceOverEnabled = false;
 		Assert.False(gameplay.PlayNewVoice(first, 1));
 		Assert.False(AudioManager.IsPlaying(first) || AudioManager.IsPlaying(second));
-		var optimus = (GeneralScreen)Get(HudScreen.instance, "optimusPrimeScreen");
+		var optimus = Get<GeneralScreen>(HudScreen.instance, "optimusPrimeScreen");
 		gameplay.StartCoroutine(gameplay.PlayQuote(first, "Look at the token", 1));
 		Assert.True(optimus.gameObject.activeSelf);
-		Assert.Equal("Look at the token", ((TMPro.TextMeshProUGUI)Get(optimus, "quoteText")).text);
+		Assert.Equal("Look at the token", Get<TMPro.TextMeshProUGUI>(optimus, "quoteText").text);
 		Host.RunSeconds(0.6f);
 		Assert.False(optimus.gameObject.activeSelf);
 	}
@@ -599,14 +586,14 @@ public class GameplayTests : EngineTest
 		player.AddEnergy(20);
 		Assert.True(KillUntil(() => InGameUI.instance.IsResultScreenLoaded), Logs);
 		var result = Object.FindObjectOfType<ResultScreen>();
-		Assert.True(((GameObject)Get(result, "missionComplete")).activeSelf);
+		Assert.True(Get<GameObject>(result, "missionComplete").activeSelf);
 		Assert.Equal(4, Manager<GameManager>.Instance.CurrentLevel);
-		Assert.True(Host.RunUntil(() => (bool)Get(result, "finished"), 600), Logs);
+		Assert.True(Host.RunUntil(() => Get<bool>(result, "finished"), 600), Logs);
 		Assert.Equal(0, player.Energy);
 		Assert.Equal(1 + 2, player.Curency);
-		Assert.Equal("3", ((TMPro.TextMeshProUGUI)Get(result, "completeCurency")).text);
+		Assert.Equal("3", Get<TMPro.TextMeshProUGUI>(result, "completeCurency").text);
 
-		Gaze((HeroVisionCore.Engine.Targetable.TargetableButton)Get(result, "buttonLab"), () => Object.FindObjectOfType<RemoveGogglePopup>() != null);
+		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(result, "buttonLab"), () => Object.FindObjectOfType<RemoveGogglePopup>() != null);
 		Assert.False(InGameUI.instance.IsResultScreenLoaded);
 		Scene(Set(Host.Prefab<UI.UIManager>(), "cameraPrefab", null));
 		Host.RegisterResource("UI/TransitionScreen/TransitionScreen", Host.Prefab("TransitionScreen", typeof(Canvas), typeof(CanvasGroup), typeof(TransitionScreen)));
@@ -625,11 +612,11 @@ public class GameplayTests : EngineTest
 		Assert.True(RunTo(GameplayManager.EGameState.GameOver, 300), Logs);
 		Assert.True(gameplay.BasesDestroy);
 		var result = Object.FindObjectOfType<ResultScreen>();
-		Assert.True(((GameObject)Get(result, "missionFailed")).activeSelf);
+		Assert.True(Get<GameObject>(result, "missionFailed").activeSelf);
 		Assert.Equal(2, Manager<GameManager>.Instance.CurrentLevel);
 		Assert.Empty(EnemyManager.Instance.Enemies);
 
-		Gaze((HeroVisionCore.Engine.Targetable.TargetableButton)Get(result, "buttonRestart"), () => !InGameUI.instance.IsResultScreenLoaded);
+		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(result, "buttonRestart"), () => !InGameUI.instance.IsResultScreenLoaded);
 		Assert.True(gameplay.HasRestart());
 		Assert.True(RunTo(GameplayManager.EGameState.Running), Logs);
 		Assert.Equal(defence.TotalHealhPoints, defence.HealthPoints);
@@ -637,7 +624,7 @@ public class GameplayTests : EngineTest
 
 		gameplay.Player.Hit(gameplay.Player.HealthPoints, gameplay.Player.transform);
 		Assert.True(RunTo(GameplayManager.EGameState.GameOver, 10), Logs);
-		Gaze((HeroVisionCore.Engine.Targetable.TargetableButton)Get(Object.FindObjectOfType<RestartScreen>(), "btnYes"), () => gameplay.GameState != GameplayManager.EGameState.GameOver);
+		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(Object.FindObjectOfType<RestartScreen>(), "btnYes"), () => gameplay.GameState != GameplayManager.EGameState.GameOver);
 		Assert.Equal(Manager<PlayerManager>.Instance.PlayerInformation.Armor, gameplay.Player.HealthPoints);
 		Assert.True(RunTo(GameplayManager.EGameState.Running), Logs);
 	}
@@ -648,7 +635,7 @@ public class GameplayTests : EngineTest
 		var gameplay = Started(3, g => { g.IsVoiceOverEnabled = false; g.IsEndlessMode = true; });
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<GameIntroductionScreen>() != null, 300), Logs);
 		var intro = Object.FindObjectOfType<GameIntroductionScreen>();
-		Assert.True(((GameObject)Get(intro, "endless")).activeSelf);
+		Assert.True(Get<GameObject>(intro, "endless").activeSelf);
 		Assert.True(HudScreen.instance.levelContainer.activeSelf);
 		Host.RunSeconds(3f);
 		Assert.False(gameplay.IsGameRunning);
@@ -669,20 +656,20 @@ public class GameplayTests : EngineTest
 		gameplay.ResetVolley();
 		Kill(50 + 10 + 10);
 
-		var chunk = ((IEnemyWaveSpawner)Get(EnemyManager.Instance, "enemySpawner")).CurrentChunk;
+		var chunk = Get<IEnemyWaveSpawner>(EnemyManager.Instance, "enemySpawner").CurrentChunk;
 		Assert.Equal(3, chunk.MaxConcurentEnemies);
 		Host.RunSeconds(start + 10.2f - Time.time);
 		Assert.Equal(4, chunk.MaxConcurentEnemies);
 		Host.RunSeconds(10f);
 		Assert.Equal(5, chunk.MaxConcurentEnemies);
-		Assert.Equal(2, (int)Get(chunk, "maxlevel"));
+		Assert.Equal(2, Get<int>(chunk, "maxlevel"));
 
 		gameplay.Player.Hit(gameplay.Player.HealthPoints, gameplay.Player.transform);
 		var result = Object.FindObjectOfType<ResultScreen>();
-		Assert.True(((GameObject)Get(result, "missionOver")).activeSelf);
-		Assert.Equal("70", ((TMPro.TextMeshProUGUI)Get(result, "score")).text);
+		Assert.True(Get<GameObject>(result, "missionOver").activeSelf);
+		Assert.Equal("70", Get<TMPro.TextMeshProUGUI>(result, "score").text);
 		Assert.Equal(70, Manager<GameManager>.Instance.HighScore);
-		Gaze((HeroVisionCore.Engine.Targetable.TargetableButton)Get(result, "buttonRestartEndless"), () => !InGameUI.instance.IsResultScreenLoaded);
+		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(result, "buttonRestartEndless"), () => !InGameUI.instance.IsResultScreenLoaded);
 		Assert.True(RunTo(GameplayManager.EGameState.Running, 600), Logs);
 		Assert.Equal(0, gameplay.Points);
 		Assert.True(Host.RunUntil(() => EnemyManager.Instance.Enemies.Count > 0, 300), Logs);
@@ -695,7 +682,7 @@ public class GameplayTests : EngineTest
 		var gameplay = Level(2, g => g.IsVoiceOverEnabled = false);
 		var dots = Object.FindObjectOfType<DotsAnimation>(true);
 		Assert.True(Host.RunUntil(() => dots.isActiveAndEnabled, 300), Logs);
-		var dotsText = (TMPro.TextMeshProUGUI)Get(dots, "dotsText");
+		var dotsText = Get<TMPro.TextMeshProUGUI>(dots, "dotsText");
 		var seen = new List<string>();
 		Host.RunUntil(() => { if (seen.LastOrDefault() != dotsText.text) seen.Add(dotsText.text); return seen.Count == 5; }, 100);
 		Assert.Equal(new[] { "", ".", "..", "...", "" }, seen.Skip(seen.IndexOf("")).Take(5));
@@ -705,21 +692,21 @@ public class GameplayTests : EngineTest
 		See(0);
 		Assert.True(RunTo(GameplayManager.EGameState.Running), Logs);
 		var hud = (BumblebeeHud)HudScreen.instance;
-		Assert.True(((GameObject)Get(hud, "uiWrapperHud")).activeSelf);
+		Assert.True(Get<GameObject>(hud, "uiWrapperHud").activeSelf);
 		Assert.True(hud.levelContainer.activeSelf);
 
 		gameplay.Player.Hit(10, gameplay.Player.transform);
-		Assert.Equal("90%", ((TMPro.TextMeshProUGUI)Get(hud, "percentText")).text);
+		Assert.Equal("90%", Get<TMPro.TextMeshProUGUI>(hud, "percentText").text);
 		Manager<PlayerManager>.Instance.AddCurency(7);
-		Assert.Equal("7", ((TMPro.TextMeshProUGUI)Get(hud, "curencyText")).text);
+		Assert.Equal("7", Get<TMPro.TextMeshProUGUI>(hud, "curencyText").text);
 		Manager<PlayerManager>.Instance.AddEnergy(10);
-		Assert.Equal(0.5f, ((UnityEngine.UI.Image)Get(hud, "energyFill")).fillAmount);
+		Assert.Equal(0.5f, Get<UnityEngine.UI.Image>(hud, "energyFill").fillAmount);
 		hud.ShowDamageTimer(2f);
 		Host.RunSeconds(1f);
-		Assert.InRange(((UnityEngine.UI.Image)Get(hud, "fillDoubleDamageTimer")).fillAmount, 0.45f, 0.55f);
+		Assert.InRange(Get<UnityEngine.UI.Image>(hud, "fillDoubleDamageTimer").fillAmount, 0.45f, 0.55f);
 
 		var indicator = Object.FindObjectOfType<EnemyIndicator>(true);
-		var arrow = ((RectTransform)Get(indicator, "arrowTransform")).gameObject;
+		var arrow = Get<RectTransform>(indicator, "arrowTransform").gameObject;
 		Assert.True(Host.RunUntil(() => EnemyManager.Instance.Enemies.Count > 0, 300), Logs);
 		var drone = EnemyManager.Instance.Enemies[0];
 		drone.PauseTween(true);

@@ -42,21 +42,7 @@ public class LaunchTests : EngineTest
 		base.Dispose();
 	}
 
-	// What the inspector sets.
-	static FieldInfo Field(object o, string field) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
-	static void Set(object o, string field, object value) => Field(o, field).SetValue(o, value);
-	static T Get<T>(object o, string field) => (T)Field(o, field).GetValue(o);
-
 	static T Child<T>(Component c, string field) where T : Component => c.transform.Find(field).GetComponent<T>();
-
-	static T View<T>(Action<T> wire = null) where T : View
-	{
-		var view = Host.Prefab<T>();
-		view.gameObject.AddComponent<Canvas>();
-		wire?.Invoke(view);
-		Host.RegisterResource("UI/" + typeof(T).Name + "/" + typeof(T).Name, view.gameObject);
-		return view;
-	}
 
 	// What the project's scenes and prefabs hold, as a new process finds them.
 	void Register()
@@ -117,14 +103,6 @@ public class LaunchTests : EngineTest
 	}
 
 	static string Local => Path.Combine(Application.persistentDataPath, "AssetBundles", PlatformNameUtil.GetPlatformForAssetBundles(Application.platform));
-
-	// Runs until T is on screen and its buttons take clicks.
-	static T Wait<T>(int seconds = 20) where T : IView
-	{
-		Assert.True(Host.RunUntil(() => UIManager.GetInstance<T>() != null && !UIManager.Transitioning, seconds * 30), typeof(T).Name + " not shown\n" + string.Join("\n", Host.Logs));
-		Host.RunSeconds(1.1f);
-		return UIManager.GetInstance<T>();
-	}
 
 	static StartingScreen FirstLaunch()
 	{
@@ -197,7 +175,7 @@ public class LaunchTests : EngineTest
 		Restart();
 
 		SceneManager.LoadScene("AppLauncher");
-		Wait<ExperienceSelection>(30);
+		Wait<ExperienceSelection>(900);
 		Assert.DoesNotContain("DownloadPopup", shown);
 		Assert.DoesNotContain("StartingScreen", shown);
 		Assert.NotNull(HeroCore.EnemyModule);

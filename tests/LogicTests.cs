@@ -1,7 +1,6 @@
 // Logic blocks, actors, camera rig, sequence and recorder playback (jobs C1-C7, F11). The tests play the blocks' runner:
 // Enable, then Play each frame until the block resolves; Draw where a caller's OnGUI would.
 extern alias Editor;
-using System.Reflection;
 using AlleTo.DataRecorder.BackEnd;
 using AlleTo.DataRecorder.FrontEnd;
 using Cameraman;
@@ -21,13 +20,7 @@ public class LogicTests : EngineTest
 
 	static T Set<T>(T target, params object[] fields)
 	{
-		for (int i = 0; i < fields.Length; i += 2)
-		{
-			FieldInfo f = null;
-			for (var t = target.GetType(); f == null; t = t.BaseType)
-				f = t.GetField((string)fields[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			f.SetValue(target, fields[i + 1]);
-		}
+		for (int i = 0; i < fields.Length; i += 2) Field(target, (string)fields[i]).SetValue(target, fields[i + 1]);
 		return target;
 	}
 

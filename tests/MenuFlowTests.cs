@@ -2,15 +2,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Audio;
-using HeroVisionCore.Engine.Achievement;
-using HeroVisionCore.Engine.Core;
-using HeroVisionCore.Engine.Progression;
 using Localization;
 using LocalyticsUnity;
 using Managers;
-using Torrotor.Framework.AssetBundle;
 using TMPro;
 using UI;
 using UnityEngine;
@@ -19,49 +14,8 @@ using Xunit;
 using Assert = Xunit.Assert;
 using Object = UnityEngine.Object;
 
-public class MenuFlowTests : EngineTest
+public class MenuFlowTests : MenuTest
 {
-	// HeroCore's configs as blank assets with empty lists.
-	class Loader : IAssetLoader
-	{
-		public IAssetRequest<T> GetAsset<T>(AssetPath path) where T : Object
-		{
-			var asset = ScriptableObject.CreateInstance(typeof(T));
-			JsonUtility.FromJsonOverwrite("{\"database\":[],\"powerUpGroups\":[],\"enemies\":[],\"wave\":[]}", asset);
-			return new Request<T>((T)(Object)asset);
-		}
-		class Request<T> : IAssetRequest<T>
-		{
-			public Request(T asset) { Asset = asset; }
-			public T Asset { get; }
-			public object Current => null;
-			public bool MoveNext() => false;
-			public void Reset() { }
-			public void Unload() { }
-		}
-	}
-
-	static void Set(object o, string field, object value) => Field(o, field).SetValue(o, value);
-	static T Get<T>(object o, string field) => (T)Field(o, field).GetValue(o);
-	static FieldInfo Field(object o, string field)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) return f;
-		}
-		throw new MissingFieldException(field);
-	}
-
-	static T Json<T>(string json) where T : ScriptableObject
-	{
-		var o = ScriptableObject.CreateInstance<T>();
-		JsonUtility.FromJsonOverwrite(json, o);
-		return o;
-	}
-
-	static string Text(object o, string field) => Get<TextMeshProUGUI>(o, field).text;
-
 	static AudioItem Item(string name)
 	{
 		var item = ScriptableObject.CreateInstance<AudioItem>();
@@ -76,31 +30,6 @@ public class MenuFlowTests : EngineTest
 		var c = Host.Prefab(name, typeof(T)).GetComponent<T>();
 		c.transform.SetParent(parent.transform, false);
 		return c;
-	}
-
-	// A view prefab at Resources/UI/<T>/<T>: blank placeholders in its fields, a Canvas on its root.
-	static T View<T>(Action<T> wire = null) where T : View
-	{
-		var view = Host.Prefab<T>();
-		view.gameObject.AddComponent<Canvas>();
-		wire?.Invoke(view);
-		Host.RegisterResource("UI/" + typeof(T).Name + "/" + typeof(T).Name, view.gameObject);
-		return view;
-	}
-
-	static void Views(params Type[] types)
-	{
-		foreach (var t in types) typeof(MenuFlowTests).GetMethod(nameof(View), BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(t).Invoke(null, new object[] { null });
-	}
-
-	static bool Shown<T>() where T : IView => UIManager.GetInstance<T>() != null && !UIManager.Transitioning;
-
-	// Runs until T is on screen and its buttons take clicks.
-	static T Wait<T>() where T : IView
-	{
-		Assert.True(Host.RunUntil(Shown<T>, 600), typeof(T).Name + " not shown\n" + string.Join("\n", Host.Logs));
-		Host.RunSeconds(1.1f);
-		return UIManager.GetInstance<T>();
 	}
 
 	static GenericPopup Popup(REASON_POPUP reason)
@@ -121,66 +50,36 @@ public class MenuFlowTests : EngineTest
 			Set(Get<UpgradesList>(o, name), "listUpgrades", List<UpgradeTemplate>(6, i => "{\"cost\":" + i * 100 + ",\"upgrade\":" + i * 5 + "}"));
 	}
 
-	GameManager game;
-	ProgressionId[] slots;
-
 	// The app as its scenes hold it: HeroCore, the managers, profile "0000", the global data, the "Empty" scene
 	// (menu background, audio listener) and slot 1 chosen as ExperienceSelection does, which shows the home screen.
 	GameManager Game(string completedTutorials = null, PlayerData player = null)
 	{
-		var config = Json<HeroCoreConfig>("{\"powerUpConfig\":{\"assetName\":\"powerups\"},\"enemyConfig\":{\"assetName\":\"enemies\"},\"progressionConfig\":{\"maxProgressionCount\":3}}");
-		HeroCore.Init(config, new Loader());
-		slots = HeroCore.ProgressionModule.AllProgressionIds;
-		var ui = Host.Prefab<UIManager>();
-		Set(ui, "cameraPrefab", null);
-		Object.Instantiate(ui);
-		new GameObject("Audio").AddComponent<AudioManager>();
-		new GameObject("Analytics").AddComponent<AnalyticManager>();
-		new GameObject("Weapons").AddComponent<WeaponManager>();
-		new GameObject("Bases").AddComponent<BaseManager>();
-		Object.Instantiate(Host.Prefab<PlayerManager>());
-		var tutorials = Host.Prefab<TutorialManager>();
-		JsonUtility.FromJsonOverwrite("{\"m_TutorialConfigList\":[{\"m_TutorialID\":\"level1\",\"m_TutorialType\":1},{\"m_TutorialID\":\"lab\",\"m_TutorialType\":2}]}", Get<TutorialManagerConfig>(tutorials, "mTutorialModuleConfig"));
-		Object.Instantiate(tutorials);
-		var achievements = Host.Prefab<AchievementManager>();
-		JsonUtility.FromJsonOverwrite("{\"playerAchievements\":[" + string.Join(",", Enumerable.Range(0, 17).Select(i => "{\"order\":" + i + ",\"descriptif\":\"a" + i + "\",\"totalExpected\":" + (i < 3 ? 10 : i == 16 ? 1 : 5) + ",\"reward\":" + (i + 1) * 10 + "}")) + "]}", Get<AchievementsListTemplate>(achievements, "achievementsListtemplate"));
-		var titles = new AchievementManager.Achievement();
-		var descriptions = new AchievementManager.Achievement();
-		for (int i = 0; i < 17; i++)
-		{
-			titles[i] = new TextID { temporary = "Title" + i };
-			descriptions[i] = new TextID { temporary = "Desc" + i };
-		}
-		Set(achievements, "achievementTitle", titles);
-		Set(achievements, "achievement", descriptions);
-		Object.Instantiate(achievements);
-		var gamePrefab = Host.Prefab<GameManager>();
-		Set(gamePrefab, "menuBackgroundMusic", Item("menu"));
-		Set(gamePrefab, "labBackgroundMusic", Item("lab"));
-		game = Object.Instantiate(gamePrefab);
 		var background = Host.Prefab<HomeMenuManager>();
 		var listener = Host.Prefab<SetAudioListener>();
 		Host.RegisterScene("Empty", () => { Object.Instantiate(background); Object.Instantiate(listener); });
-		var podium = Host.Prefab<ChangeFigures>();
-		Host.RegisterScene("BumblebeeMenuScene", () => Object.Instantiate(podium));
 		View<HomeScreen>(v => { Upgrades(v); Part<TextMeshProUGUI>(Get<UButton>(v, "playButton"), "Label"); });
-		Host.Step();
-		Preference.Load("0000");
-		game.LoadGlobalData();
+		Managers("{\"powerUpConfig\":{\"assetName\":\"powerups\"},\"enemyConfig\":{\"assetName\":\"enemies\"},\"progressionConfig\":{\"maxProgressionCount\":3}}",
+			"{\"m_TutorialID\":\"level1\",\"m_TutorialType\":1},{\"m_TutorialID\":\"lab\",\"m_TutorialType\":2}",
+			string.Join(",", Enumerable.Range(0, 17).Select(i => "{\"order\":" + i + ",\"descriptif\":\"a" + i + "\",\"totalExpected\":" + (i < 3 ? 10 : i == 16 ? 1 : 5) + ",\"reward\":" + (i + 1) * 10 + "}")), null, (achievements, gameManager) =>
+			{
+				var titles = new AchievementManager.Achievement();
+				var descriptions = new AchievementManager.Achievement();
+				for (int i = 0; i < 17; i++)
+				{
+					titles[i] = new TextID { temporary = "Title" + i };
+					descriptions[i] = new TextID { temporary = "Desc" + i };
+				}
+				Set(achievements, "achievementTitle", titles);
+				Set(achievements, "achievement", descriptions);
+				Set(gameManager, "menuBackgroundMusic", Item("menu"));
+				Set(gameManager, "labBackgroundMusic", Item("lab"));
+			});
 		SceneManager.LoadScene("Empty");
 		if (player != null) Save(0, player, "PlayerData");
 		if (completedTutorials != null) Save(0, JsonUtility.FromJson<TutorialData>("{\"completedTutorialList\":[" + completedTutorials + "]}"), "TutorialData");
 		game.OnProgressionSelected(slots[0], 1);
 		Wait<HomeScreen>();
 		return game;
-	}
-
-	// A slot's save file as the game writes it.
-	void Save(int slot, object data, string file)
-	{
-		if (!HeroCore.ProgressionModule.ProgressionDataExists(slots[slot], "progression"))
-			HeroCore.ProgressionModule.SetProgressionData(slots[slot], "progression", new ProgressionInstance());
-		HeroCore.ProgressionModule.GetProgressionSaveHandle(slots[slot]).SaveTextFile(file, data);
 	}
 
 	T Saved<T>(string file) where T : new() => HeroCore.ProgressionModule.GetProgressionSaveHandle(game.ProgressionId).LoadTextFile<T>(file);

@@ -3,14 +3,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Audio;
 using HeroVisionCore.Engine.Achievement;
-using HeroVisionCore.Engine.Core;
-using HeroVisionCore.Engine.Progression;
 using Localization;
 using LocalyticsUnity;
-using Torrotor.Framework.AssetBundle;
 using TMPro;
 using UI;
 using UnityEngine;
@@ -20,106 +16,21 @@ using Xunit;
 using Assert = Xunit.Assert;
 using Object = UnityEngine.Object;
 
-public class MenuTests : EngineTest
+public class MenuTests : MenuTest
 {
-	// HeroCore's configs as blank assets with empty lists.
-	class Loader : IAssetLoader
-	{
-		public IAssetRequest<T> GetAsset<T>(AssetPath path) where T : Object
-		{
-			var asset = ScriptableObject.CreateInstance(typeof(T));
-			JsonUtility.FromJsonOverwrite("{\"database\":[],\"powerUpGroups\":[],\"enemies\":[],\"wave\":[]}", asset);
-			return new Request<T>((T)(Object)asset);
-		}
-		class Request<T> : IAssetRequest<T>
-		{
-			public Request(T asset) { Asset = asset; }
-			public T Asset { get; }
-			public object Current => null;
-			public bool MoveNext() => false;
-			public void Reset() { }
-			public void Unload() { }
-		}
-	}
+	// Views here show within 300 frames.
+	static T Wait<T>() where T : IView => Wait<T>(300);
 
-	static void Set(object o, string field, object value) => Field(o, field).SetValue(o, value);
-	static T Get<T>(object o, string field) => (T)Field(o, field).GetValue(o);
-	static FieldInfo Field(object o, string field)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) return f;
-		}
-		throw new MissingFieldException(field);
-	}
-
-	static T Json<T>(string json) where T : ScriptableObject
-	{
-		var o = ScriptableObject.CreateInstance<T>();
-		JsonUtility.FromJsonOverwrite(json, o);
-		return o;
-	}
-
-	static string Text(object o, string field) => Get<TextMeshProUGUI>(o, field).text;
-
-	// A view prefab at Resources/UI/<T>/<T>: blank placeholders in its fields, a Canvas on its root.
-	static T View<T>(Action<T> wire = null) where T : View
-	{
-		var view = Host.Prefab<T>();
-		view.gameObject.AddComponent<Canvas>();
-		wire?.Invoke(view);
-		Host.RegisterResource("UI/" + typeof(T).Name + "/" + typeof(T).Name, view.gameObject);
-		return view;
-	}
-
-	static void Views(params Type[] types)
-	{
-		foreach (var t in types) typeof(MenuTests).GetMethod(nameof(View), BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(t).Invoke(null, new object[] { null });
-	}
-
-	static bool Shown<T>() where T : IView => UIManager.GetInstance<T>() != null && !UIManager.Transitioning;
-
-	// Runs until T is on screen and its buttons take clicks.
-	static T Wait<T>() where T : IView
-	{
-		Assert.True(Host.RunUntil(Shown<T>, 300), typeof(T).Name + " not shown\n" + string.Join("\n", Host.Logs));
-		Host.RunSeconds(1.1f);
-		return UIManager.GetInstance<T>();
-	}
-
-	GameManager game;
-	ProgressionId[] slots;
-
-	// The managers of the menu scene, HeroCore, profile "0000" and the global data; the menu scene holds the podium.
+	// The menu scene, with the localization and web managers and English.
 	void Menu()
 	{
-		var config = Json<HeroCoreConfig>("{\"powerUpConfig\":{\"assetBundle\":\"core\",\"assetName\":\"powerups\"},\"enemyConfig\":{\"assetBundle\":\"core\",\"assetName\":\"enemies\"},\"progressionConfig\":{\"maxProgressionCount\":3}}");
-		HeroCore.Init(config, new Loader());
-		slots = HeroCore.ProgressionModule.AllProgressionIds;
-		var ui = Host.Prefab<UIManager>();
-		Set(ui, "cameraPrefab", null);
-		Object.Instantiate(ui);
-		new GameObject("Audio").AddComponent<AudioManager>();
-		new GameObject("Localization").AddComponent<LocalizationManager>();
-		new GameObject("Analytics").AddComponent<AnalyticManager>();
-		new GameObject("Web").AddComponent<Modules.Web.WebModule>();
-		new GameObject("Weapons").AddComponent<WeaponManager>();
-		new GameObject("Bases").AddComponent<BaseManager>();
-		Object.Instantiate(Host.Prefab<PlayerManager>());
-		var tutorials = Host.Prefab<TutorialManager>();
-		JsonUtility.FromJsonOverwrite("{\"m_TutorialConfigList\":[{\"m_TutorialID\":\"level1\",\"m_TutorialType\":1}]}", Get<TutorialManagerConfig>(tutorials, "mTutorialModuleConfig"));
-		Object.Instantiate(tutorials);
-		var achievements = Host.Prefab<AchievementManager>();
-		JsonUtility.FromJsonOverwrite("{\"playerAchievements\":[" + string.Join(",", Enumerable.Repeat("{\"totalExpected\":5,\"reward\":10}", 17)) + "]}", Get<AchievementsListTemplate>(achievements, "achievementsListtemplate"));
-		Object.Instantiate(achievements);
-		game = Object.Instantiate(Host.Prefab<GameManager>());
-		var podium = Host.Prefab<ChangeFigures>();
-		Host.RegisterScene("BumblebeeMenuScene", () => Object.Instantiate(podium));
 		Host.RegisterResource("Localization/en", Language("en", "Language"));
-		Host.Step();
-		Preference.Load("0000");
-		game.LoadGlobalData();
+		Managers("{\"powerUpConfig\":{\"assetBundle\":\"core\",\"assetName\":\"powerups\"},\"enemyConfig\":{\"assetBundle\":\"core\",\"assetName\":\"enemies\"},\"progressionConfig\":{\"maxProgressionCount\":3}}",
+			"{\"m_TutorialID\":\"level1\",\"m_TutorialType\":1}", string.Join(",", Enumerable.Repeat("{\"totalExpected\":5,\"reward\":10}", 17)), () =>
+			{
+				new GameObject("Localization").AddComponent<LocalizationManager>();
+				new GameObject("Web").AddComponent<Modules.Web.WebModule>();
+			});
 	}
 
 	static Language Language(string name, string title)
@@ -128,14 +39,6 @@ public class MenuTests : EngineTest
 		JsonUtility.FromJsonOverwrite("{\"bundles\":[{\"name\":\"ui\",\"ids\":[\"title\"],\"pairs\":[{\"text\":\"" + title + "\"}]}]}", language);
 		language.name = name;
 		return language;
-	}
-
-	// A slot's save files as the game writes them.
-	void Save(int slot, object data, string file)
-	{
-		if (!HeroCore.ProgressionModule.ProgressionDataExists(slots[slot], "progression"))
-			HeroCore.ProgressionModule.SetProgressionData(slots[slot], "progression", new ProgressionInstance());
-		HeroCore.ProgressionModule.GetProgressionSaveHandle(slots[slot]).SaveTextFile(file, data);
 	}
 
 	static void Slots() => View<ExperienceSelection>(v =>

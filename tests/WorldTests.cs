@@ -56,27 +56,6 @@ public class WorldTests : EngineTest
 		}
 	}
 
-	// What the inspector sets.
-	static void Set(object o, string field, object value)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(o, value); return; }
-		}
-		throw new MissingFieldException(field);
-	}
-
-	static T Get<T>(object o, string field)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(o);
-		}
-		throw new MissingFieldException(field);
-	}
-
 	static T Add<T>(string name = null) where T : Component => new GameObject(name ?? typeof(T).Name).AddComponent<T>();
 
 	// A scene object made from a prefab with blank placeholders, after the inspector's edits.
