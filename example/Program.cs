@@ -98,6 +98,7 @@ static class Program
 		});
 		var podium = Host.Prefab<ChangeFigures>();
 		Host.RegisterScene("BumblebeeMenuScene", () => Object.Instantiate(podium));
+		Host.RegisterScene("Empty", null);
 
 		View<StartingScreen>();
 		JsonUtility.FromJsonOverwrite("{\"descriptionDownloadTextid\":{\"temporary\":\"Download {0} MB?\"}}", View<DownloadPopup>());

@@ -132,6 +132,14 @@ public class BundleTests : EngineTest
 		Assert.True(Run(mirror.ClearUnusedFiles(version, "1.0")));
 		var files = Directory.GetFiles(Path.Combine(server.Folder, Platform)).Select(Path.GetFileName).OrderBy(a => a);
 		Assert.Equal(files, mirror.PersistentPath.GetFiles().Select(f => f.Name).OrderBy(a => a));
+
+		// Not forced: the manifest already in the persistent folder, with the integrity check.
+		var local = mirror.HasVersion(version, "1.0", false, 1, true);
+		Assert.True(Host.RunUntil(() => local.Complete) && local.Success && local.HasVersion);
+		File.WriteAllText(mirror.PersistentPath.GetFiles("data_*")[0].FullName, "corrupt");
+		local = mirror.HasVersion(version, "1.0", false, 1, true);
+		Assert.True(Host.RunUntil(() => local.Complete) && local.Success);
+		Assert.False(local.HasVersion);
 	}
 
 	[Fact]

@@ -209,6 +209,7 @@ public class CombatTests : EngineTest
 		}
 		Assert.True(Host.RunUntil(() => HeroCore.EnemyModule != null, 100), string.Join("\n", Host.Logs));
 
+		Host.RegisterScene("BumblebeeMenuScene", null);
 		game = Object.Instantiate(Part<GameManager>());
 		foreach (var t in new[] { typeof(TimeManager), typeof(AudioManager), typeof(HeroAudioManager), typeof(AnalyticManager), typeof(WeaponManager), typeof(BaseManager), typeof(TutorialManager) })
 			new GameObject(t.Name, t);

@@ -92,6 +92,9 @@ public class CoreTests : EngineTest
 	[Fact]
 	public void F6_SavesTextAndBinaryFilesAndProgressionSlots()
 	{
+		// Slot 3 as an earlier launch left it: its folder is named by the stable hash of "progression2".
+		var earlier = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Save", "-634952850")).FullName;
+		File.WriteAllText(Path.Combine(earlier, "hero"), "{\"level\":5}");
 		InitCore();
 		var global = HeroCore.SaveModule.GetGlobalSaveHandle();
 		global.SaveTextFile("slot.json", new Slot { level = 4, name = "bee" });
@@ -110,6 +113,8 @@ public class CoreTests : EngineTest
 		Assert.True(progression.ProgressionDataExists(first, "hero"));
 		Assert.False(progression.ProgressionDataExists(second, "hero"));
 		Assert.Equal(9, progression.GetProgressionData<Slot>(first, "hero").level);
+		Assert.True(progression.ProgressionDataExists(progression.AllProgressionIds[2], "hero"));
+		Assert.Equal(5, progression.GetProgressionData<Slot>(progression.AllProgressionIds[2], "hero").level);
 		progression.ResetProgression(first);
 		Assert.False(progression.ProgressionDataExists(first, "hero"));
 	}

@@ -396,6 +396,7 @@ public class FrameworkTests : EngineTest
 		Host.Step();
 		Assert.Same(first, Manager<TimeManager>.Instance);
 		Assert.True(second == null);
+		Host.RegisterScene("Other", null);
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Other");
 		Host.Step();
 		Assert.Same(first, TimeManager.Instance);

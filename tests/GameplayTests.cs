@@ -166,6 +166,7 @@ public class GameplayTests : EngineTest
 		var game = Global(level);
 		settings?.Invoke(game);
 		Host.RegisterScene("BumblebeeGameScene", GameScene);
+		Host.RegisterScene("BumblebeeMenuScene", null);
 		game.LoadGameScene();
 		Assert.True(Host.RunUntil(() => GameplayManager.Instance != null, 100), Logs);
 		return GameplayManager.Instance;
@@ -597,6 +598,7 @@ public class GameplayTests : EngineTest
 		Assert.False(InGameUI.instance.IsResultScreenLoaded);
 		Scene(Set(Host.Prefab<UI.UIManager>(), "cameraPrefab", null));
 		Host.RegisterResource("UI/TransitionScreen/TransitionScreen", Host.Prefab("TransitionScreen", typeof(Canvas), typeof(CanvasGroup), typeof(TransitionScreen)));
+		Host.RegisterScene("Empty", null);
 		Input.SetMouseButton(0, true);
 		Assert.True(Host.RunUntil(() => GameplayManager.Instance == null, 600), Logs);
 		Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("BumblebeeMenuScene").isLoaded);
@@ -624,6 +626,7 @@ public class GameplayTests : EngineTest
 
 		gameplay.Player.Hit(gameplay.Player.HealthPoints, gameplay.Player.transform);
 		Assert.True(RunTo(GameplayManager.EGameState.GameOver, 10), Logs);
+		Assert.False(gameplay.BasesDestroy);
 		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(Object.FindObjectOfType<RestartScreen>(), "btnYes"), () => gameplay.GameState != GameplayManager.EGameState.GameOver);
 		Assert.Equal(Manager<PlayerManager>.Instance.PlayerInformation.Armor, gameplay.Player.HealthPoints);
 		Assert.True(RunTo(GameplayManager.EGameState.Running), Logs);

@@ -69,6 +69,7 @@ public class LaunchTests : EngineTest
 		});
 		var podium = Host.Prefab<ChangeFigures>();
 		Host.RegisterScene("BumblebeeMenuScene", () => Object.Instantiate(podium));
+		Host.RegisterScene("Empty", null);
 
 		View<StartingScreen>();
 		View<DownloadPopup>();
@@ -223,7 +224,7 @@ public class LaunchTests : EngineTest
 		Set(dev, "devConsolePrefab", Host.Prefab<DevConsole>().gameObject);
 		Host.RegisterScene("DevLauncher", () => Object.Instantiate(dev));
 		SceneManager.LoadScene("DevLauncher");
-		Host.Run(2);
+		Host.Run(3);
 		var console = Object.FindObjectOfType<DevConsole>();
 		Assert.Equal("AppLauncher", SceneManager.GetActiveScene().name);
 
@@ -234,6 +235,7 @@ public class LaunchTests : EngineTest
 		Assert.Equal(server.Url + "/prod", Child<Text>(console, "serverUrl").text);
 		console.OnStartClick();
 		Host.Step();
+		Assert.True(console == null);
 		var config = AppLauncher.config;
 		Assert.Equal((server.Url, "prod", "1.1", "v2"), (config.ServerUrl.Url, config.Environment, config.GameVersion, config.AssetBundleVersion.VersionName));
 		Assert.Equal("AppLauncher", SceneManager.GetActiveScene().name);

@@ -11,13 +11,6 @@ using Xunit;
 
 public class LogicTests : EngineTest
 {
-	class Owner : MonoBehaviour, ILogicOwner
-	{
-		public LogicActor actor;
-		public LogicActor Actor => actor;
-		public LogicActor[] AvailableActors => new[] { actor };
-	}
-
 	static T Set<T>(T target, params object[] fields)
 	{
 		for (int i = 0; i < fields.Length; i += 2) Field(target, (string)fields[i]).SetValue(target, fields[i + 1]);
@@ -108,9 +101,10 @@ public class LogicTests : EngineTest
 	[Fact]
 	public void SpawnParticleAndExplosionActionsMakeObjectsAndPushBodies()
 	{
-		var spawner = new GameObject("spawner").AddComponent<SpawnActor>();
+		var sequence = new GameObject("sequence").AddComponent<Editor::Sequence.Sequence>();
+		var spawner = sequence.gameObject.AddComponent<SpawnActor>();
 		spawner.Template = Host.Prefab("Crate");
-		var owner = new GameObject("owner").AddComponent<Owner>();
+		var owner = sequence.CreateActor();
 		owner.actor = spawner;
 		var spawn = Block<SpawnAction>("target", Ref(At("mark", 0, 1, 0)), "position", new Vector3(1, 0, 0));
 		spawn.Owner = owner;
@@ -224,7 +218,7 @@ public class LogicTests : EngineTest
 		var global = actors.AddComponent<GlobalActor>();
 		global.Instance = cam;
 		new GameObject("globals").AddComponent<GlobalManager>().globalActors = new LogicActor[] { global };
-		var owner = actors.AddComponent<Owner>();
+		var owner = actors.AddComponent<Editor::Sequence.Sequence>().CreateActor();
 		owner.actor = actors.AddComponent<GameObjectActor>();
 		owner.actor.Instance = hero;
 		var block = Block<EmptyAction>();

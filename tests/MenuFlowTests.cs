@@ -384,6 +384,7 @@ public class MenuFlowTests : MenuTest
 	public void M15_GenericPopupTextsAndGotItForEachReason()
 	{
 		Game();
+		Host.RegisterScene("BumblebeeGameScene", null);
 		Views(typeof(MarkerInfoScreen), typeof(TransitionScreen));
 		View<GenericPopup>(v =>
 		{

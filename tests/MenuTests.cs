@@ -25,6 +25,7 @@ public class MenuTests : MenuTest
 	void Menu()
 	{
 		Host.RegisterResource("Localization/en", Language("en", "Language"));
+		Host.RegisterScene("Empty", null);
 		Managers("{\"powerUpConfig\":{\"assetBundle\":\"core\",\"assetName\":\"powerups\"},\"enemyConfig\":{\"assetBundle\":\"core\",\"assetName\":\"enemies\"},\"progressionConfig\":{\"maxProgressionCount\":3}}",
 			"{\"m_TutorialID\":\"level1\",\"m_TutorialType\":1}", string.Join(",", Enumerable.Repeat("{\"totalExpected\":5,\"reward\":10}", 17)), () =>
 			{
@@ -210,7 +211,12 @@ public class MenuTests : MenuTest
 		settings.OnSoundToggled();
 		settings.OnVoiceOverToggled();
 		Assert.False(AudioManager.Instance.MusicEnabled);
+		// A new launch reads profile "0000" again: the choice is kept and the menu music stays muted.
+		AudioManager.Instance.MusicEnabled = true;
+		Preference.Load("0000");
 		Assert.False(Preference.ActiveProfile.GetValue<bool>(GameManager.MUSIC_ENABLED));
+		game.PlayMenuMusic();
+		Assert.False(AudioManager.Instance.MusicEnabled);
 		var saved = game.Load<SettingsData>("SettingsData");
 		Assert.Equal(GameManager.HandSide.LEFT, saved.handSide);
 		Assert.True(saved.voiceOverOff);
@@ -378,7 +384,9 @@ public class MenuTests : MenuTest
 		Wait<HelpScreen>().BackPressed();
 		gauntlet = Wait<SetUpGauntletScreen>();
 		Assert.True(Get<UButton>(gauntlet, "scanButton").Interactable);
+		Host.RegisterScene("ScanGauntletScene", null);
 		gauntlet.ScanSelected();
+		Host.Step();
 		Assert.True(SceneManager.GetSceneByName("ScanGauntletScene").IsValid());
 
 		UIManager.ShowView<MaskSetupScreen>();

@@ -468,8 +468,12 @@ public class WorldTests : EngineTest
 		var selected = Playing(stations[0]);
 		Assert.False(selected.audio.mute);
 
-		for (int i = 0; i < 3; i++)
-			radio.PlayerHit();
+		// The glitch comes on the third hit, not before.
+		radio.PlayerHit();
+		radio.PlayerHit();
+		Host.Step();
+		Assert.Null(Playing(hiss));
+		radio.PlayerHit();
 		Host.Step();
 		Assert.Single(AudioManager.GetPlayingAudioObjects(), o => o.AudioItem == hiss);
 		Assert.NotNull(Playing(stations[1]));
@@ -534,6 +538,8 @@ public class WorldTests : EngineTest
 		Assert.NotEqual(0, left.projectionMatrix.m02);
 		Assert.Null(left.GetComponent<MonoCameraFOV>());
 		Assert.Null(left.GetComponent<AudioListener>());
+		Assert.Null(right.GetComponent<MonoCameraFOV>());
+		Assert.Null(right.GetComponent<AudioListener>());
 		var distortion = GameObject.Find("DistortionCamera");
 		Assert.True(distortion.GetComponent<Camera>().orthographic);
 		Assert.Same(left.targetTexture, distortion.GetComponentInChildren<MeshRenderer>().material.mainTexture);

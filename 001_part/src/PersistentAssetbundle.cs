@@ -71,7 +71,7 @@ namespace Torrotor.Framework.AssetBundle
             log.Info(new Log(()=>$"HasVersion -- version:{version.VersionName}, forceVersionManifestDownload:{forceVersionManifestDownload}, maxRetryAttempt:{maxRetryAttempt}"));
             var hasVersion = forceVersionManifestDownload ? 
                 new HasVersionRequest(PersistentPath, fileFilterPredicate, version.VersionName, SourceUrl, maxRetryAttempt, VersionData.LoadLocal(PersistentPath, gameVersion))
-                : new HasVersionRequest(PersistentPath, fileFilterPredicate, version.VersionName, VersionData.LoadLocal(PersistentPath, gameVersion));
+                : new HasVersionRequest(PersistentPath, fileFilterPredicate, version.VersionName, SourceUrl, VersionData.LoadLocal(PersistentPath, gameVersion));
             StartCoroutine(hasVersion.Process());
             return hasVersion;
         }
@@ -234,9 +234,11 @@ namespace Torrotor.Framework.AssetBundle
                     integrityChecker = new FileIntegrityChecker(versionData);
             }
 
-            public HasVersionRequest(DirectoryInfo persistentPath,Predicate<string> fileFilterPredicate, string versionName, VersionData versionData)
+            public HasVersionRequest(DirectoryInfo persistentPath,Predicate<string> fileFilterPredicate, string versionName, IServerUrl sourceUrl, VersionData versionData)
             {
                 this.versionName        = versionName;
+                this.sourceUrl          = sourceUrl;
+                this.versionData        = versionData;
                 PersistentPath               = persistentPath;
                 persistentPathFullName = PersistentPath.FullName;
                 this.fileFilterPredicate    = fileFilterPredicate;
@@ -252,7 +254,8 @@ namespace Torrotor.Framework.AssetBundle
                 var manifestFile      = new FileInfo(Path.Combine(persistentPathFullName, versionName));
                 var downloadProcess = new DownloadProcess(new []{new DownloadFileMetadata(sourceUrl.Combine(versionName), manifestFile)}, maxRetryAttempt);
 
-                yield return downloadProcess;
+                if (downloadMainManifest)
+                    yield return downloadProcess;
 
                 if (manifestFile.Exists == false)
                 {

@@ -90,7 +90,6 @@ public class AppLauncher : MonoBehaviour
         {
             gameUpdater = null;
             Preference.ActiveProfile.SetValue(GameManager.FIRST_LOAD_ASSET_DOWNLOADED, 1);
-            Preference.Save();
 
             if (!firstLoadDone)
                 yield return StartCoroutine(InitEngine(loadingScreenHandle));

@@ -88,17 +88,19 @@ namespace UnityEngine.SceneManagement
 			return true;
 		}
 
-		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Request(() => Load(Host.scenes.FindIndex(s => s.name == sceneName), sceneName, mode));
+		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Request(() => Load(Index(sceneName), sceneName, mode));
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Request(() => Load(sceneBuildIndex, null, mode));
 
-		// Unity loads it in a later frame: asked for while a scene is built (from an Awake), after that scene's objects started.
+		static int Index(string sceneName) => Host.scenes.FindIndex(s => s.name == sceneName);
+
+		// Unity loads it in the next frame; asked for while a scene is built (from an Awake), after that scene's objects started.
 		static void Request(Action load)
 		{
-			if (building == 0) load(); else EngineLoop.Later(() => EngineLoop.Later(load));
+			if (building == 0) EngineLoop.Later(load); else EngineLoop.Later(() => EngineLoop.Later(load));
 		}
 
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Async(() => LoadScene(sceneName, mode), true);
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Async(() => LoadScene(sceneBuildIndex, mode), true);
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Async(() => Load(Index(sceneName), sceneName, mode), true);
+		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Async(() => Load(sceneBuildIndex, null, mode), true);
 		public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
 		public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
 
@@ -124,11 +126,13 @@ namespace UnityEngine.SceneManagement
 
 		static void Load(int index, string name, LoadSceneMode mode)
 		{
-			if (name == null)
+			// A scene that is not in the build (not registered by the host) loads nothing.
+			if (index < 0 || index >= Host.scenes.Count)
 			{
-				if (index < 0 || index >= Host.scenes.Count) { Debug.LogError("Scene with build index " + index + " couldn't be loaded."); return; }
-				name = Host.scenes[index].name;
+				Debug.LogError(name == null ? "Scene with build index " + index + " couldn't be loaded." : "Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+				return;
 			}
+			name = Host.scenes[index].name;
 			if (mode == LoadSceneMode.Single)
 				foreach (var h in loaded.ToArray()) Unload(h);
 			int handle = Add(name, index);
@@ -140,7 +144,7 @@ namespace UnityEngine.SceneManagement
 			}
 			int was = building;
 			building = handle;
-			try { if (index >= 0) Host.scenes[index].build?.Invoke(); }
+			try { Host.scenes[index].build?.Invoke(); }
 			finally { building = was; }
 			sceneLoaded?.Invoke(scene, mode);
 		}

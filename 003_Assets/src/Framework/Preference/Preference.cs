@@ -55,6 +55,7 @@ public static class Preference
             {
                 values[index] = text;
             }
+            Save(this);
         }
     }
 
@@ -93,9 +94,15 @@ public static class Preference
 
     public static void Save()
     {
-        var path = GetPath(ActiveProfile.Name);
+        Save(ActiveProfile);
+    }
+
+    // A profile keeps what is set: its file is written at each SetValue.
+    private static void Save(Profile profile)
+    {
+        var path = GetPath(profile.Name);
         Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllText(path, JsonUtility.ToJson(ActiveProfile));
+        File.WriteAllText(path, JsonUtility.ToJson(profile));
     }
 
     private static string GetPath(string profileName)

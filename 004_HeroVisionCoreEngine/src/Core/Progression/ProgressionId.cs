@@ -20,7 +20,7 @@ namespace HeroVisionCore.Engine.Progression
 		internal ProgressionId(string id)
 		{
 			this.id = id;
-			hash = this.id.GetHashCode();
+			hash = Utils.StableHash.Of(this.id);
 		}
 		#endregion
 

@@ -21,7 +21,7 @@ namespace HeroVisionCore.Engine.Save
 		internal SaveId(string id)
 		{
 			this.id = id;
-			hash = this.id.GetHashCode();
+			hash = Utils.StableHash.Of(this.id);
 		}
 
 		#endregion

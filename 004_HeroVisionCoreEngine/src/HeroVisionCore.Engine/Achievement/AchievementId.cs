@@ -14,7 +14,7 @@ namespace HeroVisionCore.Engine.Achievement
         internal AchievementId(string id)
         {
             this.id = id;
-            this.hash = this.id.GetHashCode();
+            this.hash = Utils.StableHash.Of(this.id);
         }
 
         private static readonly AchievementId invalid = new AchievementId(string.Empty);

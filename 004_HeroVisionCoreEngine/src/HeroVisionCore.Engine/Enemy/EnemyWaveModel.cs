@@ -18,7 +18,7 @@ namespace HeroVisionCore.Engine.Enemy
             
             
             this.id = id;
-            this.hash = this.id.GetHashCode();
+            this.hash = Utils.StableHash.Of(this.id);
         }
 
         private static readonly EnemyWaveId invalid = new EnemyWaveId(string.Empty);

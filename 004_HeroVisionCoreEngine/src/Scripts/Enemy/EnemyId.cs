@@ -19,7 +19,7 @@ namespace HeroVisionCore.Engine.Enemy
         public EnemyId(string id)
         {
             this.id = id;
-            this.hash = id.GetHashCode();
+            this.hash = Utils.StableHash.Of(id);
         }
 
         public bool Equals(EnemyId other)

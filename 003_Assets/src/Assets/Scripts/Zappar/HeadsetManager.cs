@@ -203,8 +203,8 @@ public class HeadsetManager : MonoBehaviour
         {
             leftCamera = Instantiate(monoCamera, transform);
 
-            Destroy(leftCamera.GetComponent<MonoCameraFOV>());
-            Destroy(leftCamera.GetComponent<AudioListener>());
+            DestroyImmediate(leftCamera.GetComponent<MonoCameraFOV>());
+            DestroyImmediate(leftCamera.GetComponent<AudioListener>());
 
             leftCamera.name = "LeftCamera";
             leftCamera.transform.SetSiblingIndex(monoCamera.transform.GetSiblingIndex() + 1);

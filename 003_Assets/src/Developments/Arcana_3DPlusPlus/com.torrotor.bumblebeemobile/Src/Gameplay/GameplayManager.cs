@@ -1339,6 +1339,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         Manager<BaseManager>.Instance.Reset();
         hasRestart = true;
         curencyWon = 0;
+        basesDestroy = false;
         gameState = EGameState.NoTarget;
         StartGame();
 

@@ -92,7 +92,7 @@ namespace Managers
         private int hitcount = 0;
         public void ResetCount()
         {
-            hitcount = HIT_COUNT_TO_GLITCH;
+            hitcount = 0;
         }
         
         public void ResetRadio()

@@ -19,7 +19,7 @@ namespace HeroVisionCore.Engine.PowerUp
         internal PowerUpGroupId(string id)
         {
             this.id = id;
-            this.hash = id.GetHashCode();
+            this.hash = Utils.StableHash.Of(id);
         }
 
         public bool Equals(PowerUpGroupId other)

@@ -19,7 +19,7 @@ namespace HeroVisionCore.Engine.PowerUp
 		public PowerUpId(string id)
 		{
 			this.id = id;
-			this.hash = id.GetHashCode();
+			this.hash = Utils.StableHash.Of(id);
 		}
 
 		public bool Equals(PowerUpId other)

@@ -8,7 +8,7 @@ using Logic;
 namespace Sequence
 {
 	[AdvancedInspector]
-	public class SequenceActor : ComponentMonoBehaviour
+	public class SequenceActor : ComponentMonoBehaviour, ILogicOwner
 	{
 		public const float HEIGHT = 18f;
 		public const float LENGTH = 128f;
@@ -56,6 +56,25 @@ namespace Sequence
 		{
 			get { return actor.Instance; }
 			set { actor.Instance = value; }
+		}
+
+		// The owner of its clips' actions: they act on its actor and may use the actors of its sequence.
+		public LogicActor Actor
+		{
+			get { return actor; }
+		}
+
+		public LogicActor[] AvailableActors
+		{
+			get
+			{
+				List<LogicActor> result = new List<LogicActor>();
+				foreach (SequenceActor other in sequence.Actors)
+				{
+					result.Add(other.actor);
+				}
+				return result.ToArray();
+			}
 		}
 	}
 }
