@@ -127,6 +127,11 @@ public class CoreTests : EngineTest
 		HeroCore.ZapparLens.InterLensDistance = 0.07f;
 		var saved = File.ReadAllText(Path.Combine(Application.persistentDataPath, "Save", "global", "ZapparLens", "ZapparLensConfig"));
 		Assert.Contains("\"interLensDistance\": 0.07", saved);
+		HeroCore.ZapparLens.VerticalDistanceToLensCenterAndroid = 0.02f;
+		HeroCore.ZapparLens.TheiPhoneXVerticalDistanceToLensCenter = 0.12f;
+		var reloaded = (IZapparLens)Activator.CreateInstance(HeroCore.ZapparLens.GetType()); // as the next launch reads it
+		Assert.Equal(0.02f, reloaded.VerticalDistanceToLensCenterAndroid);
+		Assert.Equal(0.12f, reloaded.TheiPhoneXVerticalDistanceToLensCenter);
 	}
 
 	class ListLogger : UnityEngine.ILogHandler
@@ -227,6 +232,7 @@ public class CoreTests : EngineTest
 		runner.StartCoroutine(spawner);
 		PowerUpRepresentation Token() => Object.FindObjectsOfType<PowerUpRepresentation>().SingleOrDefault();
 		Assert.True(Host.RunUntil(() => Token() != null, 100));
+		Assert.Single(Object.FindObjectsOfType<PowerUpRepresentation>(true));
 		Assert.Equal(new Vector3(1, 2, 3), Token().transform.position);
 		Token().DispatchActivated();
 		Assert.Equal(1, template.begun);
@@ -248,6 +254,22 @@ public class CoreTests : EngineTest
 		achievement.Claim();
 		Assert.False(achievement.Claimable());
 		Assert.True(achievement.Claimed);
+	}
+
+	[Fact]
+	public void M16_FirstAchievementSaveKeepsTheProgress()
+	{
+		InitCore();
+		var achievements = new GameObject("achievements").AddComponent<AchievementManager>();
+		Set(achievements, "achievementsListtemplate", Json<AchievementsListTemplate>("{\"playerAchievements\":[{\"totalExpected\":2,\"reward\":50}]}"));
+		var game = new GameObject("game").AddComponent<GameManager>();
+		game.LoadGlobalData();
+		Set(game, "saveHandle", HeroCore.ProgressionModule.GetProgressionSaveHandle(HeroCore.ProgressionModule.AllProgressionIds[0])); // the slot selected
+		achievements.LoadAchievement();
+		achievements.AchievementsList.PlayerAchivements[0].AddProgression();
+		achievements.SaveAchievement();
+		achievements.LoadAchievement();
+		Assert.Equal(1, achievements.AchievementsList.PlayerAchivements[0].Progression);
 	}
 
 	[Fact]

@@ -30,25 +30,25 @@ internal static class Debug
 	[Conditional(Condition)]
 	public static void LogError(object message)
 	{
-		Torrotor.Framework.Diagnostics.Debug.Log(message.ToString());
+		Torrotor.Framework.Diagnostics.Debug.LogError(message.ToString());
 	}
 
 	[Conditional(Condition)]
 	public static void LogError(object message, Object context)
 	{
-		Torrotor.Framework.Diagnostics.Debug.Log(message.ToString(), context);
+		Torrotor.Framework.Diagnostics.Debug.LogError(message.ToString(), context);
 	}
 
 	[Conditional(Condition)]
 	public static void LogErrorFormat(string message, params object[] args)
 	{
-		Torrotor.Framework.Diagnostics.Debug.LogFormat(message, args);
+		Torrotor.Framework.Diagnostics.Debug.LogErrorFormat(message, args);
 	}
 
 	[Conditional(Condition)]
 	public static void LogErrorFormat(string message, Object context, params object[] args)
 	{
-		Torrotor.Framework.Diagnostics.Debug.LogFormat(message, context, args);
+		Torrotor.Framework.Diagnostics.Debug.LogErrorFormat(message, context, args);
 	}
 	#endregion
 

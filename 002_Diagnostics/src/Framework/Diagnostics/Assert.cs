@@ -51,7 +51,7 @@ namespace Torrotor.Framework.Diagnostics
 
         public static void SetFlag(string flagName)
         {
-            flags.Add(flagName, true);
+            flags[flagName] = true;
         }
 
         public static void UnsetFlag(string flagName)

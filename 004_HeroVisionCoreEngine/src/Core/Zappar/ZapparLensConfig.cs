@@ -8,8 +8,8 @@ namespace HeroVisionCore.Engine.Zappar
 	{
 		[SerializeField] private float interLensDistance = 0.064f;
 	    [SerializeField] private float verticalDistanceToLensCenter = 0.0345f;
-	    private float verticalDistanceToLensCenterAndroid = 0.0310f;
-	    private float iPhoneXverticalDistanceToLensCenter = 0.1304f;
+	    [SerializeField] private float verticalDistanceToLensCenterAndroid = 0.0310f;
+	    [SerializeField] private float iPhoneXverticalDistanceToLensCenter = 0.1304f;
 		[SerializeField] private float screenToLensDistance = 0.0305f;
 		[SerializeField] private float distortionK1 = 0.33f;
 		[SerializeField] private float distortionK2 = 0.3f;

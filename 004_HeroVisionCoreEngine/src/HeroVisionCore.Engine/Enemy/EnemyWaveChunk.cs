@@ -253,6 +253,8 @@ namespace HeroVisionCore.Engine.Enemy
 			{
 				assetRequest = HeroCore.GetAsset<GameObject>(levelInfo.Prefab);
 				yield return assetRequest;
+				if (assetRequest == null)
+					yield break;
 
 				GameObject instance = GameObject.Instantiate(assetRequest.Asset);
 				instance.transform.position = template.Positionner.Position;

@@ -78,7 +78,7 @@ public class AchievementManager : Manager<AchievementManager>
     {
         if (AchievementDataSave == null)
         {
-            AchievementDataSave = new AchievementData(achievementsListtemplate);
+            AchievementDataSave = new AchievementData(achievementsList);
         }
         else
         {

@@ -23,7 +23,7 @@ namespace HeroVisionCore.Engine.PowerUp
 		public virtual void SetMembers(IEnumerable<IPowerUp> powerUps)
 		{
             Debug.Log( "powerUp = " +powerUps.ToArray().Length + groupId );
-            var temp = powerUps.Select(a => new PowerUpInstance(a, false));
+            var temp = powerUps.Select(a => new PowerUpInstance(a, false)).ToArray();
             Debug.Log("Temp = " + temp.ToArray().Length + groupId);
             members = temp.ToArray();
 		}
