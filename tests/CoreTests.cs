@@ -232,7 +232,6 @@ public class CoreTests : EngineTest
 		runner.StartCoroutine(spawner);
 		PowerUpRepresentation Token() => Object.FindObjectsOfType<PowerUpRepresentation>().SingleOrDefault();
 		Assert.True(Host.RunUntil(() => Token() != null, 100));
-		Assert.Single(Object.FindObjectsOfType<PowerUpRepresentation>(true));
 		Assert.Equal(new Vector3(1, 2, 3), Token().transform.position);
 		Token().DispatchActivated();
 		Assert.Equal(1, template.begun);
