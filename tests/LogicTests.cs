@@ -91,11 +91,19 @@ public class LogicTests : EngineTest
 		Assert.True(Host.RunUntil(play.Play, 60));
 		Assert.True(Run(Block<PlayAnimatorAction>("target", Ref(animator.gameObject), "stateName", "Jump")));
 		Assert.Equal("Jump", animator.CurrentState);
+		Assert.InRange(animator.GetCurrentAnimatorStateInfo(0).normalizedTime, 1f, 1.1f);
 		Assert.True(Run(Block<CrossFadeAnimatorAction>("target", Ref(animator.gameObject), "stateName", "Land")));
 		Assert.Equal("Land", animator.CurrentState);
 
 		Assert.Equal(3f, mover.transform.position.z, 3);
 		Assert.Equal(2f, curved.transform.position.y, 3);
+
+		var jump = new GameObject("jump");
+		Assert.True(Run(Block<MoverAction>("target", Ref(jump), "translation", new Vector3(1, 0, 0))));
+		Assert.Equal(new Vector3(1, 0, 0), jump.transform.position);
+		var glide = new GameObject("glide");
+		Assert.True(Run(Block<AnimMoverAction>("target", Ref(glide), "xPosition", AnimationCurve.Linear(0, 0, 2, 2), "yPosition", AnimationCurve.Linear(0, 0, 2, 2))));
+		Assert.Equal(2f, glide.transform.position.x, 3);
 	}
 
 	[Fact]
@@ -130,9 +138,12 @@ public class LogicTests : EngineTest
 		var rock = At("rock", 1, 0, 0);
 		rock.AddComponent<SphereCollider>();
 		var rockBody = rock.AddComponent<Rigidbody>();
+		var crateBody = At("crate", -1, 0, 0).AddComponent<Rigidbody>();
+		for (int i = 0; i < 2; i++) new GameObject("part").AddComponent<BoxCollider>().transform.SetParent(crateBody.transform, false);
 		Assert.True(Block<PhysicExplosionAction>("origin", Ref(At("bomb", 0, 0, 0)), "force", 100f, "range", 5f).Play());
 		Host.Step();
 		Assert.True(rockBody.velocity.x > 0);
+		Assert.Equal(-rockBody.velocity.x, crateBody.velocity.x, 3);
 	}
 
 	[Fact]
@@ -418,6 +429,9 @@ public class LogicTests : EngineTest
 		var box = Value(VariableType.Bounds, new Bounds(Vector3.zero, Vector3.one));
 		Assert.True(VariableContainer.Compare(box, box, VariableCompare.Equal));
 		Assert.False(VariableContainer.Compare(box, box, VariableCompare.GreaterOrEqual));
+		Assert.False(VariableContainer.Compare(box, two, VariableCompare.Equal));
+		Assert.False(VariableContainer.Compare(two, box, VariableCompare.Equal));
+		Assert.Equal(box.Value.ToString(), VariableContainer.Modify(Value(VariableType.String, "a"), box, VariableAction.Set).Value);
 	}
 
 	[Fact]

@@ -11,7 +11,7 @@ namespace Logic {
 		[Inspector.Help( "VariableTextType" )]
 		public VariableBehaviour variableText;
 
-		[Inspect( "VariableText" )]
+		[Inspect( "IsVariableText" )]
 		public Localization.TextID message = new Localization.TextID();
 
 		[Inspect]

@@ -72,7 +72,7 @@ namespace Logic {
 				value = GUI.HorizontalSlider( position, value, minValue, maxValue );
 			}
 
-			if ( variableValue != null ) {
+			if ( variableValue != null && variableValue.Type == Variable.VariableType.Float ) {
 				variableValue.Value = value;
 			}
 

@@ -39,11 +39,12 @@ namespace Logic {
 			this.timer += Time.deltaTime;
 
 			if ( this.timer >= this.motionTime ) {
+				float rest = this.motionTime > 0 ? ( Time.deltaTime - ( this.timer - this.motionTime ) ) / this.motionTime : 1;
 				if ( translation != Vector3.zero ) {
-					obj.transform.position += ( ( this.translation / this.motionTime ) * ( Time.deltaTime - ( this.timer - this.motionTime ) ) );
+					obj.transform.position += this.translation * rest;
 				}
 				if ( rotation != Vector3.zero ) {
-					obj.transform.eulerAngles += ( ( this.rotation / this.motionTime ) * ( Time.deltaTime - ( this.timer - this.motionTime ) ) );
+					obj.transform.eulerAngles += this.rotation * rest;
 				}
 				return true;
 			} else {

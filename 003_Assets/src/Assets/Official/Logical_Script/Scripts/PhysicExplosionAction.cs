@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 using DG.Tweening;
@@ -31,9 +32,10 @@ namespace Logic {
 			Vector3 pos = obj.transform.position;
 			Collider[] cols = UnityEngine.Physics.OverlapSphere( pos, range );
 
+			HashSet<Rigidbody> bodies = new HashSet<Rigidbody>();
 			foreach ( Collider col in cols ) {
-				Rigidbody[] bodies = col.GetComponents<Rigidbody>();
-				foreach ( Rigidbody body in bodies ) {
+				Rigidbody body = col.attachedRigidbody;
+				if ( body != null && bodies.Add( body ) ) {
 					body.AddExplosionForce( force, pos, range );
 				}
 			}

@@ -41,9 +41,11 @@ namespace Logic {
 			if ( !playing ) {
 				this.animator.Play( stateName );
 				this.playing = true;
+				return resolveOnStart;
 			}
 
-			return resolveOnStart || !this.animator.GetNextAnimatorStateInfo( 0 ).IsName( stateName );
+			AnimatorStateInfo state = this.animator.GetCurrentAnimatorStateInfo( 0 );
+			return resolveOnStart || !state.IsName( stateName ) || state.normalizedTime >= 1;
 		}
 	}
 }

@@ -38,7 +38,8 @@ namespace Variable {
 	}
 
 	/// <summary>
-	/// A typed value. Values of another type are cast into it (a float to a string, "1.5" to a float, ...).
+	/// A typed value. Values of another type are cast into it (a float to a string, "1.5" to a float, ...);
+	/// a bounds or a rect casts only to a string, and a value with no cast into the type gives the type's empty value.
 	/// </summary>
 	[Serializable]
 	public class VariableContainer {
@@ -74,7 +75,9 @@ namespace Variable {
 				}
 			}
 			set {
-				object v = Convert.ChangeType( value, types[(int)type], CultureInfo.InvariantCulture );
+				System.Type to = types[(int)type];
+				object v = value is IConvertible && typeof( IConvertible ).IsAssignableFrom( to ) || to.IsInstanceOfType( value ) ? Convert.ChangeType( value, to, CultureInfo.InvariantCulture )
+					: type == VariableType.String ? Convert.ToString( value, CultureInfo.InvariantCulture ) : Activator.CreateInstance( to );
 				switch ( type ) {
 					case VariableType.Boolean: booleanValue = (bool)v; break;
 					case VariableType.Float: floatValue = (float)v; break;

@@ -25,11 +25,11 @@ namespace Logic
             float t2 = this.yPosition.keys[this.yPosition.keys.Length - 1].time;
             float t3 = this.zPosition.keys[this.zPosition.keys.Length - 1].time;
 
-            if (t1 > t2 && t1 > t3)
+            if (t1 >= t2 && t1 >= t3)
             {
                 this.maxTime = t1;
             }
-            else if (t2 > t1 && t2 > t3)
+            else if (t2 >= t1 && t2 >= t3)
             {
                 this.maxTime = t2;
             }

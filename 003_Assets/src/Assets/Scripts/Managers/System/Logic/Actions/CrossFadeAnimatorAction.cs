@@ -43,6 +43,7 @@ namespace Logic
             {
                 this.animator.CrossFade(this.stateName, this.crossTime);
                 this.playing = true;
+                return resolveOnStart;
             }
 
             return resolveOnStart || !this.animator.GetNextAnimatorStateInfo(0).IsName(this.stateName);

@@ -55,7 +55,7 @@ namespace Logic
                 GameObject target = (GameObject)this.targets[i];
                 if (target == null)
                 {
-                    return true;
+                    continue;
                 }
                 var components = target.GetComponents(this.type.Type);
                 foreach (var component in components)
