@@ -117,6 +117,10 @@ public class BundleTests : EngineTest
 		var version = new AssetBundleVersion("v1");
 		var fetches = new[] { mirror.FetchVersioningInfo("1.0", 1), mirror.FetchManifest(1, version) };
 		Assert.True(Host.RunUntil(() => fetches.All(f => f.Complete)) && fetches.All(f => f.Success));
+		var missing = mirror.FetchVersioningInfo("2.0", 1);
+		Assert.True(Host.RunUntil(() => missing.Complete));
+		Assert.False(missing.Success);
+		Assert.False(File.Exists(Path.Combine(mirror.PersistentPath.FullName, VersionData.GetFileName("2.0"))));
 		var before = mirror.HasVersion(version, "1.0", true, 1, true);
 		Assert.True(Host.RunUntil(() => before.Complete));
 		Assert.False(before.HasVersion);

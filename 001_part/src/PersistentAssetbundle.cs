@@ -509,7 +509,7 @@ namespace Torrotor.Framework.AssetBundle
                 }
 
                 public bool   Complete     { get { return Request.isDone; } }
-                public bool   Success      { get { return Request.isNetworkError == false; } }
+                public bool   Success      { get { return Request.isNetworkError == false && Request.isHttpError == false; } }
                 public string Error        { get { return "Error while downloading : " + Request.url + " --> " + Request.error; } }
                 public float  Progress     { get { return Request.downloadProgress; } }
                 public int    RetryCount   { get; private set; }
