@@ -220,6 +220,16 @@ public class BundleTests : EngineTest
 		Assert.True(Run(update.Update()));
 		Assert.True(needed);
 		Assert.Equal(601, update.Error.ErrorCode);
+
+		// The versioning file is there but the bundles never came whole: no integrity flag.
+		PublishContent(ServerFolder);
+		File.Copy(Path.Combine(ServerFolder, VersionData.GetFileName("1.0")), Path.Combine(Directory.CreateDirectory(Local).FullName, VersionData.GetFileName("1.0")));
+		needed = false;
+		var done = false;
+		update.OnDownloadDone += () => done = true;
+		Assert.True(Run(update.Update()));
+		Assert.True(needed && !done);
+		Assert.Equal(601, update.Error.ErrorCode);
 	}
 
 	[Fact]

@@ -251,7 +251,7 @@ namespace AppLaunch
 				}
 				else
 				{
-					if (!hasInternet && versionData == null)
+					if (!hasInternet)
 					{
 						Debug.Log("needInternet - 2");
 
