@@ -90,8 +90,6 @@ public class LaunchTests : EngineTest
 	void Restart()
 	{
 		var old = Host.PersistentDataPath;
-		GC.Collect(); // what the last process left open (GameUpdate's integrity flag) is closed
-		GC.WaitForPendingFinalizers();
 		typeof(EngineTest).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(this, null);
 		foreach (var file in Directory.GetFiles(old, "*", SearchOption.AllDirectories))
 		{
@@ -226,7 +224,8 @@ public class LaunchTests : EngineTest
 		SceneManager.LoadScene("DevLauncher");
 		Host.Run(3);
 		var console = Object.FindObjectOfType<DevConsole>();
-		Assert.Equal("AppLauncher", SceneManager.GetActiveScene().name);
+		Assert.Equal("DevLauncher", SceneManager.GetActiveScene().name);
+		Assert.Null(Object.FindObjectOfType<AppLauncher>());
 
 		Child<Dropdown>(console, "serverDropdown").value = 1;
 		Child<Dropdown>(console, "environmentDropdown").value = 1;

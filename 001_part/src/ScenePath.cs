@@ -32,7 +32,7 @@ namespace Torrotor.Framework.AssetBundle
         {
             if (target == null) throw new NullScenePathException();
 
-            if (string.IsNullOrEmpty(target.AssetBundle) || string.IsNullOrEmpty(target.SceneName))
+            if (string.IsNullOrEmpty(target.SceneName))
                 throw new EmptyScenePathException();
             if (string.IsNullOrEmpty(target.AssetBundle)) throw new NotBundledScenePathException(target);
         }

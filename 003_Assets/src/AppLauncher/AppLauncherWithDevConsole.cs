@@ -12,10 +12,6 @@ public class AppLauncherWithDevConsole : MonoBehaviour
     [SerializeField] private DevConsoleConfig devConsoleConfig;
 
     [SerializeField] private GameObject devConsolePrefab;
-    private void Awake()
-    {
-        SceneManager.LoadScene("AppLauncher");
-    }
     
     private IConfig GetEffectiveConfig()
     {

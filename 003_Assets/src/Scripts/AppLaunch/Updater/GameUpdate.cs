@@ -326,7 +326,7 @@ namespace AppLaunch
 
 					if (!assetBundleVersion.StartsWith("dev", StringComparison.OrdinalIgnoreCase))
 					{
-						assetBundleIntegrityFlag.Create();
+						assetBundleIntegrityFlag.Create().Dispose();
 					}
 				}
 
