@@ -213,6 +213,15 @@ public class LaunchTests : EngineTest
 	}
 
 	[Fact]
+	public void L3_VersioningFileFailing_Code1_OpensTheNoInternetPopup()
+	{
+		File.Delete(Directory.GetFiles(server.VersionFolder("prod"), "versioning_*").Single());
+		FirstLaunch().DownloadPressed();
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<InternetPopup>() != null, 300));
+		Assert.DoesNotContain("DownloadPopup", shown);
+	}
+
+	[Fact]
 	public void L4_DevConsole_InjectsThePickedConfigAndLoadsTheLauncher()
 	{
 		var dev = Host.Prefab("DevLauncher", typeof(AppLauncherWithDevConsole)).GetComponent<AppLauncherWithDevConsole>();

@@ -395,6 +395,9 @@ public class AppLauncher : MonoBehaviour
         yield return Yielders.WaitForSeconds(0.55f);
 
         SetupGameUpdater();
-        StartCoroutine(gameUpdater.LoadVersionData());
+        var updater = gameUpdater;
+        yield return StartCoroutine(updater.LoadVersionData());
+        if (updater.Error != null && updater.Error.ErrorCode == 1)
+            NeedInternet();
     }
 }
