@@ -90,8 +90,6 @@ public class LaunchTests : EngineTest
 	void Restart()
 	{
 		var old = Host.PersistentDataPath;
-		GC.Collect(); // what the last process left open (GameUpdate's integrity flag) is closed
-		GC.WaitForPendingFinalizers();
 		typeof(EngineTest).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(this, null);
 		foreach (var file in Directory.GetFiles(old, "*", SearchOption.AllDirectories))
 		{
@@ -215,6 +213,15 @@ public class LaunchTests : EngineTest
 	}
 
 	[Fact]
+	public void L3_VersioningFileFailing_Code1_OpensTheNoInternetPopup()
+	{
+		File.Delete(Directory.GetFiles(server.VersionFolder("prod"), "versioning_*").Single());
+		FirstLaunch().DownloadPressed();
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<InternetPopup>() != null, 300));
+		Assert.DoesNotContain("DownloadPopup", shown);
+	}
+
+	[Fact]
 	public void L4_DevConsole_InjectsThePickedConfigAndLoadsTheLauncher()
 	{
 		var dev = Host.Prefab("DevLauncher", typeof(AppLauncherWithDevConsole)).GetComponent<AppLauncherWithDevConsole>();
@@ -226,7 +233,8 @@ public class LaunchTests : EngineTest
 		SceneManager.LoadScene("DevLauncher");
 		Host.Run(3);
 		var console = Object.FindObjectOfType<DevConsole>();
-		Assert.Equal("AppLauncher", SceneManager.GetActiveScene().name);
+		Assert.Equal("DevLauncher", SceneManager.GetActiveScene().name);
+		Assert.Null(Object.FindObjectOfType<AppLauncher>());
 
 		Child<Dropdown>(console, "serverDropdown").value = 1;
 		Child<Dropdown>(console, "environmentDropdown").value = 1;

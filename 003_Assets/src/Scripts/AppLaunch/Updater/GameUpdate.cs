@@ -251,7 +251,7 @@ namespace AppLaunch
 				}
 				else
 				{
-					if (!hasInternet && versionData == null)
+					if (!hasInternet)
 					{
 						Debug.Log("needInternet - 2");
 
@@ -326,7 +326,7 @@ namespace AppLaunch
 
 					if (!assetBundleVersion.StartsWith("dev", StringComparison.OrdinalIgnoreCase))
 					{
-						assetBundleIntegrityFlag.Create();
+						assetBundleIntegrityFlag.Create().Dispose();
 					}
 				}
 
