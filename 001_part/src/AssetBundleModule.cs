@@ -9,7 +9,6 @@ namespace Torrotor.Framework.AssetBundle
     // Yield it in a coroutine: once done, the scene's bundle is loaded and its scene can be loaded by name.
     public interface ISceneRequest : IEnumerator
     {
-        void Unload();
     }
 
     // Loads assets from the bundles of one version at a url: <source>/<bundle>_<checksum>.
@@ -161,12 +160,6 @@ namespace Torrotor.Framework.AssetBundle
             {
                 yield return Module.Acquire(this);
                 IsDone = true;
-            }
-
-            // Lets go of the scene's bundle, once its scene is left.
-            public void Unload()
-            {
-                Module.Release(this);
             }
         }
     }
