@@ -255,7 +255,7 @@ public class WorldTests : EngineTest
 		var bar = Get<HealthBar>(bases[0], "healthBar");
 		Assert.Equal("40%", bar.GetComponentInChildren<TextMeshProUGUI>().text);
 		Assert.Equal(0.4f, bar.GetComponentInChildren<Image>().fillAmount);
-		Assert.Equal("ANIM_HealtBar_Idle50pct", bar.GetComponent<Animator>().CurrentState);
+		Assert.Equal("ANIM_HealtBar_Idle25pct", bar.GetComponent<Animator>().CurrentState);
 		bases[0].Hit(40, Vector3.zero);
 		Assert.Equal("Being Destroyed", Model(bases[0]).GetComponent<Animator>().CurrentState);
 		Host.RunSeconds(1.1f);
@@ -294,6 +294,10 @@ public class WorldTests : EngineTest
 		Host.RunSeconds(1.1f);
 		tower.Hit(Vector3.zero);
 		Assert.Equal(300, tower.HealthPoints);
+
+		BaseManager.Instance.StartHealing(200, 1); // the healing power spreads its points over a second a base
+		Host.RunSeconds(0.5f);
+		Assert.InRange(tower.HealthPoints, 390, 410);
 	}
 
 	[Fact]
@@ -310,11 +314,20 @@ public class WorldTests : EngineTest
 		zappar.ReportMarker(0, new Vector3(0.01f, 0, 2), Quaternion.identity);
 		Host.Step();
 		Assert.Equal(new Vector3(0.01f, 0, 2), marker.localPosition);
+		zappar.ReportMarker(0, new Vector3(0.01f, 0, 2), Quaternion.Euler(20, 30, 0));
+		Host.RunSeconds(1);
+		Assert.True(Quaternion.Angle(Quaternion.Euler(0, 30, 0), marker.localRotation) < 0.5f, marker.localEulerAngles.ToString());
+		var bar = Get<HealthBar>(tower, "healthBar");
+		bar.SetLookAtTarget(zappar.GetMonoCamera.transform);
+		zappar.ReportMarker(0, new Vector3(0.5f, 0, 2), Quaternion.Euler(0, 30, 0));
+		Host.Step();
+		Assert.True(Vector3.Distance(tower.transform.position, bar.transform.position) < 1e-4f, bar.transform.position.ToString());
+		Assert.True(Vector3.Angle(-bar.transform.position, bar.transform.forward) < 1, bar.transform.forward.ToString());
 
 		zappar.ReportMarker(0, Vector3.zero, Quaternion.identity, false);
 		Host.Step();
 		Assert.Null(tower.transform.parent);
-		Assert.Equal(new Vector3(0.01f, 0, 2), tower.transform.position);
+		Assert.Equal(new Vector3(0.5f, 0, 2), tower.transform.position);
 		gameplay.RestartScan();
 		Assert.False(tower.gameObject.activeSelf);
 		Assert.Equal((0, GameplayManager.EGameState.ScanSetupGauntlet), (gameplay.NbMarkerFound, gameplay.GameState));
@@ -638,6 +651,17 @@ public class WorldTests : EngineTest
 		Assert.All(combined.vertices, v => Assert.True(Mathf.Abs(v.x) <= 1.2f && Mathf.Abs(v.z) <= 1.2f && v.y >= -0.2f && v.y <= 0.2f, v.ToString()));
 		Host.Step();
 		Assert.Null(ground.transform.Find("Scatter_Ground"));
+
+		var boulder = Host.Prefab("Boulder", typeof(MeshFilter));
+		boulder.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[22000], triangles = Enumerable.Range(0, 21999).ToArray() };
+		var field = new GameObject("Field", typeof(MeshFilter));
+		field.GetComponent<MeshFilter>().sharedMesh = ground.GetComponent<MeshFilter>().sharedMesh;
+		var boulders = field.AddComponent<procedural.Scatter>();
+		boulders.objects.Add(boulder);
+		boulders.CountMin = 3;
+		boulders.CountMax = 4;
+		Host.Step();
+		Assert.Equal(66000, field.transform.Find("CombinedScatter_Field").GetComponent<MeshFilter>().sharedMesh.vertexCount);
 	}
 
 	[Fact]
@@ -689,6 +713,26 @@ public class WorldTests : EngineTest
 		popup.Back();
 		Host.Step();
 		Assert.True(popup == null && mode.listenTouch);
+	}
+
+	[Cheat("Speed")] static int CheatSpeed { get; set; }
+
+	[Fact]
+	public void G26_CheatManagerListsTheGamesCheatsAndTheirContentRunsThem()
+	{
+		Add<CheatManager>();
+		Host.Step();
+		var content = Add<CheatContent>();
+		content.text = Add<TextMeshProUGUI>("Label");
+		content.inputField = new GameObject("Field", typeof(TMP_InputField), typeof(UI.UInputField)).GetComponent<UI.UInputField>();
+		content.Init(Manager<CheatManager>.Instance.GetCheats().Single(c => c.name == "Toggle Cheat Panel"));
+		Assert.Equal("Toggle Cheat Panel(LeftAlt+C)", content.text.text);
+
+		var speed = typeof(WorldTests).GetProperty(nameof(CheatSpeed), BindingFlags.Static | BindingFlags.NonPublic);
+		content.Init(new CheatManager.PropertyCheatInfo(speed.GetCustomAttribute<CheatAttribute>(), typeof(WorldTests), speed));
+		content.inputField.Input.text = "7";
+		content.ActivateCheat();
+		Assert.Equal(7, CheatSpeed);
 	}
 
 	[Fact]

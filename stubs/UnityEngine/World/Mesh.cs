@@ -11,7 +11,13 @@ namespace UnityEngine
 		int[] tri = new int[0];
 		static T[] C<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
 
-		public Vector3[] vertices { get => C(v); set => v = C(value); }
+		public Rendering.IndexFormat indexFormat { get; set; }
+		// A 16-bit mesh refuses more vertices than its indices can reach, as Unity does.
+		public Vector3[] vertices
+		{
+			get => C(v);
+			set { if (indexFormat == Rendering.IndexFormat.UInt16 && value != null && value.Length > 65535) Debug.LogError("Mesh.vertices is too large. A mesh may not have more than 65535 vertices."); else v = C(value); }
+		}
 		public Vector3[] normals { get => C(n); set => n = C(value); }
 		public Vector4[] tangents { get => C(tan); set => tan = C(value); }
 		public Vector2[] uv { get => C(uv0); set => uv0 = C(value); }
@@ -40,7 +46,7 @@ namespace UnityEngine
 			for (int i = 0; i < a.Length; i++) a[i] = a[i].normalized;
 			n = a;
 		}
-		internal Mesh Copy() => new Mesh { name = name + " Instance", v = v, n = n, tan = tan, uv0 = uv0, col = col, tri = tri, subMeshCount = subMeshCount, bounds = bounds };
+		internal Mesh Copy() => new Mesh { name = name + " Instance", v = v, n = n, tan = tan, uv0 = uv0, col = col, tri = tri, subMeshCount = subMeshCount, bounds = bounds, indexFormat = indexFormat };
 	}
 
 	public class MeshFilter : Component

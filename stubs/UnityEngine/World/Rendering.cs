@@ -2,4 +2,5 @@
 namespace UnityEngine.Rendering
 {
 	public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+	public enum IndexFormat { UInt16 = 0, UInt32 = 1 }
 }

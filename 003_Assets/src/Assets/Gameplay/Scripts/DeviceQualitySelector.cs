@@ -80,6 +80,14 @@ public class DeviceQualitySelector : QualitySelector
 	{
 		currentDevice = QualityManager.Device.DeviceUnknown;
 
+#if UNITY_EDITOR
+		if (overrideEditorDevice)
+		{
+			currentDevice = overridedEditorDevice;
+			return;
+		}
+#endif
+
 		if (SystemInfo.processorCount <= 2)
 		{
 			currentDevice = QualityManager.Device.AndroidS3;

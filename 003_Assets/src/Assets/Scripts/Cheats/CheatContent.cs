@@ -43,6 +43,7 @@ public class CheatContent : MonoBehaviour
         switch (cheatInfo.cheatType)
         {
             case CheatManager.ECheatType.Method:
+                ((CheatManager.MethodCheatInfo)cheatInfo).Execute();
                 break;
             case CheatManager.ECheatType.Property:
                 ExecutePropertyCheat();
@@ -63,5 +64,7 @@ public class CheatContent : MonoBehaviour
             param = Single.Parse(inputField.Input.text);
         else if (propertyInfo.PropertyType == typeof(bool))
             param = inputField.Input.text.ToLower() == "true";
+
+        ((CheatManager.PropertyCheatInfo)cheatInfo).Execute(param);
     }
 }

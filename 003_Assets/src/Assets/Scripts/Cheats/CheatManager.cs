@@ -77,6 +77,8 @@ public class CheatManager : Manager<CheatManager>
 	{
 		if(!cheatManagerEnabled)
 			return;
+
+		FindAllCheats();
     }
 
 	[System.Diagnostics.Conditional("DEBUG")]
@@ -94,6 +96,7 @@ public class CheatManager : Manager<CheatManager>
 				{
 					CheatAttribute cheatAttribute = attributes[0] as CheatAttribute;
 					var cheatInfo = new MethodCheatInfo(cheatAttribute, type, method);
+					AddCheat(cheatInfo);
 				}
 			}
 
@@ -105,6 +108,7 @@ public class CheatManager : Manager<CheatManager>
 				{
 					CheatAttribute cheatAttribute = attributes[0] as CheatAttribute;
 					var cheatInfo = new PropertyCheatInfo(cheatAttribute, type, property);
+					AddCheat(cheatInfo);
 				}
 			}
 		}

@@ -17,6 +17,7 @@ public class CheatWeapons : MonoBehaviour
     public void UseAllInfinityStones()
     {
         HandMapTargetListener.instance.ToggleRolePlay();
+        isUsingAllInfinityStones = !isUsingAllInfinityStones;
         Debug.Log("RolePlay");
     }
 

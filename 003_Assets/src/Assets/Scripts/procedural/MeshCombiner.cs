@@ -43,6 +43,8 @@ public static class MeshCombiner
 
         var combined = new Mesh();
         combined.name = root.name + "_Combined";
+        if (vertices.Count > 65535)
+            combined.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
         combined.vertices = vertices.ToArray();
         combined.normals = normals.ToArray();
         combined.tangents = tangents.ToArray();

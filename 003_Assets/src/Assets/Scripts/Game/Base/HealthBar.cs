@@ -61,6 +61,9 @@ public class HealthBar : MonoBehaviour
     public void SetLookAtTarget(Transform lookAtTarget)
     {
         this.lookAtTarget = lookAtTarget;
+
+        if (lookAtTarget != null)
+            enabled = true;
     }
 
     public void PlayHealthBarAnimAfterHit(float beforeHit, float afterHit)
@@ -70,7 +73,7 @@ public class HealthBar : MonoBehaviour
         if (animator == null)
             return;
 
-        if (beforeHit >= 1 && afterHit <= 1)
+        if (beforeHit >= 1 && afterHit <= 1 && afterHit > 0.5f)
         {
             if (afterHit >= 1)
             {
@@ -81,11 +84,11 @@ public class HealthBar : MonoBehaviour
                 animator.Play(idle50pct);
             }
         }
-        else if (beforeHit > 0.5f && afterHit <= 0.5f)
+        else if (beforeHit > 0.5f && afterHit <= 0.5f && afterHit > 0.25f)
         {
             animator.Play(idle25pct);
         }
-        else if (beforeHit > 0.25f && afterHit <= 0.25f)
+        else if (beforeHit > 0.25f && afterHit <= 0.25f && afterHit > 0)
         {
             animator.Play(idleUnder25pct);
         }

@@ -145,12 +145,12 @@ public class BaseMapTargetListener : MapTargetListener {
 
         if (isRotationSet)
         {
-            transform.up = Vector3.Lerp(transform.up, newRot.eulerAngles, 5.0f * Time.deltaTime);
+            transform.localRotation = Quaternion.Slerp(transform.localRotation, newRot, 5.0f * Time.deltaTime);
         }
         else
         {
             isRotationSet = true;
-            transform.up = newRot.eulerAngles;
+            transform.localRotation = newRot;
         }
     }
 

@@ -349,6 +349,7 @@ public class BaseManager : Manager<BaseManager>
 		inHealingPower = true;
 		totalHealPointToAdd = healValue;
 		timeByBase = healTimeByBase;
+		byBaseTimer = timeByBase;
 
 		firstBase = currentHealing;
 		SetHealForBase();

@@ -5,7 +5,7 @@ using UnityEngine;
 /// Shows and plays FX nearby, and turns them off if this script checks theyre too far away.
 /// </summary>
 /// <remarks>
-/// <para>Attach SelfActiveFX to a FX GameObject that plays at frequent occurances, such as falling leaves.</para>
+/// <para>Attach SelfActivateFX to a FX GameObject that plays at frequent occurances, such as falling leaves.</para>
 /// </remarks>
 [AdvancedInspector]
 public class SelfActivateFX : MonoBehaviour {
