@@ -305,6 +305,8 @@ public class WorldTests : EngineTest
 	{
 		Game(2, bundle: Tower());
 		var tower = Base(Levels(Point("Tower", 100)), 0);
+		var bar = Get<HealthBar>(tower, "healthBar");
+		Set(bar, "lookAtTarget", null); // its target comes later
 		ScanMarkers();
 		See(0, tower, new Vector3(0, 0, 2));
 		var marker = tower.transform.parent;
@@ -317,7 +319,6 @@ public class WorldTests : EngineTest
 		zappar.ReportMarker(0, new Vector3(0.01f, 0, 2), Quaternion.Euler(20, 30, 0));
 		Host.RunSeconds(1);
 		Assert.True(Quaternion.Angle(Quaternion.Euler(0, 30, 0), marker.localRotation) < 0.5f, marker.localEulerAngles.ToString());
-		var bar = Get<HealthBar>(tower, "healthBar");
 		bar.SetLookAtTarget(zappar.GetMonoCamera.transform);
 		zappar.ReportMarker(0, new Vector3(0.5f, 0, 2), Quaternion.Euler(0, 30, 0));
 		Host.Step();
