@@ -106,6 +106,53 @@ public class FrameworkTests : EngineTest
 	}
 
 	[Fact]
+	public void F1_AMainViewThatFailsToLoadLeavesTheNextShowable()
+	{
+		NewUIManager();
+		RegisterView<FwScreenA>();
+		Host.RegisterResource("UI/FwScreenB/FwScreenB", Host.Prefab("FwScreenB", typeof(CanvasGroup), typeof(FwScreenB)));
+		UIManager.ShowView<FwPopup>();
+		Host.Run(5);
+		UIManager.ShowView<FwScreenB>();
+		Host.Run(5);
+		UIManager.ShowView<FwScreenB>();
+		Host.Run(5);
+		UIManager.ShowView<FwScreenA>();
+		Assert.True(Host.RunUntil(Shown<FwScreenA>, 30));
+	}
+
+	[Fact]
+	public void F1_BackDuringAMainTransitionKeepsTheHistory()
+	{
+		NewUIManager();
+		RegisterView<FwScreenA>();
+		RegisterView<FwScreenB>();
+		RegisterView<FwPopup>();
+		UIManager.ShowView<FwScreenA>();
+		Assert.True(Host.RunUntil(Shown<FwScreenA>, 30));
+		UIManager.ShowView<FwScreenB>();
+		Assert.True(Host.RunUntil(Shown<FwScreenB>, 30));
+		UIManager.ShowView<FwPopup>();
+		UIManager.PreviousMainView();
+		Assert.True(Host.RunUntil(Shown<FwPopup>, 30));
+		UIManager.PreviousMainView();
+		Assert.True(Host.RunUntil(Shown<FwScreenB>, 30));
+	}
+
+	[Fact]
+	public void F1_AViewInstanceShowsOnALayer()
+	{
+		NewUIManager();
+		RegisterView<FwPopup>();
+		var popup = new GameObject("Popup").AddComponent<FwPopup>();
+		UIManager.ShowView(popup, ViewLayers.Prompt);
+		Assert.True(Host.RunUntil(Shown<FwPopup>, 30));
+		Assert.Same(popup, UIManager.GetInstance<FwPopup>());
+		Assert.True(UIManager.IsLoaded(popup));
+		Assert.True(UIManager.PromptOnScreen);
+	}
+
+	[Fact]
 	public void F1_IntroAndOutroFadeTheCanvasGroup()
 	{
 		NewUIManager();
@@ -255,6 +302,10 @@ public class FrameworkTests : EngineTest
 		var tmp = new GameObject("Text").AddComponent<TextMeshProUGUI>();
 		var text = tmp.gameObject.AddComponent<TextLocalization>();
 		text.text = new TextID { bundleID = "ui", id = "hello" };
+		Assert.Null(LocalizationManager.Metadata);
+		Assert.Null(text.text.Metadata);
+		Assert.Null((Texture2D)new TextureID { bundleID = "ui", id = "hello" });
+		Assert.Equal("en", LocalizationManager.Language);
 
 		LocalizationManager.Load("fr_CA");
 		LocalizationManager.SaveLocale();
@@ -348,6 +399,11 @@ public class FrameworkTests : EngineTest
 		Host.Step();
 		Assert.Equal(0.5f, slowed.audio.pitch);
 		Assert.Equal(1f, plain.audio.pitch);
+		time.SetTimeScale(0.2f, 1f, AnimationCurve.Linear(0f, 0f, 1f, 1f));
+		Host.Step();
+		time.SetTimeScale(1f);
+		Host.Run(2);
+		Assert.Equal(1f, slowed.audio.pitch);
 	}
 
 	[Fact]

@@ -273,18 +273,23 @@ namespace UI
                 return;
             }
 
-            if (layer == ViewLayers.Main || mainView == view)
+            if (layer == ViewLayers.Main && mainView == view)
             {
                 return;
             }
 
             var loader = GetLoader(view);
+            if (loader == null)
+            {
+                loader = new FileViewLoader(view);
+                definitions.Add(loader);
+            }
             ShowView(view, null, loader, layer, viewInfo);
         }
 
         public static void PreviousMainView()
         {
-            if (previousMainViewsStack.Count == 0)
+            if (previousMainViewsStack.Count == 0 || blocking != null)
             {
                 return;
             }
@@ -390,6 +395,11 @@ namespace UI
 
                 if (loader.visual == null)
                 {
+                    viewsInTransition.Remove(type);
+                    if (layer == ViewLayers.Main)
+                    {
+                        blocking = null;
+                    }
                     yield break;
                 }
 
@@ -399,6 +409,12 @@ namespace UI
             var canvas = viewInstance.GetComponent<Canvas>();
             if (canvas == null)
             {
+                loader.visual = null;
+                viewsInTransition.Remove(type);
+                if (layer == ViewLayers.Main)
+                {
+                    blocking = null;
+                }
                 yield break;
             }
             var canvases = viewInstance.GetComponentsInChildren<Canvas>();

@@ -20,6 +20,7 @@ namespace Managers
 
         public void SetTimeScale(float newTimeScale)
         {
+            overtimeScaling = null;
             this.TimeScale = newTimeScale;
         }
 
@@ -67,7 +68,7 @@ namespace Managers
                 var today = 1 - (remainingTime / time);
                 var relativeDelta = curve.Evaluate(today);
                 current = startingScale + totalScalingDelta * relativeDelta;
-                return Math.Abs(current - scaleTarget) < 0.0001f;
+                return remainingTime <= 0f || Math.Abs(current - scaleTarget) < 0.0001f;
             }
         }
     }

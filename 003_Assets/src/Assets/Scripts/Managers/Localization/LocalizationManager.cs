@@ -102,7 +102,7 @@ namespace Localization
         private static AssetBundle bundle = null;
         public static LocalizationMetadata Metadata
         {
-            get { return language.Metadata; }
+            get { return language == null ? null : language.Metadata; }
         }
         public static bool Loaded { get { return LocalizationManager.language != null; } }
 
@@ -147,6 +147,15 @@ namespace Localization
 
         public static Texture2D GetTexture(string bundleID, string id)
         {
+            if (language == null)
+            {
+                Load();
+                if (language == null)
+                {
+                    return null;
+                }
+            }
+
             LocalizationBundle bundle;
             if (!language.TryGetBundle(bundleID, out bundle))
             {
@@ -176,7 +185,7 @@ namespace Localization
         {
             LocalizationBundle bundle;
             LocalizationPair pair;
-            if (language.TryGetBundle(bundleID, out bundle) && bundle.TryGetPair(id, out pair))
+            if (language != null && language.TryGetBundle(bundleID, out bundle) && bundle.TryGetPair(id, out pair))
             {
                 return pair.Metadata;
             }
