@@ -150,6 +150,10 @@ public class FrameworkTests : EngineTest
 		Assert.Same(popup, UIManager.GetInstance<FwPopup>());
 		Assert.True(UIManager.IsLoaded(popup));
 		Assert.True(UIManager.PromptOnScreen);
+		UIManager.CloseView(popup);
+		Host.Run(2);
+		Assert.False(UIManager.IsLoaded(popup));
+		Assert.False(UIManager.PromptOnScreen);
 	}
 
 	[Fact]

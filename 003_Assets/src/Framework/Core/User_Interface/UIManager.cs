@@ -507,7 +507,7 @@ namespace UI
             }
             if (!view.Permanent)
             {
-                var loader = GetLoader(view.GetType());
+                var loader = GetLoader(view) ?? GetLoader(view.GetType());
                 if (loader != null)
                 {
                     loader.visual = null;
