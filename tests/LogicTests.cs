@@ -166,6 +166,7 @@ public class LogicTests : EngineTest
 		var compare = Block<CompareVariableCondition>("variable", Var(VariableType.Float, 5f), "reference", VariableReference.Value,
 			"container", Value(VariableType.Float, 3f), "condition", VariableCompare.Greater);
 		Assert.True(compare.Play());
+		Assert.False(Block<CompareVariableCondition>("variable", Var(VariableType.Float, 5f), "reference", VariableReference.Variable).Play());
 
 		var stage = new GameObject("stage").AddComponent<Stage.Stage>();
 		var sceneState = Block<SceneStateCondition>("scene", stage, "state", Stage.SceneState.Play);
@@ -185,6 +186,9 @@ public class LogicTests : EngineTest
 		GUI.HostAnswer = (rect, text, value) => text == "Go *" ? true : null;
 		button.Enable();
 		button.Draw();
+		Assert.True(button.Play());
+		GUI.HostAnswer = null;
+		button.Draw(); // the repaint after the click
 		Assert.True(button.Play());
 
 		var zone = WithID(new GameObject("zone"));
@@ -232,6 +236,10 @@ public class LogicTests : EngineTest
 		Assert.Null(actors.AddComponent<PlayerActor>().Instance);
 		Assert.Same(owner.actor, block.Actor);
 		Assert.Equal(new LogicActor[] { global, owner.actor }, block.AvailableActors);
+
+		new GameObject("copy").AddComponent<Metadata>().Data[ObjectID.TAG] = hero.GetComponent<Metadata>().Data[ObjectID.TAG];
+		var late = WithID(new GameObject("late"));
+		Assert.Same(late, (GameObject)(GameObjectReference)late);
 	}
 
 	[Fact]
@@ -267,6 +275,10 @@ public class LogicTests : EngineTest
 
 		Assert.False(light.activeSelf);
 		Assert.True(root.activeSelf);
+
+		action.path = "../Lamp/Bulb";
+		action.Play(root);
+		Assert.True(lamp.activeSelf);
 	}
 
 	static CameraContext Context(GameObject rig, Vector3 position, float fieldOfView = 0)
@@ -323,6 +335,24 @@ public class LogicTests : EngineTest
 		Assert.True(Set(Block<CameraTransitionAction>(), "context", Transition(CameraTransitionContext.CameraTransitionType.TransitionToContext, 0, Context(rig, new Vector3(0, 5, 0)))).Play());
 		Host.Step();
 		Assert.Equal(new Vector3(0, 5, 0), camera.transform.position);
+
+		var ship = At("ship", 1, 0, 0);
+		ship.transform.eulerAngles = new Vector3(0, 90, 0);
+		var follow = rig.AddComponent<CameraTransformTarget>();
+		follow.target = ship.transform;
+		follow.space = Space.Self;
+		follow.offset = new Vector3(0, 0, 10);
+		var still = new CameraContext { positionerA = Set(rig.AddComponent<CameraFixedPositioner>(), "target", follow) };
+		still.fieldOfView = Set(rig.AddComponent<CameraVelocityFieldOfView>(), "maxVelocity", 0f);
+		camera.Transition(still, 0);
+		Host.RunSeconds(0.5f);
+		Assert.Equal(11f, camera.transform.position.x, 3);
+		Assert.Equal(0f, camera.transform.position.y, 3);
+		Time.timeScale = 0;
+		Host.Step();
+		Time.timeScale = 1;
+		Host.Step();
+		Assert.InRange(camera.GetComponent<Camera>().fieldOfView, 60f, 90f);
 	}
 
 	[Fact]

@@ -41,7 +41,7 @@ namespace Cameraman
 			if(space == Space.World)
 				return local.position + offset;
 			
-			return (GetOrientation() * offset) + local.position;
+			return (local.rotation * offset) + local.position;
 		}
 		
 		public override Quaternion GetOrientation()

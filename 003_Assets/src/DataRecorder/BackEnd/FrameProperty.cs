@@ -178,7 +178,7 @@ public class FrameProperty {
 	}
 	
 	void ApplyString(Transform target) {
-		string[] split = this.p.Split(':');
+		string[] split = this.p.Split(new char[] { ':' }, 2);
 		target.SendMessage(split[0], split[1]);
 		
 	}
@@ -204,7 +204,7 @@ public class FrameProperty {
 	}
 	
 	void ApplyVector3AndString(Transform target) {
-		string [] split = p.Split(':');
+		string [] split = p.Split(new char[] { ':' }, 3);
 		target.SendMessage(split [0], split [1] + ":" + split [2]);
 	}
 }

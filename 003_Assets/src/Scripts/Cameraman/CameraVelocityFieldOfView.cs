@@ -48,7 +48,8 @@ namespace Cameraman
 
 		public override CameraTransform Process(CameraTransform transform)
 		{
-			float t = Mathf.Clamp((Vector3.Magnitude(transform.position - previous) / Time.deltaTime - MinVelocity) / (MaxVelocity - MinVelocity), 0.0F, 1.0F);
+			if(Time.deltaTime <= 0.0F) return transform;
+			float t = Mathf.Clamp((Vector3.Magnitude(transform.position - previous) / Time.deltaTime - MinVelocity) / Mathf.Max(MaxVelocity - MinVelocity, Mathf.Epsilon), 0.0F, 1.0F);
 
 			transform.fieldOfView = Mathf.SmoothDamp(transform.fieldOfView, Mathf.Lerp(minFieldOfView, maxFieldOfView, t), ref velocity, smooth);
 			previous = transform.position;

@@ -51,7 +51,7 @@ namespace Logic
                 {
                     continue;
                 }
-                objects.Add(id, o);
+                objects[id] = o;
             }
         }
 

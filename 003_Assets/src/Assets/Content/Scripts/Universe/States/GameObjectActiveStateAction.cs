@@ -23,10 +23,11 @@ namespace Logic
                 else
                 {
                     Transform sub = t.Find(list[i]);
-                    if(sub != null)
+                    if(sub == null)
                     {
-                        t = sub;
+                        return;
                     }
+                    t = sub;
                 }
             }
 

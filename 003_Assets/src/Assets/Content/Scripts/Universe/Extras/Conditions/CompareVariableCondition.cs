@@ -107,7 +107,7 @@ namespace Logic
 
             if (reference == global::Variable.VariableReference.Variable)
             {
-                return global::Variable.VariableContainer.Compare(variable.Container, comparaison.Container, condition);
+                return comparaison != null && global::Variable.VariableContainer.Compare(variable.Container, comparaison.Container, condition);
             }
             
             return global::Variable.VariableContainer.Compare(variable.Container, container, condition);

@@ -49,11 +49,11 @@ namespace Logic
             GUI.color = color;
             if (useStyle)
             {
-                pressed = GUI.Button(position, (string)message, style);
+                pressed |= GUI.Button(position, (string)message, style);
             }
             else
             {
-                pressed = GUI.Button(position, (string)message);
+                pressed |= GUI.Button(position, (string)message);
             }
             GUI.color = c;
         }

@@ -139,7 +139,10 @@ namespace Sequence
 
 		public void CreateTrack(SequenceActor actor)
 		{
+			bool open = actor.open;
+			actor.open = true;
 			actor.TrackCount++;
+			actor.open = open;
 		}
 	}
 }

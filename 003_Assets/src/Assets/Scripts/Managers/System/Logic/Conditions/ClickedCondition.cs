@@ -16,13 +16,13 @@ namespace Logic
         {
             base.Enable();
             this.clicked = false;
-            target.MouseUpAsButton += this.Click;
+            if (target != null) target.MouseUpAsButton += this.Click;
         }
 
         public override void Disable()
         {
             base.Disable();
-            target.MouseUpAsButton -= this.Click;
+            if (target != null) target.MouseUpAsButton -= this.Click;
         }
 
         public override bool Play()
