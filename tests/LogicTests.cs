@@ -350,8 +350,6 @@ public class LogicTests : EngineTest
 		Assert.Equal(0f, camera.transform.position.y, 3);
 		Time.timeScale = 0;
 		Host.Step();
-		Time.timeScale = 1;
-		Host.Step();
 		Assert.InRange(camera.GetComponent<Camera>().fieldOfView, 60f, 90f);
 	}
 
