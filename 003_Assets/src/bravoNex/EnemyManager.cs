@@ -143,6 +143,12 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 			this.projectiles.Clear();
 		}
 
+		if (this.warningSoundPlaying != null)
+		{
+			this.warningSoundPlaying.Stop();
+			this.warningSoundPlaying = null;
+		}
+
 		if (this.projectilesBase != null)
 		{
 			for (int i = 0; i < projectilesBase.Count; i++)

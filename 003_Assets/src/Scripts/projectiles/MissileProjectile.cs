@@ -106,6 +106,7 @@ public class MissileProjectile : Projectile
         VFX_Base.SetActive(true);
         VFX_DoubleDamage.SetActive(false);
         VFX_LastUpgrade.SetActive(false);
+        VFX_RolePlay.SetActive(false);
         VFX_EnergonSmoke.SetActive(false);
         VFX_SuperSmoke.SetActive(false);
 

@@ -84,6 +84,7 @@ public class Targeting : AbstractScopedManager<Targeting>
     {
         pendingTarget = null;
         trackedTarget = null;
+        trackTimer = 0f;
     }
 
     private void OnCursorOnTarget(BaseTargetableObject target, RaycastHit raycastHit)

@@ -173,7 +173,7 @@ public class PlayerInfo : ScriptableObject
             totalCurrency += currencyToAdd;
             
             Dictionary<string, string> currencyEarned = new Dictionary<string, string>();
-            currencyEarned.Add("shard-earned", currency.ToString());
+            currencyEarned.Add("shard-earned", currencyToAdd.ToString());
             currencyEarned.Add("shard-total", totalCurrency.ToString());
             AnalyticManager.Instance.tagEventWithAttributes("allspark-shard", currencyEarned);
         }

@@ -24,6 +24,7 @@ public class VRUIManager : AbstractScopedManager<VRUIManager>
 		CameraOrigin + eventCamera.transform.rotation * Vector3.forward * eventCamera.farClipPlane * 0.95f ;
 
 	private Base baseBeamed;
+	private Coroutine beamActive;
 
 	private void LateUpdate()
 	{
@@ -36,12 +37,11 @@ public class VRUIManager : AbstractScopedManager<VRUIManager>
 		if (Physics.Raycast(screenRay, out var hit))
 		{
  			var currentTarget = hit.transform.GetComponentInParent<BaseTargetableObject>();
-			if (currentTarget != LastTarget && currentTarget != null &&
-			    currentTarget != LastTarget)
+			if (currentTarget != LastTarget)
 			{
 				if (hasTarget)
 					ReleaseTarget();
- 				if (currentTarget != LastTarget)
+ 				if (currentTarget != null)
 					RegisterNewTarget(currentTarget, hit);
 			}
 		}
@@ -116,7 +116,9 @@ public class VRUIManager : AbstractScopedManager<VRUIManager>
 	public void StartBeamActive(Base baseEnemy)
 	{
 		baseBeamed = baseEnemy;
-		StartCoroutine(BeamActive());
+		if (beamActive != null)
+			StopCoroutine(beamActive);
+		beamActive = StartCoroutine(BeamActive());
 	}
  
 	IEnumerator BeamActive()
@@ -136,7 +138,7 @@ public class VRUIManager : AbstractScopedManager<VRUIManager>
  				if (baseBeamed == baseEnemy && GameplayManager.Instance.BeamActivated)
 				{
 					baseEnemy.Hit(hitEnemy.point);
-					StartCoroutine(BeamActive());
+					StartBeamActive(baseEnemy);
 				}
 				
 			}

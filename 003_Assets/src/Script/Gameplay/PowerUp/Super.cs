@@ -27,7 +27,8 @@ namespace Gameplay.Powerup
 
         public override void EffectEnd()
         {
-            AbstractScopedManager<GameplayManager>.Instance.IsSuperActivated = false;
+            if (AbstractScopedManager<GameplayManager>.Instance != null)
+                AbstractScopedManager<GameplayManager>.Instance.IsSuperActivated = false;
 
             if (tokenEnd != null)
             {

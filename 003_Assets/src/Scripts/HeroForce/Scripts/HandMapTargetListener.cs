@@ -67,6 +67,8 @@ public class HandMapTargetListener : MapTargetListener
     {
         base.StopAllCoroutines();
         DestroyHand();
+        if (VRUIManager.Instance != null)
+            VRUIManager.Instance.CursorIn -= OnTargetableHitByReticule;
     }
 
     protected override void Start()
@@ -160,9 +162,8 @@ public class HandMapTargetListener : MapTargetListener
 
     private void DestroyHand()
     {
-        if (hand == null)
-            return;
-        Destroy(hand);
+        if (hand != null)
+            Destroy(hand);
         if (handAssetRequest != null)
         {
             this.handAssetRequest.Unload();
@@ -404,17 +405,20 @@ public class HandMapTargetListener : MapTargetListener
             case WeaponType.AUTO:
                 GameplayManager.Instance.AutoActivated = true;
                 HudScreen.instance.ShowAuto(true);
+                this.handControl.Auto.SetActive(true);
                 break;
             case WeaponType.BEAM:
                 GameplayManager.Instance.BeamActivated = true;
                 handControl.currentWeaponMaterial = this.handControl.beamMaterialGo.material;
                 HudScreen.instance.ShowBeam(Manager<GameManager>.Instance.GloveSide);
+                this.handControl.Beam.SetActive(true);
                 VRUIManager.Instance.OnBeam();
                 VRUIManager.Instance.CursorIn += OnTargetableHitByReticule;
                 break;
             case WeaponType.BLACK:
                 GameplayManager.Instance.SeekingActivated = true;
                 HudScreen.instance.ShowSeeking(true);
+                this.handControl.Black.SetActive(true);
                 break;
             case WeaponType.ENERGON:
                 this.handControl.currentWeaponMaterial = this.handControl.energonMaterialGo.material;

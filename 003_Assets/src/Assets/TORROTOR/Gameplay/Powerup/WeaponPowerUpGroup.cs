@@ -98,6 +98,7 @@ namespace Gameplay.Powerup
                 {
                     members[i].SpawnAgain();
                 }
+                nbMembersActivated = 0;
             }
         }
 

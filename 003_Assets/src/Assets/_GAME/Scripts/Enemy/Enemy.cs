@@ -332,11 +332,11 @@ public class Enemy : Killable
         {
             if (isPaused)
             {
-                DOTween.Pause(moveSequence);
+                moveSequence.Pause();
             }
             else
             {
-                DOTween.Play(moveSequence);
+                moveSequence.Play();
             }
         }
     }
@@ -567,7 +567,7 @@ public class Enemy : Killable
         }
 
         float totalDistance = (cachedTransform.position - vectors.ElementAt(0)).magnitude;
-        for (int i = 0; i < vectors.Count - 2; i++)
+        for (int i = 0; i < vectors.Count - 1; i++)
         {
             totalDistance += (vectors.ElementAt(i + 1) - vectors.ElementAt(i)).magnitude;
         }

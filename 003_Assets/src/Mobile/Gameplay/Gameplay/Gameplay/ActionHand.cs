@@ -139,9 +139,9 @@ public abstract class Hand : MonoBehaviour
 
     private IEnumerator LoadProjectileAssetRequest()
     {
-        if (!projectileRepresentation.IsNullOrEmpty())
+        if (projectileRepresentation.IsNullOrEmpty())
         {
-            yield return null;
+            yield break;
         }
         projectileAssetRequest = Managers.AssetBundleManager.Instance.GetAsset<GameObject>(projectileRepresentation);
         yield return projectileAssetRequest;
@@ -236,8 +236,8 @@ public abstract class Hand : MonoBehaviour
             int nbMissiles = Manager<PlayerManager>.Instance.MaxTargets;
             int nbMissilePerTarget = nbMissiles / nbTargets;
 
-            bool extraTarget = nbMissiles - (nbTargets * nbMissilePerTarget) > 0;
-            int indexExtraTarget = -1;
+            int nbExtraMissiles = nbMissiles - (nbTargets * nbMissilePerTarget);
+            bool extraTarget = nbExtraMissiles > 0;
 
             if (extraTarget)
             {
@@ -246,7 +246,10 @@ public abstract class Hand : MonoBehaviour
                     missileExtraTargetIndex.Add(i);
                 }
 
-                indexExtraTarget = missileExtraTargetIndex[Random.Range(0, missileExtraTargetIndex.Count)];
+                while (missileExtraTargetIndex.Count > nbExtraMissiles)
+                {
+                    missileExtraTargetIndex.RemoveAt(Random.Range(0, missileExtraTargetIndex.Count));
+                }
             }
 
             int target = 0;
@@ -261,7 +264,7 @@ public abstract class Hand : MonoBehaviour
                 {
                     targets[target].isTagged = true;
                     nbMissileForTarget = nbMissilePerTarget;
-                    if (indexExtraTarget == target)
+                    if (missileExtraTargetIndex.Contains(target))
                     {
                         nbMissileForTarget++;
                     }

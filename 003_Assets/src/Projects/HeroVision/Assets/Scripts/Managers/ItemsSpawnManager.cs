@@ -94,9 +94,9 @@ public class ItemsSpawnManager : AbstractScopedManager<ItemsSpawnManager>
         if(!itemsAssetRequestIndex.ContainsKey(itemType))
         {
             var assetRequest = Managers.AssetBundleManager.Instance.GetAsset<GameObject>(assetPath);
-            yield return assetRequest;
             itemsAssetRequest.Add(assetRequest);
-            itemsAssetRequestIndex.Add(itemType, itemsAssetRequest.Count - 1);
+            yield return assetRequest;
+            itemsAssetRequestIndex.Add(itemType, itemsAssetRequest.IndexOf(assetRequest));
             if (ObjectPooler.Instance != null)
             {
                 ObjectPooler.Instance.SetPoolObject(assetRequest.Asset, 10, true);
