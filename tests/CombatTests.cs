@@ -433,6 +433,13 @@ public class CombatTests : EngineTest
 		var lockInfo = enemy.GetLockInfo();
 		Gaze(enemy.transform, () => false, 9);
 		Assert.False(lockInfo.IsLocked);
+		// Gaze moved onto a plain collider leaves the enemy, and its tracking starts again from nothing.
+		var wall = new GameObject("wall", typeof(BoxCollider));
+		wall.transform.position = new Vector3(-3, 0, 3);
+		Gaze(wall.transform, () => false, 12);
+		Assert.False(lockInfo.IsLocked);
+		Gaze(enemy.transform, () => false, 9);
+		Assert.False(lockInfo.IsLocked);
 		Assert.True(Gaze(enemy.transform, () => lockInfo.IsLocked, 30));
 		Assert.Equal(new[] { lockInfo }, Targeting.Instance.AllLockedEnemy);
 		Assert.True(Get<GameObject[]>(Get<Reticle>(Targeting.Instance, "reticle"), "missileActive")[0].activeSelf);
@@ -475,6 +482,27 @@ public class CombatTests : EngineTest
 		Assert.Empty(Targeting.Instance.AllLockedEnemy);
 		Assert.True(enemy.GetComponent<BoxCollider>().enabled);
 		Assert.True(Gaze(enemy.transform, () => lockInfo.IsLocked, 60));
+	}
+
+	// Five missiles on three locked enemies: two targets take two, one takes one.
+	[Fact]
+	public void G10_AVolleyFiresAllItsMissilesWhenTheyDoNotShareEvenly()
+	{
+		chunks[0] = 3;
+		Set(drone, "healthPointsTotal", 40);
+		Set(stats, "hitPoint", 40f);
+		Set(stats, "speed", 1f);
+		Level();
+		PlayerManager.Instance.PlayerInformation.WeaponUpgrade(5, 10);
+		EnemyManager.Instance.StartLevelSpawn();
+		var enemies = Spawned(3);
+		for (int i = 0; i < 3; i++)
+			Assert.True(Gaze(enemies[i].transform, () => Targeting.Instance.AllLockedEnemy.Count > i, 60));
+		Gauntlet(true, 0);
+		var gun = HandMapTargetListener.instance.HandControl;
+		Assert.True(Host.RunUntil(() => !gun.CanTarget(), 60));
+		Assert.True(Host.RunUntil(() => gun.CanTarget(), 120), string.Join("\n", Host.Logs));
+		Assert.Equal(120 - 5 * 10, enemies.Sum(e => e.HealthPoints));
 	}
 
 	[Fact]
@@ -534,6 +562,7 @@ public class CombatTests : EngineTest
 		Assert.True(Host.RunUntil(() => Token() != null, 100), string.Join("\n", Host.Logs));
 		Assert.True(Gaze(Token().transform, () => gm.AutoActivated, 200), string.Join("\n", Host.Logs));
 		Assert.Equal(WeaponType.AUTO, gun.Current);
+		Assert.True(gun.Auto.activeSelf);
 		Assert.Equal(1, WeaponManager.Instance.WeaponActivated[0]);
 		Assert.True(Get<GameObject>(HudScreen.instance, "weapon").activeSelf);
 		Assert.Equal(1, AchievementManager.Instance.AchievementsList.PlayerAchivements[8].Progression);
