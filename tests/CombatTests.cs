@@ -423,6 +423,20 @@ public class CombatTests : EngineTest
 		Assert.Equal(WeaponType.BEAM, HandMapTargetListener.instance.HandControl.Current);
 	}
 
+	// The beam switched on while the player looks at one of his own bases leaves it be.
+	[Fact]
+	public void G8_BeamSparesThePlayersOwnBase()
+	{
+		Level();
+		defense.gameObject.AddComponent<BoxCollider>();
+		int hits = 0;
+		defense.OnHit += () => hits++;
+		HandMapTargetListener.instance.ChangeWeapon(WeaponType.BEAM);
+		Host.RunSeconds(3);
+		Assert.True(gm.BeamActivated);
+		Assert.Equal(0, hits);
+	}
+
 	[Fact]
 	public void G9_GazeHeldOnAnEnemyLocksIt()
 	{

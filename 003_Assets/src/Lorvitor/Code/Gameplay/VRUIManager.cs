@@ -104,7 +104,7 @@ public class VRUIManager : AbstractScopedManager<VRUIManager>
 			else
 			{
 				var baseEnemy = hitEnemy.collider.GetComponentInParent<Base>();
-				if (baseEnemy)
+				if (baseEnemy && baseEnemy.IsEnemyBase)
 				{
 					baseEnemy.Hit(hitEnemy.point);
 					StartBeamActive(baseEnemy);
