@@ -586,6 +586,27 @@ public class CombatTests : EngineTest
 		Assert.Empty(((PowerUpSpawner)PowerupManager.Instance.PowerUpSpawner).Groups[1].Members);
 	}
 
+	// Three weapon stones, one quick to come back: each comes once before any comes again.
+	[Fact]
+	public void G12_WeaponStonesComeOnceEachACycle()
+	{
+		foreach (var id in new[] { "auto0", "super0", "black0" }) Set(powers[id], "isActivatable", true);
+		Set(powers["super0"], "afterFirstActivationSpawnTime", 0.5f);
+		Level();
+		var gun = HandMapTargetListener.instance.HandControl;
+		PowerupManager.Instance.StartPowerUpSpawn();
+		var order = new List<WeaponType>();
+		for (int i = 0; i < 6; i++)
+		{
+			Assert.True(Host.RunUntil(() => Token() != null, 600), string.Join("\n", Host.Logs));
+			Assert.True(Gaze(Token().transform, () => gun.Current != WeaponType.GUN, 300), string.Join("\n", Host.Logs));
+			order.Add(gun.Current);
+			Assert.True(Host.RunUntil(() => gun.Current == WeaponType.GUN, 300));
+		}
+		Assert.Equal(3, order.Take(3).Distinct().Count());
+		Assert.Equal(3, order.Skip(3).Distinct().Count());
+	}
+
 	[Fact]
 	public void G16_ShieldFromThePalmAbsorbsAHitAndRepairsWithEnergy()
 	{
