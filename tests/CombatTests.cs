@@ -423,6 +423,20 @@ public class CombatTests : EngineTest
 		Assert.Equal(WeaponType.BEAM, HandMapTargetListener.instance.HandControl.Current);
 	}
 
+	// The beam switched on while the player looks at one of his own bases leaves it be.
+	[Fact]
+	public void G8_BeamSparesThePlayersOwnBase()
+	{
+		Level();
+		defense.gameObject.AddComponent<BoxCollider>();
+		int hits = 0;
+		defense.OnHit += () => hits++;
+		HandMapTargetListener.instance.ChangeWeapon(WeaponType.BEAM);
+		Host.RunSeconds(3);
+		Assert.True(gm.BeamActivated);
+		Assert.Equal(0, hits);
+	}
+
 	[Fact]
 	public void G9_GazeHeldOnAnEnemyLocksIt()
 	{
@@ -431,6 +445,13 @@ public class CombatTests : EngineTest
 		EnemyManager.Instance.StartLevelSpawn();
 		var enemy = Spawned(1)[0];
 		var lockInfo = enemy.GetLockInfo();
+		Gaze(enemy.transform, () => false, 9);
+		Assert.False(lockInfo.IsLocked);
+		// Gaze moved onto a plain collider leaves the enemy, and its tracking starts again from nothing.
+		var wall = new GameObject("wall", typeof(BoxCollider));
+		wall.transform.position = new Vector3(-3, 0, 3);
+		Gaze(wall.transform, () => false, 12);
+		Assert.False(lockInfo.IsLocked);
 		Gaze(enemy.transform, () => false, 9);
 		Assert.False(lockInfo.IsLocked);
 		Assert.True(Gaze(enemy.transform, () => lockInfo.IsLocked, 30));
@@ -475,6 +496,27 @@ public class CombatTests : EngineTest
 		Assert.Empty(Targeting.Instance.AllLockedEnemy);
 		Assert.True(enemy.GetComponent<BoxCollider>().enabled);
 		Assert.True(Gaze(enemy.transform, () => lockInfo.IsLocked, 60));
+	}
+
+	// Five missiles on three locked enemies: two targets take two, one takes one.
+	[Fact]
+	public void G10_AVolleyFiresAllItsMissilesWhenTheyDoNotShareEvenly()
+	{
+		chunks[0] = 3;
+		Set(drone, "healthPointsTotal", 40);
+		Set(stats, "hitPoint", 40f);
+		Set(stats, "speed", 1f);
+		Level();
+		PlayerManager.Instance.PlayerInformation.WeaponUpgrade(5, 10);
+		EnemyManager.Instance.StartLevelSpawn();
+		var enemies = Spawned(3);
+		for (int i = 0; i < 3; i++)
+			Assert.True(Gaze(enemies[i].transform, () => Targeting.Instance.AllLockedEnemy.Count > i, 60));
+		Gauntlet(true, 0);
+		var gun = HandMapTargetListener.instance.HandControl;
+		Assert.True(Host.RunUntil(() => !gun.CanTarget(), 60));
+		Assert.True(Host.RunUntil(() => gun.CanTarget(), 120), string.Join("\n", Host.Logs));
+		Assert.Equal(120 - 5 * 10, enemies.Sum(e => e.HealthPoints));
 	}
 
 	[Fact]
@@ -534,6 +576,7 @@ public class CombatTests : EngineTest
 		Assert.True(Host.RunUntil(() => Token() != null, 100), string.Join("\n", Host.Logs));
 		Assert.True(Gaze(Token().transform, () => gm.AutoActivated, 200), string.Join("\n", Host.Logs));
 		Assert.Equal(WeaponType.AUTO, gun.Current);
+		Assert.True(gun.Auto.activeSelf);
 		Assert.Equal(1, WeaponManager.Instance.WeaponActivated[0]);
 		Assert.True(Get<GameObject>(HudScreen.instance, "weapon").activeSelf);
 		Assert.Equal(1, AchievementManager.Instance.AchievementsList.PlayerAchivements[8].Progression);
@@ -541,6 +584,27 @@ public class CombatTests : EngineTest
 		Assert.Equal(WeaponType.GUN, gun.Current);
 		Assert.True(gun.Gun.activeSelf);
 		Assert.Empty(((PowerUpSpawner)PowerupManager.Instance.PowerUpSpawner).Groups[1].Members);
+	}
+
+	// Three weapon stones, one quick to come back: each comes once before any comes again.
+	[Fact]
+	public void G12_WeaponStonesComeOnceEachACycle()
+	{
+		foreach (var id in new[] { "auto0", "super0", "black0" }) Set(powers[id], "isActivatable", true);
+		Set(powers["super0"], "afterFirstActivationSpawnTime", 0.5f);
+		Level();
+		var gun = HandMapTargetListener.instance.HandControl;
+		PowerupManager.Instance.StartPowerUpSpawn();
+		var order = new List<WeaponType>();
+		for (int i = 0; i < 6; i++)
+		{
+			Assert.True(Host.RunUntil(() => Token() != null, 600), string.Join("\n", Host.Logs));
+			Assert.True(Gaze(Token().transform, () => gun.Current != WeaponType.GUN, 300), string.Join("\n", Host.Logs));
+			order.Add(gun.Current);
+			Assert.True(Host.RunUntil(() => gun.Current == WeaponType.GUN, 300));
+		}
+		Assert.Equal(3, order.Take(3).Distinct().Count());
+		Assert.Equal(3, order.Skip(3).Distinct().Count());
 	}
 
 	[Fact]
