@@ -350,6 +350,18 @@ public class MenuFlowTests : MenuTest
 	}
 
 	[Fact]
+	public void M14_LabKeepsAMaxedOutItemFromUpgrading()
+	{
+		Game("\"lab\"", new PlayerData { numberCurency = 350, levelUpgrades = new[] { 1, 5, 1, 1 } });
+		var lab = Lab();
+		var upgrade = Get<UButton>(lab, "upgrade");
+		Tab(lab, "btnWeapon");
+		Assert.True(upgrade.interactable);
+		Tab(lab, "btnArmor");
+		Assert.False(upgrade.interactable);
+	}
+
+	[Fact]
 	public void M14_LabTutorialLeadsThroughTheTabsInOrderThenUpgrades()
 	{
 		Game(null, new PlayerData { numberCurency = 100 });

@@ -302,6 +302,7 @@ public class MenuTests : MenuTest
 		page = Wait<HelpContentScreen>();
 		Assert.Equal(terms + " *", Text(page, "descTextField") + Text(page, "descOverflowTextField"));
 		Assert.EndsWith("\n", Text(page, "descTextField"));
+		Assert.InRange(Text(page, "descTextField").Length, 16300, 16384);
 		Assert.NotEmpty(Text(page, "descOverflowTextField"));
 		page.BackPressed();
 		Wait<SettingsScreen>().OnHelpClicked();

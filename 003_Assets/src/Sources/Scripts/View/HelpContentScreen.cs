@@ -83,18 +83,18 @@ public class HelpContentScreen : View
                 int index = 0;
                 int totalLength = desc.Length;
                 int newlineIndex = 0;
-                while (index < totalLength && newlineIndex < 16384)
+                while (index < totalLength)
                 {
                     newlineIndex = desc.IndexOf("\n", index, totalLength - index);
-                    if (newlineIndex == -1)
+                    if (newlineIndex == -1 || newlineIndex >= 16384)
                         break;
 
                     index = newlineIndex + 1;
 
                 }
 
-                overflowDesc = newlineIndex > 0 ? desc.Substring(newlineIndex + 1, desc.Length - (newlineIndex + 1)) : desc.Substring(16384, desc.Length - 16384);
-                desc = newlineIndex > 0 ? desc.Substring(0, newlineIndex + 1) : desc.Substring(0, 16384);
+                overflowDesc = index > 0 ? desc.Substring(index, desc.Length - index) : desc.Substring(16384, desc.Length - 16384);
+                desc = index > 0 ? desc.Substring(0, index) : desc.Substring(0, 16384);
             }
 
             descTextField.text = desc;

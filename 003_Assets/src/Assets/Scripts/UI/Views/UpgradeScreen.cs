@@ -546,7 +546,7 @@ public class UpgradeScreen : View
     {
         yield return Yielders.WaitForSeconds(0.1f);
 
-        if (player.Currency < int.Parse(txtNumber.text) || (tutoStep != 0 && tutoStep != 10)) // prevent from buying if missing funds or during tutorial
+        if (maxOut.activeSelf || player.Currency < int.Parse(txtNumber.text) || (tutoStep != 0 && tutoStep != 10)) // prevent from buying if maxed out, missing funds or during tutorial
         {
             upgrade.interactable = false;
         }
