@@ -486,6 +486,26 @@ public class GameplayTests : EngineTest
 	}
 
 	[Fact]
+	public void G1_Level10TimesOutAgainAfterTryAgainAndOneGazeOnHelpQuitsOnce()
+	{
+		Level(10, g => g.IsVoiceOverEnabled = false);
+		Assert.True(RunTo(GameplayManager.EGameState.ScanSetupGauntlet), Logs);
+		See(HandMap);
+		Assert.True(RunTo(GameplayManager.EGameState.ScanSetupMarker), Logs);
+		var marker = Object.FindObjectOfType<InGameScanMarker>();
+		var option = Get<GameObject>(marker, "optionSelection").GetComponent<OptionSelectionPopUp>();
+		var timeUp = Get<GameObject>(marker, "tryAgain").GetComponent<TimeUpPopUp>();
+		Assert.True(Host.RunUntil(() => option.gameObject.activeSelf, 900), Logs);
+		Host.RunSeconds(2f);
+		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(option, "buttonGotIt"), () => !option.gameObject.activeSelf);
+		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(timeUp, "buttonRestart"), () => marker.gameObject.activeSelf);
+		Assert.True(Host.RunUntil(() => timeUp.gameObject.activeSelf, 900), Logs);
+		Host.RunSeconds(1f);
+		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(timeUp, "buttonHelp"), () => timeUp == null);
+		Assert.Single(Object.FindObjectsOfType<RemoveGogglePopup>());
+	}
+
+	[Fact]
 	public void G2_Level1TutorialGuidesLockFireShieldAndTwoWavesToTheResult()
 	{
 		var gameplay = Started(1);

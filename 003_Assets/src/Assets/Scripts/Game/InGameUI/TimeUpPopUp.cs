@@ -28,6 +28,8 @@ public class TimeUpPopUp : MonoBehaviour
     public void Restart()
     {
         Manager<GameManager>.Instance.PlayTapSound();
+        buttonRestart.OnDone -= Restart;
+        buttonHelp.OnDone -= Help;
         inGameScanMarker.SetActive(true);
         gameObject.SetActive(false);
         GameplayManager.Instance.SetReticleActive(false);
@@ -80,6 +82,7 @@ public class TimeUpPopUp : MonoBehaviour
         else
             txtDesc.text = textAim;
 
+        waitTimer = 0.2f;
         waitTimerStarted = true;
     }
 }
