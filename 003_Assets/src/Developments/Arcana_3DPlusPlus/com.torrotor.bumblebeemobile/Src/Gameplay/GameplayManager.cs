@@ -781,6 +781,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         while (needToActivateShield)
         {
             yield return PlayQuote(opTutorialActivateShielPath, lookAtPalmForShield, 1);
+            yield return null;
         }
     }
 
@@ -921,7 +922,10 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         {
             IAssetRequest<AudioItem> voice = Managers.AssetBundleManager.Instance.GetAsset<AudioItem>(voicePath);
             yield return voice;
-            playedVoices.Add(voicePath, voice);
+            if (playedVoices.ContainsKey(voicePath))
+                voice.Unload();
+            else
+                playedVoices.Add(voicePath, voice);
         }
     }
 
