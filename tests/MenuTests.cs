@@ -137,6 +137,29 @@ public class MenuTests : MenuTest
 	}
 
 	[Fact]
+	public void M2_SlotsAfterTheStartScreenLeaveNoMenuSceneUnderTheScan()
+	{
+		Menu();
+		Slots();
+		Home();
+		Views(typeof(StartingScreen));
+		HeroCore.SaveModule.GetGlobalSaveHandle().SaveTextFile("GlobalData", new GlobalData { hasSeenPromoScreen = true });
+		game.LoadGlobalData();
+		SceneManager.LoadScene("Empty");
+		game.ShowStartScreen();
+		Host.Step();
+		Assert.True(SceneManager.GetSceneByName("BumblebeeMenuScene").IsValid());
+		game.StartingExperienceSelection();
+		Get<List<ExperienceSelectionSlot>>(Wait<ExperienceSelection>(), "slotList")[1].OnSlotSelected();
+		Wait<HomeScreen>();
+		Host.RegisterScene("ScanGauntletScene", null);
+		game.ShowScanGauntlet(true);
+		Host.RunSeconds(0.5f);
+		Assert.True(SceneManager.GetSceneByName("ScanGauntletScene").IsValid());
+		Assert.False(SceneManager.GetSceneByName("BumblebeeMenuScene").IsValid());
+	}
+
+	[Fact]
 	public void M3_HomeShowsTheSlotCountsDownAndChoosesAMode()
 	{
 		Menu();

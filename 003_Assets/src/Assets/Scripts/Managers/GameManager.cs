@@ -411,6 +411,7 @@ public class GameManager : Manager<GameManager>
 
     public void ShowStartScreen(bool goBack = false)
     {
+        isMenuSceneLoaded = true;
         SceneManager.LoadScene("BumblebeeMenuScene", goBack ? LoadSceneMode.Single : LoadSceneMode.Additive);
 
         UIManager.ShowView<StartingScreen>(ViewLayers.Main);
