@@ -116,7 +116,7 @@ public class RolePlayDetectedScreen : UI.View
 	
 			if(Manager<GameManager>.Instance.IsVoiceOverEnabled)
 			{
-				AudioManager.Play(opGauntletVoice.Asset);
+				gauntletScanAudio = AudioManager.Play(opGauntletVoice.Asset);
 			}
 			yield return Yielders.WaitForSeconds(opGauntletVoice.Asset.subItems[0].audioClip.length - 1);
 		}

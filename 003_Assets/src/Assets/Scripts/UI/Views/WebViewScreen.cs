@@ -62,6 +62,7 @@ public class WebViewScreen : View
             UnityWebRequest www = UnityWebRequest.Get(filePath);
             yield return www.SendWebRequest();
             result = www.downloadHandler.text;
+            www.Dispose();
         }
         else
         {

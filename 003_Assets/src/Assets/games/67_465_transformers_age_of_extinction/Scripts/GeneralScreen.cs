@@ -26,6 +26,11 @@ public class GeneralScreen : MonoBehaviour
     public void Activate(string quote)
     {
         gameObject.SetActive(true);
+        for (int i = 0; i < portraits.Length; i++)
+        {
+            if (portraits[i] != null)
+                portraits[i].SetActive(false);
+        }
         quoteText.text = quote;
     }
 

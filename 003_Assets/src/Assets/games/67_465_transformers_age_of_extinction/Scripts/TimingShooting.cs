@@ -178,6 +178,14 @@ public abstract class TimingShooting : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        if (AbstractScopedManager<GameplayManager>.Instance != null)
+        {
+            AbstractScopedManager<GameplayManager>.Instance.OnGameOver -= Stop;
+        }
+    }
+
     /// <summary>
     /// On gun change activation resume time.
     /// </summary>

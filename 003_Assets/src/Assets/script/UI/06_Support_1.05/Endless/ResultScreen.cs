@@ -266,6 +266,8 @@ public class ResultScreen : MonoBehaviour {
     {
         totalCompleteCurency.text = Manager<PlayerManager>.Instance.Curency.ToString();
         completeCurency.text = HeroVisionCore.Engine.Manager.AbstractScopedManager<GameplayManager>.Instance.CurencyWon.ToString();
+        totalFailedCurency.text = totalOverCurency.text = totalCompleteCurency.text;
+        failedCurency.text = overCurency.text = completeCurency.text;
 	}
 
 	private int RewardCalcul()

@@ -60,9 +60,8 @@ public class HomeMenuManager : AbstractScopedManager<HomeMenuManager>
         }
 
         var audio = Managers.AssetBundleManager.Instance.GetAsset<AudioItem>(audioPath);
-        yield return audio;
-        
         preloadedAudioItems.Add(audioPath, audio);
+        yield return audio;
     }
 
     public IAssetRequest<AudioItem> GetPreloadedAudio(AssetPath audioPath)
