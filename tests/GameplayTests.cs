@@ -517,8 +517,12 @@ public class GameplayTests : EngineTest
 		Assert.True(Host.RunUntil(() => HandMapTargetListener.instance.canLockOn, 300));
 		drone.GetComponent<LockInfo>().SetLocked();
 		Assert.True(Host.RunUntil(() => gameplay.CurrentTutorialStep == 5, 300), Logs);
+		var shield = gameplay.PlayedVoices[Path("GameplayManager.opTutorialActivateShielPath")].Asset;
+		shield.pickMode = AudioPickSubItemMode.Sequence;
+		shield.subItems = new[] { shield.subItems[0], Voice("shield", 1f).subItems[0] };
 		KillDrones();
 		Assert.True(Host.RunUntil(() => gameplay.CurrentTutorialStep == 7 && PalmMapTargetListener.instance.canUseShield, 1000), Logs);
+		Assert.True(System.Threading.Tasks.Task.Run(() => Host.RunSeconds(1.5f)).Wait(60000), "the shield step froze");
 		See(PalmMap);
 		Assert.True(Host.RunUntil(() => PalmMapTargetListener.instance.IsShieldActive, 100), Logs);
 		Assert.True(KillUntil(() => gameplay.CurrentTutorialStep == 8), Logs);
