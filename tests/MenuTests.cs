@@ -97,7 +97,7 @@ public class MenuTests : MenuTest
 		Menu();
 		Slots();
 		Home();
-		Save(1, new GameplayData { currentLevel = 4, difficulty = GameManager.Difficulty.MEDIUM }, "GameplayData");
+		Save(1, new GameplayData { currentLevel = 4, difficulty = GameManager.Difficulty.MEDIUM, WeaponActivated = new List<int> { 1, 0, 0, 0, 0, 0 } }, "GameplayData");
 		Save(1, new PlayerData { numberCurency = 120 }, "PlayerData");
 		Save(1, new SettingsData { voiceOverOff = true, handSide = GameManager.HandSide.LEFT }, "SettingsData");
 		Save(2, new PlayerData { numberCurency = 7 }, "PlayerData");
@@ -134,6 +134,13 @@ public class MenuTests : MenuTest
 		Assert.Equal(120, PlayerManager.Instance.Curency);
 		Assert.NotNull(AchievementManager.Instance.AchievementsList);
 		Assert.Equal("120", Text(home, "curency"));
+		Assert.Equal(1, WeaponManager.Instance.WeaponActivated[0]);
+
+		game.StartingExperienceSelection();
+		Get<List<ExperienceSelectionSlot>>(Wait<ExperienceSelection>(), "slotList")[2].OnSlotSelected();
+		Wait<HomeScreen>();
+		Assert.Equal(slots[2], game.ProgressionId);
+		Assert.Equal(new[] { 0, 0, 0, 0, 0, 0 }, WeaponManager.Instance.WeaponActivated);
 	}
 
 	[Fact]

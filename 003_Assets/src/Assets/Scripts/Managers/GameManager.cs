@@ -732,6 +732,8 @@ public class GameManager : Manager<GameManager>
             difficulty = Difficulty.NORMAL;
             EndlessModeUnlocked = false;
             HighScore = 0;
+            for (int i = 0; i < WeaponManager.Instance.WeaponActivated.Count; i++)
+                WeaponManager.Instance.WeaponActivated[i] = 0;
         }
     }
 
