@@ -486,6 +486,26 @@ public class GameplayTests : EngineTest
 	}
 
 	[Fact]
+	public void G1_Level10TimesOutAgainAfterTryAgainAndOneGazeOnHelpQuitsOnce()
+	{
+		Level(10, g => g.IsVoiceOverEnabled = false);
+		Assert.True(RunTo(GameplayManager.EGameState.ScanSetupGauntlet), Logs);
+		See(HandMap);
+		Assert.True(RunTo(GameplayManager.EGameState.ScanSetupMarker), Logs);
+		var marker = Object.FindObjectOfType<InGameScanMarker>();
+		var option = Get<GameObject>(marker, "optionSelection").GetComponent<OptionSelectionPopUp>();
+		var timeUp = Get<GameObject>(marker, "tryAgain").GetComponent<TimeUpPopUp>();
+		Assert.True(Host.RunUntil(() => option.gameObject.activeSelf, 900), Logs);
+		Host.RunSeconds(2f);
+		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(option, "buttonGotIt"), () => !option.gameObject.activeSelf);
+		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(timeUp, "buttonRestart"), () => marker.gameObject.activeSelf);
+		Assert.True(Host.RunUntil(() => timeUp.gameObject.activeSelf, 900), Logs);
+		Host.RunSeconds(1f);
+		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(timeUp, "buttonHelp"), () => timeUp == null);
+		Assert.Single(Object.FindObjectsOfType<RemoveGogglePopup>());
+	}
+
+	[Fact]
 	public void G2_Level1TutorialGuidesLockFireShieldAndTwoWavesToTheResult()
 	{
 		var gameplay = Started(1);
@@ -497,8 +517,12 @@ public class GameplayTests : EngineTest
 		Assert.True(Host.RunUntil(() => HandMapTargetListener.instance.canLockOn, 300));
 		drone.GetComponent<LockInfo>().SetLocked();
 		Assert.True(Host.RunUntil(() => gameplay.CurrentTutorialStep == 5, 300), Logs);
+		var shield = gameplay.PlayedVoices[Path("GameplayManager.opTutorialActivateShielPath")].Asset;
+		shield.pickMode = AudioPickSubItemMode.Sequence;
+		shield.subItems = new[] { shield.subItems[0], Voice("shield", 1f).subItems[0] };
 		KillDrones();
 		Assert.True(Host.RunUntil(() => gameplay.CurrentTutorialStep == 7 && PalmMapTargetListener.instance.canUseShield, 1000), Logs);
+		Assert.True(System.Threading.Tasks.Task.Run(() => Host.RunSeconds(1.5f)).Wait(60000), "the shield step froze");
 		See(PalmMap);
 		Assert.True(Host.RunUntil(() => PalmMapTargetListener.instance.IsShieldActive, 100), Logs);
 		Assert.True(KillUntil(() => gameplay.CurrentTutorialStep == 8), Logs);

@@ -97,7 +97,7 @@ public class MenuTests : MenuTest
 		Menu();
 		Slots();
 		Home();
-		Save(1, new GameplayData { currentLevel = 4, difficulty = GameManager.Difficulty.MEDIUM }, "GameplayData");
+		Save(1, new GameplayData { currentLevel = 4, difficulty = GameManager.Difficulty.MEDIUM, WeaponActivated = new List<int> { 1, 0, 0, 0, 0, 0 } }, "GameplayData");
 		Save(1, new PlayerData { numberCurency = 120 }, "PlayerData");
 		Save(1, new SettingsData { voiceOverOff = true, handSide = GameManager.HandSide.LEFT }, "SettingsData");
 		Save(2, new PlayerData { numberCurency = 7 }, "PlayerData");
@@ -134,6 +134,36 @@ public class MenuTests : MenuTest
 		Assert.Equal(120, PlayerManager.Instance.Curency);
 		Assert.NotNull(AchievementManager.Instance.AchievementsList);
 		Assert.Equal("120", Text(home, "curency"));
+		Assert.Equal(1, WeaponManager.Instance.WeaponActivated[0]);
+
+		game.StartingExperienceSelection();
+		Get<List<ExperienceSelectionSlot>>(Wait<ExperienceSelection>(), "slotList")[2].OnSlotSelected();
+		Wait<HomeScreen>();
+		Assert.Equal(slots[2], game.ProgressionId);
+		Assert.Equal(new[] { 0, 0, 0, 0, 0, 0 }, WeaponManager.Instance.WeaponActivated);
+	}
+
+	[Fact]
+	public void M2_SlotsAfterTheStartScreenLeaveNoMenuSceneUnderTheScan()
+	{
+		Menu();
+		Slots();
+		Home();
+		Views(typeof(StartingScreen));
+		HeroCore.SaveModule.GetGlobalSaveHandle().SaveTextFile("GlobalData", new GlobalData { hasSeenPromoScreen = true });
+		game.LoadGlobalData();
+		SceneManager.LoadScene("Empty");
+		game.ShowStartScreen();
+		Host.Step();
+		Assert.True(SceneManager.GetSceneByName("BumblebeeMenuScene").IsValid());
+		game.StartingExperienceSelection();
+		Get<List<ExperienceSelectionSlot>>(Wait<ExperienceSelection>(), "slotList")[1].OnSlotSelected();
+		Wait<HomeScreen>();
+		Host.RegisterScene("ScanGauntletScene", null);
+		game.ShowScanGauntlet(true);
+		Host.RunSeconds(0.5f);
+		Assert.True(SceneManager.GetSceneByName("ScanGauntletScene").IsValid());
+		Assert.False(SceneManager.GetSceneByName("BumblebeeMenuScene").IsValid());
 	}
 
 	[Fact]
@@ -302,6 +332,7 @@ public class MenuTests : MenuTest
 		page = Wait<HelpContentScreen>();
 		Assert.Equal(terms + " *", Text(page, "descTextField") + Text(page, "descOverflowTextField"));
 		Assert.EndsWith("\n", Text(page, "descTextField"));
+		Assert.InRange(Text(page, "descTextField").Length, 16300, 16384);
 		Assert.NotEmpty(Text(page, "descOverflowTextField"));
 		page.BackPressed();
 		Wait<SettingsScreen>().OnHelpClicked();

@@ -411,6 +411,7 @@ public class GameManager : Manager<GameManager>
 
     public void ShowStartScreen(bool goBack = false)
     {
+        isMenuSceneLoaded = true;
         SceneManager.LoadScene("BumblebeeMenuScene", goBack ? LoadSceneMode.Single : LoadSceneMode.Additive);
 
         UIManager.ShowView<StartingScreen>(ViewLayers.Main);
@@ -731,6 +732,8 @@ public class GameManager : Manager<GameManager>
             difficulty = Difficulty.NORMAL;
             EndlessModeUnlocked = false;
             HighScore = 0;
+            for (int i = 0; i < WeaponManager.Instance.WeaponActivated.Count; i++)
+                WeaponManager.Instance.WeaponActivated[i] = 0;
         }
     }
 
