@@ -357,6 +357,12 @@ public class CombatTests : EngineTest
 		Level();
 		EnemyManager.Instance.StartLevelSpawn();
 		var enemy = Spawned(1)[0];
+		Host.Step();
+		EnemyManager.Instance.PauseTween(true); // the game pauses: the drone holds its place on its path
+		var held = enemy.transform.position;
+		Host.RunSeconds(0.5f);
+		Assert.Equal(held, enemy.transform.position);
+		EnemyManager.Instance.PauseTween(false);
 		bool destroyed = false;
 		enemy.onDestroyed += () => destroyed = true;
 		Assert.True(Host.RunUntil(() => player.HealthPoints < 100, 600), string.Join("\n", Host.Logs));

@@ -163,7 +163,7 @@ namespace DG.Tweening
 			int n = 0;
 			foreach (var t in tweens.ToArray())
 			{
-				if (t != targetOrId && !Equals(t.target, targetOrId) && !Equals(t.id, targetOrId)) continue;
+				if (!Equals(t.target, targetOrId) && !Equals(t.id, targetOrId)) continue;
 				action(t);
 				n++;
 			}
