@@ -454,16 +454,23 @@ public class GameplayTests : EngineTest
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<DefensePointDamageState>()?.gameObject.activeInHierarchy == true, 300), Logs);
 	}
 
-	[Fact]
-	public void G1_NoBaseMarkerTimesOutToPopupsThenTryAgainFallsBackToSimulation()
+	// From the gauntlet scan to the base-marker scan, with the marker scan's two popups.
+	(InGameScanMarker, OptionSelectionPopUp, TimeUpPopUp) ScanMarkerPopups()
 	{
-		var gameplay = Level(3, g => g.IsVoiceOverEnabled = false);
 		Assert.True(RunTo(GameplayManager.EGameState.ScanSetupGauntlet), Logs);
 		See(HandMap);
 		Assert.True(RunTo(GameplayManager.EGameState.ScanSetupMarker), Logs);
 		var marker = Object.FindObjectOfType<InGameScanMarker>();
 		var option = Get<GameObject>(marker, "optionSelection").GetComponent<OptionSelectionPopUp>();
 		var timeUp = Get<GameObject>(marker, "tryAgain").GetComponent<TimeUpPopUp>();
+		return (marker, option, timeUp);
+	}
+
+	[Fact]
+	public void G1_NoBaseMarkerTimesOutToPopupsThenTryAgainFallsBackToSimulation()
+	{
+		var gameplay = Level(3, g => g.IsVoiceOverEnabled = false);
+		var (marker, option, timeUp) = ScanMarkerPopups();
 		Host.RunSeconds(19f);
 		Assert.False(option.gameObject.activeSelf);
 		Assert.True(Host.RunUntil(() => option.gameObject.activeSelf, 60), Logs);
@@ -489,12 +496,7 @@ public class GameplayTests : EngineTest
 	public void G1_Level10TimesOutAgainAfterTryAgainAndOneGazeOnHelpQuitsOnce()
 	{
 		Level(10, g => g.IsVoiceOverEnabled = false);
-		Assert.True(RunTo(GameplayManager.EGameState.ScanSetupGauntlet), Logs);
-		See(HandMap);
-		Assert.True(RunTo(GameplayManager.EGameState.ScanSetupMarker), Logs);
-		var marker = Object.FindObjectOfType<InGameScanMarker>();
-		var option = Get<GameObject>(marker, "optionSelection").GetComponent<OptionSelectionPopUp>();
-		var timeUp = Get<GameObject>(marker, "tryAgain").GetComponent<TimeUpPopUp>();
+		var (marker, option, timeUp) = ScanMarkerPopups();
 		Assert.True(Host.RunUntil(() => option.gameObject.activeSelf, 900), Logs);
 		Host.RunSeconds(2f);
 		Gaze(Get<HeroVisionCore.Engine.Targetable.TargetableButton>(option, "buttonGotIt"), () => !option.gameObject.activeSelf);
