@@ -1,4 +1,4 @@
-// Issue 3: the updater (L2), the persistent bundle mirror (L5) and loading from bundles (L6), on bundles that the tests
+// The updater (L2), the persistent bundle mirror (L5) and loading from bundles (L6), on bundles that the tests
 // build with the stand-in's writer and serve from a temp folder on 127.0.0.1.
 using System;
 using System.Collections;
