@@ -61,7 +61,7 @@ public class LaunchTests : EngineTest
 
 		var ui = Host.Prefab<UIManager>();
 		Set(ui, "cameraPrefab", null);
-		var managers = new Component[] { ui, Host.Prefab<PlayerManager>(), Host.Prefab<TutorialManager>(), Host.Prefab<AchievementManager>() };
+		var managers = new Component[] { ui, Host.Prefab<PlayerManager>(), Host.Prefab<TutorialManager>(), Host.Prefab<AchievementManager>(), Host.Prefab<WeaponManager>() };
 		Host.RegisterScene("Main", () =>
 		{
 			new GameObject("GameManager", typeof(GameManager), typeof(AnalyticManager));
