@@ -21,14 +21,13 @@ namespace Torrotor.Framework.AssetBundle
         {
             log = new Logger(logger, logLevel);
             StartCoroutine                    = a => coroutineRunner(a);
-            var platform                      = Application.platform;
-            var platformName                  = PlatformNameUtil.GetPlatformForAssetBundles(platform);
+            var platformName                  = PlatformNameUtil.GetPlatformForAssetBundles(Application.platform);
             SourceUrl         = baseUrl.Combine(platformName);
-            PersistentUrl = new DirectoryInfo(Path.Combine(Application.persistentDataPath, "AssetBundles"));
+            PersistentRoot = new DirectoryInfo(Path.Combine(Application.persistentDataPath, "AssetBundles"));
             if (addPlatformToDestinationPath)
-                PersistentPath = PersistentUrl.CreateSubdirectory(platformName);
+                PersistentPath = PersistentRoot.CreateSubdirectory(platformName);
             else
-                PersistentPath = PersistentUrl;
+                PersistentPath = PersistentRoot;
             
             persistentPathFullName = PersistentPath.FullName;
             
@@ -38,7 +37,7 @@ namespace Torrotor.Framework.AssetBundle
         }
 
         public DirectoryInfo PersistentPath { get; private set; }
-        public DirectoryInfo PersistentUrl { get; private set; }
+        public DirectoryInfo PersistentRoot { get; private set; }
 
 
         public ISyncLocalFilesRequest SyncLocalFiles(IAssetBundleVersion version, string gameVersion, int maxRetryAttempt, bool checkFileIntegrity,  Predicate<string> fileFilterPredicate = null)
@@ -180,8 +179,8 @@ namespace Torrotor.Framework.AssetBundle
 
             public IEnumerator Fetch(int maxRetryAttempt, string fileName)
             {
-                var versioningFile    = new FileInfo(Path.Combine(persistentPathFullName, fileName));
-                var downloadProcess = new DownloadProcess(new []{new DownloadFileMetadata(sourceUrl.Combine(fileName), versioningFile)}, maxRetryAttempt);
+                var destination       = new FileInfo(Path.Combine(persistentPathFullName, fileName));
+                var downloadProcess = new DownloadProcess(new []{new DownloadFileMetadata(sourceUrl.Combine(fileName), destination)}, maxRetryAttempt);
                 
                 yield return downloadProcess;
 
@@ -405,12 +404,12 @@ namespace Torrotor.Framework.AssetBundle
             private InternalDownloadReport              downloadReport;
             private         int                         fileCount;
 
-            public DownloadProcess(IEnumerable<DownloadFileMetadata> fileInfos, int maxRetry)
+            public DownloadProcess(IEnumerable<DownloadFileMetadata> files, int maxRetry)
             {
                 this.maxRetry = maxRetry;
                 fileDownloadStatus = new List<FileDownloadStatus>();
                 indexes          = new List<int>();
-                process          = BeginDownload(fileInfos);
+                process          = BeginDownload(files);
             }
 
             private Func<bool> BeginDownload(IEnumerable<DownloadFileMetadata> files)
@@ -476,14 +475,13 @@ namespace Torrotor.Framework.AssetBundle
                 var progress      = fileCount == 0 ? 0 : (currentProgress + (fileCount - pendingItems)) / fileCount;
                 OnProgress(progress);
 
-                var process = pendingItems == 0;
-                if (process)
+                var done = pendingItems == 0;
+                if (done)
                 {
                     downloadReport = new InternalDownloadReport(fileDownloadStatus.Where(a => a.Success == false).Select(a => a.Error).ToArray());
                 }
 
-                var hasNext = !process;
-                return hasNext ;
+                return !done;
             }
 
             private sealed class FileDownloadStatus : IDisposable
