@@ -16,9 +16,9 @@ namespace HeroVisionCore.Engine.Achievement
         
         public AchievementProgression[] PlayerAchievements => playerAchievements;
 
-        public void InitAchievement(AchievementProgression[] init)
+        public void InitAchievement(AchievementProgression[] achievements)
         {
-            this.playerAchievements = init;
+            this.playerAchievements = achievements;
         }
     }
 }

@@ -144,8 +144,8 @@ namespace HeroVisionCore.Engine.Enemy
 			}
 			else if (isEndless)
 			{
-				int rand = UnityEngine.Random.Range(0, this.maxlevel);
-				EnemyId enemyId = spawnOrder[rand];
+				int enemyIndex = UnityEngine.Random.Range(0, this.maxlevel);
+				EnemyId enemyId = spawnOrder[enemyIndex];
 			
 				EnemyTemplate template = enemyModule.GetEnemyTemplate(enemyId);
 			

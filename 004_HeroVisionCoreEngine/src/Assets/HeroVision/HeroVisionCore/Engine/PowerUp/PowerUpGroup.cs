@@ -23,9 +23,9 @@ namespace HeroVisionCore.Engine.PowerUp
 		public virtual void SetMembers(IEnumerable<IPowerUp> powerUps)
 		{
             Debug.Log( "powerUp = " +powerUps.ToArray().Length + groupId );
-            var temp = powerUps.Select(a => new PowerUpInstance(a, false)).ToArray();
-            Debug.Log("Temp = " + temp.ToArray().Length + groupId);
-            members = temp.ToArray();
+            var instances = powerUps.Select(a => new PowerUpInstance(a, false)).ToArray();
+            Debug.Log("instances = " + instances.Length + groupId);
+            members = instances;
 		}
 
 		public virtual bool TrySpawn(float deltaTime, bool isEndless)
