@@ -7,7 +7,7 @@ namespace HeroVisionCore.Engine.Progression
 	{
 	    private readonly ProgressionModuleConfig config;
 
-		private const string ProgressionFileName = "progression";
+		private const string ProgressionIdPrefix = "progression";
 
 		private ISaveModule saveModule;
 		private Dictionary<ProgressionId, ISaveHandle> saveHandles;
@@ -44,7 +44,7 @@ namespace HeroVisionCore.Engine.Progression
 			AllProgressionIds = new ProgressionId[MaxProgressionCount];
 			for (var i = 0; i < MaxProgressionCount; ++i)
 			{
-                var progressionId = new ProgressionId(ProgressionFileName + i);
+                var progressionId = new ProgressionId(ProgressionIdPrefix + i);
                 AllProgressionIds[i] = progressionId;
 			    var saveHandle = saveModule.GetSubSaveHandle(new SaveId(progressionId.Hash.ToString()));
 				saveHandles.Add(progressionId, saveHandle);
