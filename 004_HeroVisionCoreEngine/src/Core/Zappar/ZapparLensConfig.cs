@@ -14,8 +14,6 @@ namespace HeroVisionCore.Engine.Zappar
 		[SerializeField] private float distortionK1 = 0.33f;
 		[SerializeField] private float distortionK2 = 0.3f;
 
-		private IZapparLensConfig _zapparLensConfigImplementation;
-
 		#region IZapparLensConfig Implementation
 		public float InterLensDistance
 		{
