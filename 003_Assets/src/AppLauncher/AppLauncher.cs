@@ -314,9 +314,9 @@ public class AppLauncher : MonoBehaviour
         }
         else
         {
-            var splashScreenInstance = Instantiate(splashScreen);
-            DontDestroyOnLoad(splashScreenInstance);
-            this.splashScreenInstance = splashScreenInstance.GetComponent<SplashScreen>();
+            var splashScreenObject = Instantiate(splashScreen);
+            DontDestroyOnLoad(splashScreenObject);
+            this.splashScreenInstance = splashScreenObject.GetComponent<SplashScreen>();
 
             Preference.OnProfileLoaded += ProfileLoaded;
             Preference.Load("0000"); // wait quickly to now if profile exist

@@ -71,7 +71,7 @@ public class DevConsole : MonoBehaviour
             StartClick(selectedServer, selectedEnvironment, gameVersionField.text, assetBundleVersionField.text);
         }
 
-        void OnSceneLoaded(Scene arg0, LoadSceneMode mode)
+        void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {
             SceneManager.sceneLoaded -= OnSceneLoaded;
             Destroy(gameObject);
