@@ -70,9 +70,9 @@ namespace UI
         {
             get
             {
-                Transform child;
-                layers.TryGetValue( ViewLayers.Modal, out child );
-                return child.childCount > 0;
+                Transform layer;
+                layers.TryGetValue( ViewLayers.Modal, out layer );
+                return layer.childCount > 0;
             }
         }
 
@@ -80,9 +80,9 @@ namespace UI
         {
             get
             {
-                Transform child;
-                layers.TryGetValue( ViewLayers.Prompt, out child );
-                return child.childCount > 0;
+                Transform layer;
+                layers.TryGetValue( ViewLayers.Prompt, out layer );
+                return layer.childCount > 0;
             }
         }
 
@@ -164,8 +164,7 @@ namespace UI
         {
             var type = typeof(T);
             var path = "UI/" + type.Name + "/" + type.Name;
-            var request = Resources.Load(path, typeof(GameObject)) as GameObject;
-            var visual = request;
+            var visual = Resources.Load(path, typeof(GameObject)) as GameObject;
             var canvasGroup = visual.GetComponent<CanvasGroup>();
             var initialAlpha = canvasGroup.alpha;
             canvasGroup.alpha = 0;
@@ -178,8 +177,7 @@ namespace UI
         {
             var type = typeof(T);
             var path = "UI/" + type.Name + "/" + type.Name;
-            var request = Resources.Load(path, typeof(GameObject)) as GameObject;
-            var visual = request;
+            var visual = Resources.Load(path, typeof(GameObject)) as GameObject;
             var pool = ObjectPoolController.GetPool(visual.GetComponent<PoolableObject>());
             pool.Dispose();
         }
