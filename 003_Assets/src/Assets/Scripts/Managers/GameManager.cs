@@ -161,10 +161,10 @@ public class GameManager : Manager<GameManager>
         {
             var currentTime = DateTime.Now;
             var initTimeLock = new DateTime(globalData.lockedTime);
-            var tillTimeLock = currentTime.Subtract(initTimeLock);
+            var timeSinceLock = currentTime.Subtract(initTimeLock);
 
             //6 hours
-            if (tillTimeLock.TotalHours < 6f)
+            if (timeSinceLock.TotalHours < 6f)
             {
                 GenericPopupInfo info = new GenericPopupInfo();
                 info.reason = REASON_POPUP.TRY_AGAIN;
@@ -373,9 +373,8 @@ public class GameManager : Manager<GameManager>
     public void IsAirPlaneMode()
     {
         bool isOnline;
-        var reachability = Application.internetReachability;
 
-        switch (reachability)
+        switch (Application.internetReachability)
         {
             case NetworkReachability.NotReachable:
                 isOnline = false;
@@ -711,7 +710,7 @@ public class GameManager : Manager<GameManager>
     {
         var settingsData = Load<SettingsData>("SettingsData") ?? new SettingsData();
         IsVoiceOverEnabled = !settingsData.voiceOverOff;
-        GloveSide = (HandSide)settingsData.handSide;
+        GloveSide = settingsData.handSide;
     }
 
     private void LoadGameplayData()

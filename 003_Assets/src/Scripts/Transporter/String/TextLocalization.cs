@@ -17,7 +17,7 @@ namespace UI
         [Inspector.Inspect]
         public void Localize()
         {
-            TextMeshProUGUI tmpComponent = GetComponent<TextMeshProUGUI>() as TextMeshProUGUI;
+            TextMeshProUGUI tmpComponent = GetComponent<TextMeshProUGUI>();
 
             tmpComponent.text = text;
         }
