@@ -202,13 +202,13 @@ namespace Localization
 
         private static void Load()
         {
-            AndroidJavaObject jo = new AndroidJavaClass("java/util/Locale").CallStatic<AndroidJavaObject>("getDefault");
-            var language = jo.Call<string>("getLanguage");
-            language = language ?? DEFAULT_LANGUAGE;
-            var lang = language.Length <= 2 ? conversionTable.FirstOrDefault(x => x.Value == language).Key : language;
+            AndroidJavaObject locale = new AndroidJavaClass("java/util/Locale").CallStatic<AndroidJavaObject>("getDefault");
+            var languageCode = locale.Call<string>("getLanguage");
+            languageCode = languageCode ?? DEFAULT_LANGUAGE;
+            var languageName = languageCode.Length <= 2 ? conversionTable.FirstOrDefault(x => x.Value == languageCode).Key : languageCode;
             try
             {
-                CurrentSystemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), lang, true);
+                CurrentSystemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), languageName, true);
             }
             catch (ArgumentException)
             {
@@ -217,20 +217,20 @@ namespace Localization
 
             if (Preference.ActiveProfile.HasKey(LocalizationManager.KEY))
             {
-                language = Preference.ActiveProfile.GetValue<string>(KEY);
+                languageCode = Preference.ActiveProfile.GetValue<string>(KEY);
 
-                var tmp_keyFromPref = Preference.ActiveProfile.GetValue<string>(TMP_KEY);
-                SystemLanguage output;
-                EnumUtility.TryParse(tmp_keyFromPref, false, out output);
-                TMP_Settings.CurrentSystemLanguage = output;
+                var savedTmpLanguage = Preference.ActiveProfile.GetValue<string>(TMP_KEY);
+                SystemLanguage tmpLanguage;
+                EnumUtility.TryParse(savedTmpLanguage, false, out tmpLanguage);
+                TMP_Settings.CurrentSystemLanguage = tmpLanguage;
             }
             // Check chinese
-            else if (language == "zh")
+            else if (languageCode == "zh")
             {
                 TMP_Settings.CurrentSystemLanguage = SystemLanguage.Chinese;
             }
 
-            Load(language);
+            Load(languageCode);
             SaveLocale();
         }
 
