@@ -110,8 +110,8 @@ public class AchievementManager : Manager<AchievementManager>
 
 	public AchievementProgression[] AchievementSort()
 	{
-		var tmp = achievementsList.PlayerAchivements;
-		List<AchievementProgression> list = tmp.ToList<AchievementProgression>();
+		var achievements = achievementsList.PlayerAchivements;
+		List<AchievementProgression> list = achievements.ToList<AchievementProgression>();
 
 		int j = 0;
 
@@ -129,8 +129,8 @@ public class AchievementManager : Manager<AchievementManager>
 			}
 		}
 
-		tmp = list.ToArray();
+		achievements = list.ToArray();
 
-		return tmp;
+		return achievements;
 	}
 } 

@@ -33,11 +33,11 @@ public class AnalyticManager : Manager<AnalyticManager>
 	}
 
 	//Global Event with custom parameter
-	public void AnalyticEvent(string events, string attribute, string value)
+	public void AnalyticEvent(string eventName, string attribute, string value)
 	{
-		Dictionary<string, string> atributes = new Dictionary<string, string>();
-		atributes.Add(attribute, value);
+		Dictionary<string, string> attributes = new Dictionary<string, string>();
+		attributes.Add(attribute, value);
 		
-		tagEventWithAttributes(events, atributes);
+		tagEventWithAttributes(eventName, attributes);
 	}
 }
