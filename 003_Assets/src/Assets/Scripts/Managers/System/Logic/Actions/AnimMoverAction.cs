@@ -21,21 +21,21 @@ namespace Logic
         public override void Enable()
         {
             this.time = 0f;
-            float t1 = this.xPosition.keys[this.xPosition.keys.Length - 1].time;
-            float t2 = this.yPosition.keys[this.yPosition.keys.Length - 1].time;
-            float t3 = this.zPosition.keys[this.zPosition.keys.Length - 1].time;
+            float xEndTime = this.xPosition.keys[this.xPosition.keys.Length - 1].time;
+            float yEndTime = this.yPosition.keys[this.yPosition.keys.Length - 1].time;
+            float zEndTime = this.zPosition.keys[this.zPosition.keys.Length - 1].time;
 
-            if (t1 >= t2 && t1 >= t3)
+            if (xEndTime >= yEndTime && xEndTime >= zEndTime)
             {
-                this.maxTime = t1;
+                this.maxTime = xEndTime;
             }
-            else if (t2 >= t1 && t2 >= t3)
+            else if (yEndTime >= xEndTime && yEndTime >= zEndTime)
             {
-                this.maxTime = t2;
+                this.maxTime = yEndTime;
             }
             else
             {
-                this.maxTime = t3;
+                this.maxTime = zEndTime;
             }
 
             if (target == null)

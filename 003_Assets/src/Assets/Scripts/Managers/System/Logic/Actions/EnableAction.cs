@@ -35,8 +35,8 @@ namespace Logic
                 var types = assembly.GetTypes();
                 foreach (var type in types)
                 {
-                    var hasProperty = type.GetProperty("enabled");
-                    if (typeof(Component).IsAssignableFrom(type) && type != typeof(Component) && !type.IsAbstract && hasProperty != null)
+                    var enabledProperty = type.GetProperty("enabled");
+                    if (typeof(Component).IsAssignableFrom(type) && type != typeof(Component) && !type.IsAbstract && enabledProperty != null)
                     {
                         output.Add(type);
                     }
