@@ -269,28 +269,28 @@ public class HandMapTargetListener : MapTargetListener
         if (this.handControl != null && !handControl.keyboardActivated)
         {
             this.handControl.currentlySeen = false;
-            float num = (trackingLostDelay - this.trackingLostTimer) / this.trackingLostDelay;
-            float num2 = 0f;
-            Vector3 vector = this.handControl.lastPosition + 4f *
+            float progress = (trackingLostDelay - this.trackingLostTimer) / this.trackingLostDelay;
+            float alpha = 0f;
+            Vector3 expectedPosition = this.handControl.lastPosition + 4f *
                 (this.handControl.beforeLastPosition - this.handControl.lastPosition);
-            Vector3 vector2 = this.GameCamera.WorldToScreenPoint(vector);
-            Rect rect = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
-            if (Vector3.Dot(this.GameCamera.transform.forward, vector - this.GameCamera.transform.position) < 0f ||
-                !rect.Contains(vector2))
+            Vector3 screenPoint = this.GameCamera.WorldToScreenPoint(expectedPosition);
+            Rect rect = new Rect(0f, 0f, Screen.width, Screen.height);
+            if (Vector3.Dot(this.GameCamera.transform.forward, expectedPosition - this.GameCamera.transform.position) < 0f ||
+                !rect.Contains(screenPoint))
             {
-                num2 = 0f;
+                alpha = 0f;
             }
-            else if (num < 0.3f)
+            else if (progress < 0.3f)
             {
-                num2 = 1f;
+                alpha = 1f;
             }
             else
             {
-                num = (trackingLostDelay - this.trackingLostTimer - 0.3f * this.trackingLostDelay) /
+                progress = (trackingLostDelay - this.trackingLostTimer - 0.3f * this.trackingLostDelay) /
                     (this.trackingLostDelay * 0.7f);
-                num2 = 1f - num;
+                alpha = 1f - progress;
             }
-            this.handControl.currentWeaponMaterial.SetFloat(BumblebeeGun.alphaId, num2);
+            this.handControl.currentWeaponMaterial.SetFloat(BumblebeeGun.alphaId, alpha);
 
             if (!HandControl.enableStabilizeStuff)
                 HandControl.currentWeaponMaterial.SetFloat(BumblebeeGun.alphaId, 1f);
@@ -447,16 +447,16 @@ public class HandMapTargetListener : MapTargetListener
     private void OnTargetableHitByReticule(BaseTargetableObject target, RaycastHit raycastHit)
     {
         var enemy = raycastHit.collider.GetComponent<Enemy>();
-        if ((bool)enemy)
+        if (enemy)
         {
             enemy.Hit(enemy.HealthPoints, raycastHit.point);
             return;
         }
 
-        var b = raycastHit.collider.GetComponentInParent<Base>();
-        if ((bool)b && b.IsEnemyBase)
+        var hitBase = raycastHit.collider.GetComponentInParent<Base>();
+        if (hitBase && hitBase.IsEnemyBase)
         {
-            b.Hit(raycastHit.point);
+            hitBase.Hit(raycastHit.point);
         }
     }
     #endregion
