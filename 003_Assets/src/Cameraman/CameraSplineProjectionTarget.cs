@@ -62,7 +62,7 @@ namespace Cameraman
             }
 
             float t;
-            Vector3 position = spline.Project(projectionTarget.GetPosition(), pathOffset, out t);
+            spline.Project(projectionTarget.GetPosition(), pathOffset, out t);
 
             return Quaternion.Euler(offset) * spline.GetOrientation(t);
         }

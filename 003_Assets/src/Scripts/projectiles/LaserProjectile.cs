@@ -30,9 +30,9 @@ public class LaserProjectile : Projectile
             
             var rotation = ZapparManager.Instance.GetMonoCamera.transform.rotation;
             
-            var random = Vector3.forward * 0.1f;
+            var forwardOffset = Vector3.forward * 0.1f;
             
-            targetPosition =  position + (rotation * random);
+            targetPosition =  position + (rotation * forwardOffset);
 
             moveTweener = cachedTransform.DOMove(targetPosition, adaptedTimeToTarget).SetEase(Ease.InQuad).OnComplete(AtPlayerDestination);
             lookAtTweener = cachedTransform.DOLookAt(targetPosition, adaptedTimeToTarget, AxisConstraint.None, null);
