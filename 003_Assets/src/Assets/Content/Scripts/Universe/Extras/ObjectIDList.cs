@@ -110,12 +110,12 @@ namespace Logic
                     {
                         continue;
                     }
-                    var obj = ObjectID.GetID(o);
-                    if (obj == System.Guid.Empty)
+                    var objectId = ObjectID.GetID(o);
+                    if (objectId == System.Guid.Empty)
                     {
                         continue;
                     }
-                    if(obj == id)
+                    if(objectId == id)
                     {
                         return o;
                     }

@@ -9,11 +9,11 @@ namespace Logic
 
         public override void Play(GameObject root)
         {
-            var list = path.Split('/');
+            var parts = path.Split('/');
             Transform t = root.transform;
-            for(int i = 0 ; i < list.Length ; i++)
+            for(int i = 0 ; i < parts.Length ; i++)
             {
-                if(list[i] == "..")
+                if(parts[i] == "..")
                 {
                     if(t.parent != null)
                     {
@@ -22,7 +22,7 @@ namespace Logic
                 }
                 else
                 {
-                    Transform sub = t.Find(list[i]);
+                    Transform sub = t.Find(parts[i]);
                     if(sub == null)
                     {
                         return;
