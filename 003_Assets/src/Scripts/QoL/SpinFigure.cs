@@ -6,7 +6,7 @@ public class SpinFigure : MonoBehaviour
     [SerializeField] private Axis axis;
     float f_lastX;
     float f_difX = 0.5f;
-    float i_direction = 1;
+    float f_direction = 1;
 
     void Update()
     {
@@ -20,7 +20,7 @@ public class SpinFigure : MonoBehaviour
 
             if (f_lastX < Input.GetAxis("Mouse X"))
             {
-                i_direction = -1;
+                f_direction = -1;
                 if (axis == Axis.Z)
                     transform.Rotate(Vector3.forward, -f_difX);
                 else if (axis == Axis.X)
@@ -30,7 +30,7 @@ public class SpinFigure : MonoBehaviour
             }
             else if (f_lastX > Input.GetAxis("Mouse X"))
             {
-                i_direction = 1;
+                f_direction = 1;
                 if (axis == Axis.Z)
                     transform.Rotate(Vector3.forward, f_difX);
                 else if (axis == Axis.X)
@@ -50,11 +50,11 @@ public class SpinFigure : MonoBehaviour
                 f_difX += 0.05f;
 
             if (axis == Axis.Z)
-                transform.Rotate(Vector3.forward, f_difX * i_direction);
+                transform.Rotate(Vector3.forward, f_difX * f_direction);
             else if (axis == Axis.X)
-                transform.Rotate(Vector3.right, f_difX * i_direction);
+                transform.Rotate(Vector3.right, f_difX * f_direction);
             else if (axis == Axis.Y)
-                transform.Rotate(Vector3.up, f_difX * i_direction);
+                transform.Rotate(Vector3.up, f_difX * f_direction);
         }
     }
 
