@@ -200,8 +200,7 @@ public class HomeScreen : View
 		SetDificultyText ();
 		SetLabNotification();
         Manager<PlayerManager>.Instance.SaveCurrentHero();
-		ChangeFigures changeHero = FindObjectOfType<ChangeFigures>();
-		changeHero.ChangeToIronMan();
+		FindObjectOfType<ChangeFigures>().ChangeToIronMan();
     }
 
 	private IEnumerator CheckAchievement()

@@ -90,12 +90,12 @@ public class AchievementScreen : UI.View
     /// </summary>
     public void ClaimClick()
     {
-        var temp = EventSystem.current.currentSelectedGameObject.gameObject.transform.parent.parent.name;
+        var rowName = EventSystem.current.currentSelectedGameObject.gameObject.transform.parent.parent.name;
 
-        var tempNb = int.Parse(temp.Substring((temp.Length - 2)));
+        var rowIndex = int.Parse(rowName.Substring((rowName.Length - 2)));
         foreach (var achievement in Manager<AchievementManager>.Instance.AchievementsList.PlayerAchivements)
         {
-            if (achievement.Descriptif == playerAchievement[tempNb].Descriptif)
+            if (achievement.Descriptif == playerAchievement[rowIndex].Descriptif)
             {
                 achievement.Claim();
                 Manager<PlayerManager>.Instance.PlayerInformation.AddCurrency(achievement.Reward);
@@ -105,12 +105,12 @@ public class AchievementScreen : UI.View
         
         Audio.AudioManager.Play(claimSound);
 
-        progressionBar_Claimeds[tempNb].SetActive(true);
-        progressionBar_Claimeds[tempNb].GetComponentInChildren<UI.UButton>().gameObject.GetComponentInChildren<Image>().gameObject.SetActive(false);
-        progressionBar_Claimeds[tempNb].GetComponentInChildren<TextMeshProUGUI>().text = txtNumbers[tempNb].text;
-        progressionBar_fulls[tempNb].SetActive(false);
-        progressionBars[tempNb].transform.parent.gameObject.SetActive(false);
-        txtProgressions[tempNb].text = string.Empty;
+        progressionBar_Claimeds[rowIndex].SetActive(true);
+        progressionBar_Claimeds[rowIndex].GetComponentInChildren<UI.UButton>().gameObject.GetComponentInChildren<Image>().gameObject.SetActive(false);
+        progressionBar_Claimeds[rowIndex].GetComponentInChildren<TextMeshProUGUI>().text = txtNumbers[rowIndex].text;
+        progressionBar_fulls[rowIndex].SetActive(false);
+        progressionBars[rowIndex].transform.parent.gameObject.SetActive(false);
+        txtProgressions[rowIndex].text = string.Empty;
         currency.text = Manager<PlayerManager>.Instance.PlayerInformation.Currency.ToString();
         Manager<PlayerManager>.Instance.PlayerInformation.Save();
         Manager<AchievementManager>.Instance.SaveAchievement();

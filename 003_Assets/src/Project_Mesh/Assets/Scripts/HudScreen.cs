@@ -196,9 +196,9 @@ public abstract class HudScreen : MonoBehaviour
 
     public void StereoHud()
     {
-        Vector3 posZ = hudRectTransform.localPosition;
-        posZ.z = 635;
-        hudRectTransform.localPosition = posZ;
+        Vector3 hudPosition = hudRectTransform.localPosition;
+        hudPosition.z = 635;
+        hudRectTransform.localPosition = hudPosition;
     }
 
     public void LevelDone()

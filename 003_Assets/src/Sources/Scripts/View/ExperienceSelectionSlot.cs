@@ -61,9 +61,9 @@ public class ExperienceSelectionSlot : MonoBehaviour
         levelType.text = textNormal.ToString();
 
         this.slotNumber = slotNumber;
-        string str = slotNumber < 10 ? "0" + slotNumber.ToString() : slotNumber.ToString();
-        slotNumberEmptyText.text = str;
-        slotNumberText.text = str;
+        string slotNumberLabel = slotNumber < 10 ? "0" + slotNumber.ToString() : slotNumber.ToString();
+        slotNumberEmptyText.text = slotNumberLabel;
+        slotNumberText.text = slotNumberLabel;
 
         this.progressionId = progressionId;
         slotIsEmpty = !progressionModule.ProgressionDataExists(progressionId, "progression");

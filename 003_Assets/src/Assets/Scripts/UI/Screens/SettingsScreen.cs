@@ -127,10 +127,10 @@ public class SettingsScreen : UI.View
 
 		Manager<GameManager>.Instance.PlayTapSound();
 
-		HelpInfoScreenViewInfo screen = new HelpInfoScreenViewInfo();
-		screen.screenOrigin = HelpScreen.Origins.SETTINGS;
+		HelpInfoScreenViewInfo viewInfo = new HelpInfoScreenViewInfo();
+		viewInfo.screenOrigin = HelpScreen.Origins.SETTINGS;
 
-		UI.UIManager.ShowView<HelpScreen>(UI.ViewLayers.Main, screen);
+		UI.UIManager.ShowView<HelpScreen>(UI.ViewLayers.Main, viewInfo);
 	}
 
 	public void OnLanguageClicked()

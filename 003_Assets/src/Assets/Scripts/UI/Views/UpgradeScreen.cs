@@ -239,40 +239,40 @@ public class UpgradeScreen : View
         {
             if (int.Parse(txtNumber.text) <= int.Parse(currency.text))
             {
-                Dictionary <string, string> dataYes = new Dictionary<string, string>();
+                Dictionary <string, string> attributes = new Dictionary<string, string>();
 
                 switch (currentButton.name)
                 {
                     case "btnWeapon":
                         player.WeaponUpgrade(weapon.ListUpgrades[player.LevelUpgrade(0)].TargetAmount, weapon.ListUpgrades[player.LevelUpgrade(0)].Damage);
                         player.AddCurrency(-int.Parse(txtNumber.text));
-                        dataYes.Add("weapon-upgrade", "weapon1");
-                        dataYes.Add("upgrade-level", player.LevelUpgrade(0).ToString());
-                        Manager<AnalyticManager>.Instance.tagEventWithAttributes("weapon-upgrade", dataYes);
+                        attributes.Add("weapon-upgrade", "weapon1");
+                        attributes.Add("upgrade-level", player.LevelUpgrade(0).ToString());
+                        Manager<AnalyticManager>.Instance.tagEventWithAttributes("weapon-upgrade", attributes);
                         break;
 
                     case "btnArmor":
                         player.ArmorUpgrade(armor.ListUpgrades[player.LevelUpgrade(1)].TargetAmount, armor.ListUpgrades[player.LevelUpgrade(1)].Damage);
                         player.AddCurrency(-int.Parse(txtNumber.text));
-                        dataYes.Add("armor-upgrade", "armor1");
-                        dataYes.Add("upgrade-level", player.LevelUpgrade(1).ToString());
-                        Manager<AnalyticManager>.Instance.tagEventWithAttributes("armor-upgrade", dataYes);
+                        attributes.Add("armor-upgrade", "armor1");
+                        attributes.Add("upgrade-level", player.LevelUpgrade(1).ToString());
+                        Manager<AnalyticManager>.Instance.tagEventWithAttributes("armor-upgrade", attributes);
                         break;
 
                     case "btnToken01":
                         player.DefenseTokenUpgrade(token1.ListUpgrades[player.LevelUpgrade(2)].Upgrade);
                         player.AddCurrency(-int.Parse(txtNumber.text));
-                        dataYes.Add("token-upgrade", "defense1");
-                        dataYes.Add("upgrade-level", player.LevelUpgrade(2).ToString());
-                        Manager<AnalyticManager>.Instance.tagEventWithAttributes("defense-repair-token", dataYes);
+                        attributes.Add("token-upgrade", "defense1");
+                        attributes.Add("upgrade-level", player.LevelUpgrade(2).ToString());
+                        Manager<AnalyticManager>.Instance.tagEventWithAttributes("defense-repair-token", attributes);
                         break;
 
                     case "btnToken02":
                         player.DamageTokenUpgrade(token2.ListUpgrades[player.LevelUpgrade(3)].Upgrade);
                         player.AddCurrency(-int.Parse(txtNumber.text));
-                        dataYes.Add("token-upgrade", "damage1");
-                        dataYes.Add("upgrade-level", player.LevelUpgrade(3).ToString());
-                        Manager<AnalyticManager>.Instance.tagEventWithAttributes("double-damage-token", dataYes);
+                        attributes.Add("token-upgrade", "damage1");
+                        attributes.Add("upgrade-level", player.LevelUpgrade(3).ToString());
+                        Manager<AnalyticManager>.Instance.tagEventWithAttributes("double-damage-token", attributes);
                         break;
                 }
 
@@ -298,12 +298,12 @@ public class UpgradeScreen : View
 
             Manager<TutorialManager>.Instance.StopTutorial();
 
-            Dictionary<string, string> dataYes = new Dictionary<string, string>();
+            Dictionary<string, string> attributes = new Dictionary<string, string>();
 
-            dataYes.Add("weapon-upgrade", "weapon1");
-            dataYes.Add("upgrade-level", "2");
+            attributes.Add("weapon-upgrade", "weapon1");
+            attributes.Add("upgrade-level", "2");
 
-            Manager<AnalyticManager>.Instance.tagEventWithAttributes("weapon-upgrade", dataYes);
+            Manager<AnalyticManager>.Instance.tagEventWithAttributes("weapon-upgrade", attributes);
         }
     }
 

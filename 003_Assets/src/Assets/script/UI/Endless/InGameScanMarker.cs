@@ -171,17 +171,17 @@ public class InGameScanMarker : MonoBehaviour {
 		{
 			if (!tryAgain.activeSelf)
 				tryAgain.SetActive (true);
-			var s = tryAgain.GetComponent<TimeUpPopUp> ();
+			var timeUpPopUp = tryAgain.GetComponent<TimeUpPopUp> ();
 			transform.parent.localRotation = Quaternion.identity;
 			SetScreenPosition(transform.parent.GetComponent<RectTransform>());
-			s.Init ();
+			timeUpPopUp.Init ();
 		} else {
 			if (!optionSelection.activeSelf)
 				optionSelection.SetActive (true);
-			var s = optionSelection.GetComponent<OptionSelectionPopUp> ();
+			var optionSelectionPopUp = optionSelection.GetComponent<OptionSelectionPopUp> ();
 			transform.parent.localRotation = Quaternion.identity;
 			SetScreenPosition(transform.parent.GetComponent<RectTransform>());
-			s.Init ();
+			optionSelectionPopUp.Init ();
 		}
 		yield return Yielders.WaitForSeconds (1);
 		timerStarted = true;
