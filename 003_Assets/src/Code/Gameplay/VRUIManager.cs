@@ -31,8 +31,7 @@ public class VRUIManager : AbstractScopedManager<VRUIManager>
 		if (hasTarget && !LastTarget)
 			ReleaseTarget();
 
-		var ray = CameraOrigin;
-		var screenRay = new Ray(ray, eventCamera.transform.rotation * Vector3.forward);
+		var screenRay = new Ray(CameraOrigin, eventCamera.transform.rotation * Vector3.forward);
 
 		if (Physics.Raycast(screenRay, out var hit))
 		{
@@ -88,13 +87,12 @@ public class VRUIManager : AbstractScopedManager<VRUIManager>
  
 	public void OnBeam()
 	{
-		var ray = CameraOrigin;
-		var screenRay = new Ray(ray, eventCamera.transform.rotation * Vector3.forward);
+		var screenRay = new Ray(CameraOrigin, eventCamera.transform.rotation * Vector3.forward);
 		
-		var hit2 = Physics.Raycast(screenRay, out var hitEnemy);
+		var hasHit = Physics.Raycast(screenRay, out var hitEnemy);
 		
 
-		if (hit2)
+		if (hasHit)
 		{
 			var enemy = hitEnemy.collider.GetComponent<Enemy>();
 			if (enemy)
@@ -123,14 +121,14 @@ public class VRUIManager : AbstractScopedManager<VRUIManager>
  
 	IEnumerator BeamActive()
 	{
-		var ray = CameraOrigin;
+		var origin = CameraOrigin;
 		yield return Yielders.WaitForSeconds(1f);
-		var screenRay = new Ray(ray, eventCamera.transform.rotation * Vector3.forward);
+		var screenRay = new Ray(origin, eventCamera.transform.rotation * Vector3.forward);
 
-		var hit2 = Physics.Raycast(screenRay, out var hitEnemy);
+		var hasHit = Physics.Raycast(screenRay, out var hitEnemy);
 		
 
-		if (hit2)
+		if (hasHit)
 		{
 			var baseEnemy = hitEnemy.collider.GetComponentInParent<Base>();
 			if (baseEnemy)

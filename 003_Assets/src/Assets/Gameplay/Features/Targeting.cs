@@ -94,9 +94,7 @@ public class Targeting : AbstractScopedManager<Targeting>
             return;
         }
 
-        Collider col = raycastHit.collider;
-
-        LockOnTarget(col);
+        LockOnTarget(raycastHit.collider);
     }
 
     private void LockOnTarget(Collider collider)

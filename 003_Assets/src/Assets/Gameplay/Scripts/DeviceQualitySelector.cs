@@ -139,19 +139,19 @@ public class DeviceQualitySelector : QualitySelector
 		range.Sort();
 
 		// Select the device range
-		bool result = false;
+		bool categorySelected = false;
 		for (int i = 0; i < range.Count; i++)
 		{
 			if (currentDevice <= (QualityManager.Device)range[i])
 			{
 				currentCategory = categoryForDevice[(QualityManager.Device)range[i]];
-				result = true;
+				categorySelected = true;
 				break;
 			}
 		}
 
 		// If a category was selected
-		if (result)
+		if (categorySelected)
 		{
 			// Select the device category
 			Manager<QualityManager>.Instance.SetQualityLevel(currentCategory);
