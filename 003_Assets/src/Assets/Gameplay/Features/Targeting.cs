@@ -124,7 +124,7 @@ public class Targeting : AbstractScopedManager<Targeting>
 
                             if (friday_DetroyX != null)
                             {
-                                StartCoroutine(AbstractScopedManager<GameplayManager>.Instance.PlayQuote(friday_DetroyX, (string)AbstractScopedManager<GameplayManager>.Instance.destroyEnemyShip, 1));
+                                StartCoroutine(AbstractScopedManager<GameplayManager>.Instance.PlayQuote(friday_DetroyX, (string)AbstractScopedManager<GameplayManager>.Instance.destroyEnemyShip, VoicePriority.Highest));
                             }
                         }
                     }
@@ -182,7 +182,7 @@ public class Targeting : AbstractScopedManager<Targeting>
 
                 if (friday_DetroyX != null)
                 {
-                    StartCoroutine(AbstractScopedManager<GameplayManager>.Instance.PlayQuote(friday_DetroyX, (string)AbstractScopedManager<GameplayManager>.Instance.destroyEnemyShip, 1));
+                    StartCoroutine(AbstractScopedManager<GameplayManager>.Instance.PlayQuote(friday_DetroyX, (string)AbstractScopedManager<GameplayManager>.Instance.destroyEnemyShip, VoicePriority.Highest));
                 }
             }
         }

@@ -350,7 +350,7 @@ public class ResultScreen : MonoBehaviour {
 		if (currentLevel > 1 && currentLevel != 10
 			&& !opRemoveGogglePath[currentLevel-2].IsNullOrEmpty())
 		{
-			yield return StartCoroutine (HeroVisionCore.Engine.Manager.AbstractScopedManager<GameplayManager>.Instance.PlayVoice (opRemoveGogglePath [currentLevel-2], 1));
+			yield return StartCoroutine (HeroVisionCore.Engine.Manager.AbstractScopedManager<GameplayManager>.Instance.PlayVoice (opRemoveGogglePath [currentLevel-2], VoicePriority.Highest));
 			yield return Yielders.WaitForSeconds (HeroVisionCore.Engine.Manager.AbstractScopedManager<GameplayManager>.Instance.PlayedVoices [opRemoveGogglePath [currentLevel-2]].Asset.subItems [0].audioClip.length);
 		}
 	}
