@@ -75,18 +75,18 @@ public class HelpScreen : View
                     UIManager.ShowView<MaskSetupScreen>(ViewLayers.Main, maskSetupScreenViewInfo);
                     break;
                 case HelpScreen.Origins.SETTINGS_SETUP4:
-                    MaskSetupScreenViewInfo maskSetupScreenViewInfo2 = new MaskSetupScreenViewInfo()
+                    MaskSetupScreenViewInfo visionSetupScreenViewInfo = new MaskSetupScreenViewInfo()
                     {
                         settingOrigin = true
                     };
-                    UIManager.ShowView<VisionSetupScreen>(ViewLayers.Main, maskSetupScreenViewInfo2);
+                    UIManager.ShowView<VisionSetupScreen>(ViewLayers.Main, visionSetupScreenViewInfo);
                     break;
                 case HelpScreen.Origins.SETTINGS_SETUP5:
-                    MaskSetupScreenViewInfo maskSetupScreenViewInfo3 = new MaskSetupScreenViewInfo()
+                    MaskSetupScreenViewInfo bumbleBeeMaskSetupScreenViewInfo = new MaskSetupScreenViewInfo()
                     {
                         settingOrigin = true
                     };
-                    UIManager.ShowView<BumbleBeeMaskSetupScreen>(ViewLayers.Main, maskSetupScreenViewInfo3);
+                    UIManager.ShowView<BumbleBeeMaskSetupScreen>(ViewLayers.Main, bumbleBeeMaskSetupScreenViewInfo);
                     break;
                 default:
                     Manager<GameManager>.Instance.ShowHomeScreen();

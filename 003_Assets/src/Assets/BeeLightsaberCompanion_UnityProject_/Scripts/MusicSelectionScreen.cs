@@ -45,12 +45,12 @@ public class MusicSelectionScreen : View
 
     public void ButtonNextClicked()
     {
-        var d = new Dictionary<string, string>
+        var attributes = new Dictionary<string, string>
         {
             { "selection-type", isRandomSelected ? defaultSelected : userSelected},
             { "track", RadioMusicManager.Instance.MusicTitle(radioInfoList[selectedRadio].radioId).id}
         };
-        Manager<AnalyticManager>.Instance.tagEventWithAttributes("music-track-selected",d);
+        Manager<AnalyticManager>.Instance.tagEventWithAttributes("music-track-selected",attributes);
         RadioMusicManager.Instance.SetSelectedRadioMusic(radioInfoList[selectedRadio].radioId);
         Manager<GameManager>.Instance.IsAirPlaneMode();
     }

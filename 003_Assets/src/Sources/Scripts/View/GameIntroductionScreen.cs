@@ -22,7 +22,7 @@ public class GameIntroductionScreen : MonoBehaviour
     private float simulationTime;
     private bool isInSimulation;
     private bool isInEndless;
-    private bool stereoTime;
+    private bool isInStereo;
 
     private bool countdownCompleted;
     private float endlessTime = -1;
@@ -44,7 +44,7 @@ public class GameIntroductionScreen : MonoBehaviour
 
     public void SetStereo()
     {
-        stereoTime = true;
+        isInStereo = true;
         stereo.SetActive(true);
         stereoCount.text = "5";
         endlessTime = 6f;
@@ -70,7 +70,7 @@ public class GameIntroductionScreen : MonoBehaviour
                 simulation.SetActive(false);
             }
         }
-        else if (stereoTime)
+        else if (isInStereo)
         {
             endlessTime -= Time.deltaTime;
 

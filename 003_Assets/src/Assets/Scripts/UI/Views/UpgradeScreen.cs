@@ -334,7 +334,7 @@ public class UpgradeScreen : View
 
         UpdatePanel();
 
-        WaitFigure();
+        InitLabFigure();
 
         if (viewInfo == null)
         {
@@ -342,7 +342,7 @@ public class UpgradeScreen : View
         }
     }
 
-    private void WaitFigure()
+    private void InitLabFigure()
     {
         onPodium = FindObjectOfType<ChangeFigures>();
 
