@@ -94,9 +94,7 @@ public class Targeting : AbstractScopedManager<Targeting>
             return;
         }
 
-        Collider col = raycastHit.collider;
-
-        LockOnTarget(col);
+        LockOnTarget(raycastHit.collider);
     }
 
     private void LockOnTarget(Collider collider)
@@ -126,7 +124,7 @@ public class Targeting : AbstractScopedManager<Targeting>
 
                             if (friday_DetroyX != null)
                             {
-                                StartCoroutine(AbstractScopedManager<GameplayManager>.Instance.PlayQuote(friday_DetroyX, (string)AbstractScopedManager<GameplayManager>.Instance.destroyEnemyShip, 1));
+                                StartCoroutine(AbstractScopedManager<GameplayManager>.Instance.PlayQuote(friday_DetroyX, (string)AbstractScopedManager<GameplayManager>.Instance.destroyEnemyShip, VoicePriority.Highest));
                             }
                         }
                     }
@@ -184,7 +182,7 @@ public class Targeting : AbstractScopedManager<Targeting>
 
                 if (friday_DetroyX != null)
                 {
-                    StartCoroutine(AbstractScopedManager<GameplayManager>.Instance.PlayQuote(friday_DetroyX, (string)AbstractScopedManager<GameplayManager>.Instance.destroyEnemyShip, 1));
+                    StartCoroutine(AbstractScopedManager<GameplayManager>.Instance.PlayQuote(friday_DetroyX, (string)AbstractScopedManager<GameplayManager>.Instance.destroyEnemyShip, VoicePriority.Highest));
                 }
             }
         }
