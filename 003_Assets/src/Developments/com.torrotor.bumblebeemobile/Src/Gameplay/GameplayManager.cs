@@ -416,8 +416,8 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
             if (Manager<GameManager>.Instance.CurrentLevel >= 8 && Manager<GameManager>.Instance.CurrentLevel <= 10 && playedVoices.ContainsKey(optimusStoryMomentPaths[Manager<GameManager>.Instance.CurrentLevel - 2]))
             {
                 var audioItem = playedVoices[optimusStoryMomentPaths[Manager<GameManager>.Instance.CurrentLevel - 2]].Asset;
-                var l = AudioManager.GetPlayingAudioObjects().ToList();
-                AudioObject currentAudio = l.Find(x => x.AudioItem == audioItem);
+                var playingAudioObjects = AudioManager.GetPlayingAudioObjects().ToList();
+                AudioObject currentAudio = playingAudioObjects.Find(x => x.AudioItem == audioItem);
                 if (currentAudio != null)
                 {
                     return true;
@@ -1413,16 +1413,16 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
 
     int sameVolley = 10;
 
-    float isCountingDown = -10;
+    float countDownTimer = -10;
 
     public void StartCountDown()
     {
-        isCountingDown = 4;
+        countDownTimer = 4;
     }
 
-    public void SetEndless()
+    public void UpdateCountDown()
     {
-        isCountingDown -= Time.deltaTime;
+        countDownTimer -= Time.deltaTime;
     }
 
     // Update is called once per frame
@@ -1430,13 +1430,13 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
     {
         CheatsCheck();
 
-        if (isCountingDown > -1)
+        if (countDownTimer > -1)
         {
-            SetEndless();
+            UpdateCountDown();
         }
-        else if (isCountingDown > -10)
+        else if (countDownTimer > -10)
         {
-            isCountingDown = -10;
+            countDownTimer = -10;
             HudScreen.instance.levelContainer.SetActive(false);
             StartingGame();
         }
