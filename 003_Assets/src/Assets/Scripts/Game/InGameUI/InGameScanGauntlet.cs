@@ -109,7 +109,7 @@ public class InGameScanGauntlet : MonoBehaviour
 
             leftTimer = -opTutorialHandInFront.Asset.subItems[0].audioClip.length;
 
-            GameplayManager.Instance.PlayNewVoice(opTutorialHandInFront.Asset, 2);
+            GameplayManager.Instance.PlayNewVoice(opTutorialHandInFront.Asset, VoicePriority.VeryHigh);
             yield return Yielders.WaitForSeconds(opTutorialHandInFront.Asset.subItems[0].audioClip.length);
         }
     }

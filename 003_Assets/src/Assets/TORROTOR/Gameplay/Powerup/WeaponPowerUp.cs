@@ -194,26 +194,26 @@ namespace Gameplay.Powerup
         protected void PlayUseBad()
         {
             if (!stoneUseBadPath.IsNullOrEmpty())
-                WeaponManager.Instance.StartCoroutine(GameplayManager.Instance.PlayVoice(stoneUseBadPath, 2));
+                WeaponManager.Instance.StartCoroutine(GameplayManager.Instance.PlayVoice(stoneUseBadPath, VoicePriority.VeryHigh));
         }
 
         protected void PlayUseMedium()
         {
             if (!stoneUseMediumPath.IsNullOrEmpty())
-                WeaponManager.Instance.StartCoroutine(GameplayManager.Instance.PlayVoice(stoneUseMediumPath, 2));
+                WeaponManager.Instance.StartCoroutine(GameplayManager.Instance.PlayVoice(stoneUseMediumPath, VoicePriority.VeryHigh));
         }
 
         protected void PlayUseGood()
         {
             if (!stoneUseGoodPath.IsNullOrEmpty())
-                WeaponManager.Instance.StartCoroutine(GameplayManager.Instance.PlayVoice(stoneUseGoodPath, 2));
+                WeaponManager.Instance.StartCoroutine(GameplayManager.Instance.PlayVoice(stoneUseGoodPath, VoicePriority.VeryHigh));
         }
 
         protected void PlayTokenSpawn()
         {
             if (tokenSpawnPath.IsNullOrEmpty())
                 return;
-            WeaponManager.Instance.StartCoroutine(GameplayManager.Instance.PlayQuote(tokenSpawnPath, (string)lookToActivate, 2));
+            WeaponManager.Instance.StartCoroutine(GameplayManager.Instance.PlayQuote(tokenSpawnPath, (string)lookToActivate, VoicePriority.VeryHigh));
         }
 
     }

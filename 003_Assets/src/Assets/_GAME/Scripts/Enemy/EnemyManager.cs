@@ -528,13 +528,13 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 	{
 		currentNumberOfWave++;
 		if(currentNumberOfWave == 2 && !GameplayManager.Instance.beforeWave2VO[Manager<GameManager>.Instance.CurrentLevel].IsNullOrEmpty()) {
-			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.beforeWave2VO[levelNumber], 1));
+			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.beforeWave2VO[levelNumber], VoicePriority.Highest));
 		}
 		else if (currentNumberOfWave == 3 && !GameplayManager.Instance.beforeWave3VO[Manager<GameManager>.Instance.CurrentLevel].IsNullOrEmpty()) {
-			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.beforeWave3VO[levelNumber], 1));
+			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.beforeWave3VO[levelNumber], VoicePriority.Highest));
 		}
 		else if (currentNumberOfWave == totalNumberOfWave && !GameplayManager.Instance.tauntBeforeLastWaveSound[Manager<GameManager>.Instance.CurrentLevel].IsNullOrEmpty()) {
-			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.tauntBeforeLastWaveSound[levelNumber], 1, () => {
+			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.tauntBeforeLastWaveSound[levelNumber], VoicePriority.Highest, () => {
 				((BumblebeeHud)HudScreen.instance).ShowGeneral(GameplayManager.Instance.LevelGeneral(Manager<GameManager>.Instance.CurrentLevel));
 			}, () => {
 				((BumblebeeHud)HudScreen.instance).HideTransformersPanel();

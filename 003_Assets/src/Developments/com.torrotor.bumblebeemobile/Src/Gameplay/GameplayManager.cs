@@ -448,17 +448,17 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
 
     public void TokenNerbyVoice()
     {
-        StartCoroutine(PlayQuote(opTokenNearbyPath, lookAtPowerUpToActivate, 4));
+        StartCoroutine(PlayQuote(opTokenNearbyPath, lookAtPowerUpToActivate, VoicePriority.Mediumer));
     }
 
     public void StoneNerbyVoice()
     {
-        StartCoroutine(PlayVoice(opStoneNearbyPath, 4));
+        StartCoroutine(PlayVoice(opStoneNearbyPath, VoicePriority.Mediumer));
     }
 
     public void PlayAutobotsTransformVoice()
     {
-        StartCoroutine(PlayVoice(opAutobotTransform, 2));
+        StartCoroutine(PlayVoice(opAutobotTransform, VoicePriority.VeryHigh));
     }
 
     public void DefenseRepairActivatedVoice()
@@ -535,7 +535,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         {
             destroyMegatronHeard = true;
             megatronNotTargetedTimer = 0f;
-            StartCoroutine(PlayQuote(opDestroyMegatron, destroyMegatron, 1));
+            StartCoroutine(PlayQuote(opDestroyMegatron, destroyMegatron, VoicePriority.Highest));
         }
     }
 
@@ -566,7 +566,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         if (Manager<GameManager>.Instance.IsVoiceOverEnabled)
         {
             ((BumblebeeHud)HudScreen.instance).ShowGeneral(EGenerals.OPTIMUS_PRIME);
-            yield return StartCoroutine(PlayVoice(opTutorialOptimusPrimeMonologue, 1));
+            yield return StartCoroutine(PlayVoice(opTutorialOptimusPrimeMonologue, VoicePriority.Highest));
             yield return Yielders.WaitForSeconds(playedVoices[opTutorialOptimusPrimeMonologue].Asset.subItems[0].audioClip.length);
         }
         StartGame();
@@ -660,7 +660,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         yield return Yielders.WaitForSeconds(0.5f);
         if (Manager<GameManager>.Instance.IsVoiceOverEnabled)
         {
-            yield return StartCoroutine(PlayVoice(opTutorialHaveBeenDetected, 1));
+            yield return StartCoroutine(PlayVoice(opTutorialHaveBeenDetected, VoicePriority.Highest));
             yield return Yielders.WaitForSeconds(playedVoices[opTutorialHaveBeenDetected].Asset.subItems[0].audioClip.length);
             ((BumblebeeHud)HudScreen.instance).HideTransformersPanel();
         }
@@ -692,12 +692,12 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
     Coroutine lockOnCoroutine;
     IEnumerator LoopLockOnVoice()
     {
-        yield return PlayQuote(opTutorialLockOnPath, lookEnemiesToLockOn, 1);
+        yield return PlayQuote(opTutorialLockOnPath, lookEnemiesToLockOn, VoicePriority.Highest);
 
         while (!hasLockedOntoFTUEEnemy)
         {
             yield return Yielders.WaitForSeconds(1.5f);
-            yield return PlayQuote(opTutorialLockOnPath, lookEnemiesToLockOn, 1);
+            yield return PlayQuote(opTutorialLockOnPath, lookEnemiesToLockOn, VoicePriority.Highest);
         }
     }
 
@@ -716,7 +716,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         {
             yield return Yielders.WaitForSeconds(2.25f);
             HandMapTargetListener.instance.canUseHand = true;
-            yield return PlayQuote(opTutorialTargetAcquiredPath, lookGauntletFire, 1);
+            yield return PlayQuote(opTutorialTargetAcquiredPath, lookGauntletFire, VoicePriority.Highest);
         }
 
         if(currentAudioItem != null)
@@ -736,9 +736,9 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
 
         if (Manager<GameManager>.Instance.IsVoiceOverEnabled)
         {
-            yield return StartCoroutine(PlayVoice(opTutorialDroneDestroyedPath, 1));
+            yield return StartCoroutine(PlayVoice(opTutorialDroneDestroyedPath, VoicePriority.Highest));
             yield return Yielders.WaitForSeconds(playedVoices[opTutorialDroneDestroyedPath].Asset.subItems[0].audioClip.length);
-            yield return PlayQuote(opTutorialLowerArmPath, lowerArmAndLookMoreEnemies, 1);
+            yield return PlayQuote(opTutorialLowerArmPath, lowerArmAndLookMoreEnemies, VoicePriority.Highest);
         }
 
         StartCoroutine(this.StartTutorialLevel1Step6());
@@ -752,7 +752,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
 
         if (Manager<GameManager>.Instance.IsVoiceOverEnabled)
         {
-            yield return StartCoroutine(PlayVoice(opTutorialEnemyInboundPath, 1));
+            yield return StartCoroutine(PlayVoice(opTutorialEnemyInboundPath, VoicePriority.Highest));
             yield return Yielders.WaitForSeconds(playedVoices[opTutorialEnemyInboundPath].Asset.subItems[0].audioClip.length);
         }
 
@@ -768,7 +768,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
 
         if (Manager<GameManager>.Instance.IsVoiceOverEnabled)
         {
-            yield return StartCoroutine(PlayVoice(opTutorialMissilesIncomingPath, 1));
+            yield return StartCoroutine(PlayVoice(opTutorialMissilesIncomingPath, VoicePriority.Highest));
             yield return Yielders.WaitForSeconds(playedVoices[opTutorialMissilesIncomingPath].Asset.subItems[0].audioClip.length);
         }
 
@@ -780,7 +780,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         // Wait for user to activate the shield
         while (needToActivateShield)
         {
-            yield return PlayQuote(opTutorialActivateShielPath, lookAtPalmForShield, 1);
+            yield return PlayQuote(opTutorialActivateShielPath, lookAtPalmForShield, VoicePriority.Highest);
             yield return null;
         }
     }
@@ -974,7 +974,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         if (startFunc != null && Manager<GameManager>.Instance.IsVoiceOverEnabled)
             startFunc();
 
-        yield return PlayVoice(voicePath, 1);
+        yield return PlayVoice(voicePath, VoicePriority.Highest);
         yield return Yielders.WaitForSeconds(playedVoices[voicePath].Asset.subItems[0].audioClip.length);
 
         if (playedVoices[voicePath].Asset.pickMode == AudioPickSubItemMode.Sequence)
@@ -982,7 +982,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
             int cpt = 1;
             while (cpt < playedVoices[voicePath].Asset.subItems.Length)
             {
-                yield return PlayVoice(voicePath, 1);
+                yield return PlayVoice(voicePath, VoicePriority.Highest);
                 yield return Yielders.WaitForSeconds(playedVoices[voicePath].Asset.subItems[cpt].audioClip.length);
                 cpt++;
             }
@@ -996,9 +996,9 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
     {
         if (Manager<GameManager>.Instance.IsVoiceOverEnabled)
         {
-            yield return StartCoroutine(PlayVoice(opTutorialRepairsArmorPath, 1));
+            yield return StartCoroutine(PlayVoice(opTutorialRepairsArmorPath, VoicePriority.Highest));
             yield return Yielders.WaitForSeconds(playedVoices[opTutorialRepairsArmorPath].Asset.subItems[0].audioClip.length);
-            yield return StartCoroutine(PlayVoice(opTutorialDestroyEnemiesPath, 1));
+            yield return StartCoroutine(PlayVoice(opTutorialDestroyEnemiesPath, VoicePriority.Highest));
             yield return Yielders.WaitForSeconds(playedVoices[opTutorialDestroyEnemiesPath].Asset.subItems[0].audioClip.length);
         }
     }
@@ -1015,7 +1015,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
 
         if (Manager<GameManager>.Instance.IsVoiceOverEnabled)
         {
-            yield return StartCoroutine(PlayVoice(opTutorialHidingJunkyard, 1));
+            yield return StartCoroutine(PlayVoice(opTutorialHidingJunkyard, VoicePriority.Highest));
         }
 
         yield return Yielders.WaitForSeconds(1.5f);
@@ -1034,7 +1034,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
     {
         if (Manager<GameManager>.Instance.IsVoiceOverEnabled)
         {
-            yield return PlayVoice(opTutorialEndMonologue, 1);
+            yield return PlayVoice(opTutorialEndMonologue, VoicePriority.Highest);
             yield return Yielders.WaitForSeconds(playedVoices[opTutorialEndMonologue].Asset.subItems[0].audioClip.length);
         }
 
@@ -1066,7 +1066,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
             {
                 if (Manager<GameManager>.Instance.IsVoiceOverEnabled)
                 {
-                    yield return StartCoroutine(PlayVoice(opAllSystemsOnlinePath, 1));
+                    yield return StartCoroutine(PlayVoice(opAllSystemsOnlinePath, VoicePriority.Highest));
                     yield return Yielders.WaitForSeconds(playedVoices[opAllSystemsOnlinePath].Asset.subItems[0].audioClip.length);
                 }
             }
@@ -1188,7 +1188,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         if (Manager<GameManager>.Instance.IsVoiceOverEnabled && !opStoryMomentPaths[idStoryMoment].IsNullOrEmpty())
         {
             ((BumblebeeHud)HudScreen.instance).ShowGeneral(EGenerals.OPTIMUS_PRIME);
-            yield return this.PlayVoice(opStoryMomentPaths[idStoryMoment], 1);
+            yield return this.PlayVoice(opStoryMomentPaths[idStoryMoment], VoicePriority.Highest);
             yield return Yielders.WaitForSeconds(playedVoices[opStoryMomentPaths[idStoryMoment]].Asset.subItems[0].audioClip.length);
             ((BumblebeeHud)HudScreen.instance).HideTransformersPanel();
         }
@@ -1205,7 +1205,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         if (Manager<GameManager>.Instance.IsVoiceOverEnabled && !decepticonStoryMomentPaths[idStoryMoment].IsNullOrEmpty())
         {
             ((BumblebeeHud)HudScreen.instance).ShowGeneral(LevelGeneral(level));
-            yield return PlayVoice(decepticonStoryMomentPaths[idStoryMoment], 1);
+            yield return PlayVoice(decepticonStoryMomentPaths[idStoryMoment], VoicePriority.Highest);
             yield return Yielders.WaitForSeconds(playedVoices[decepticonStoryMomentPaths[idStoryMoment]].Asset.subItems[0].audioClip.length);
             ((BumblebeeHud)HudScreen.instance).HideTransformersPanel();
         }
@@ -1250,7 +1250,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
 
         if(Manager<GameManager>.Instance.IsVoiceOverEnabled && !optimusStoryMomentPaths[idStoryMoment].IsNullOrEmpty())
         {
-            yield return this.PlayVoice(optimusStoryMomentPaths[idStoryMoment], 1);
+            yield return this.PlayVoice(optimusStoryMomentPaths[idStoryMoment], VoicePriority.Highest);
             yield return Yielders.WaitForSeconds(playedVoices[optimusStoryMomentPaths[idStoryMoment]].Asset.subItems[0].audioClip.length);
             
         }
@@ -1312,7 +1312,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         yield return Yielders.WaitForSeconds(1f);
         if (!onMissionFailedVoiceOver[level].IsNullOrEmpty())
         {
-            yield return StartCoroutine(PlayVoice(onMissionFailedVoiceOver[level], 1));
+            yield return StartCoroutine(PlayVoice(onMissionFailedVoiceOver[level], VoicePriority.Highest));
             yield return Yielders.WaitForSeconds(playedVoices[onMissionFailedVoiceOver[level]].Asset.subItems[0].audioClip.length);
         }
         else if (missionFailed != null)
@@ -1323,11 +1323,11 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
         {
             if (level == 10 && !opFailureLevel10Path.IsNullOrEmpty())
             {
-                StartCoroutine(PlayVoice(opFailureLevel10Path, 1));
+                StartCoroutine(PlayVoice(opFailureLevel10Path, VoicePriority.Highest));
             }
             else if (!opFailurePath.IsNullOrEmpty())
             {
-                StartCoroutine(PlayVoice(opFailurePath, 1));
+                StartCoroutine(PlayVoice(opFailurePath, VoicePriority.Highest));
             }
         }
     }
@@ -1449,7 +1449,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
                 return;
             }
             time = 0;
-            StartCoroutine(PlayQuote(opTutorialRaiseGauntletPath, lookGauntletFire, 1));
+            StartCoroutine(PlayQuote(opTutorialRaiseGauntletPath, lookGauntletFire, VoicePriority.Highest));
         }
         if (needToActivateShield)
         {
@@ -1459,7 +1459,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
                 return;
             }
             time = 0;
-            StartCoroutine(PlayVoice(opTutorialActivateShielPath, 1));
+            StartCoroutine(PlayVoice(opTutorialActivateShielPath, VoicePriority.Highest));
         }
 
         MegatronTargetTimer();
@@ -1591,30 +1591,30 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
 
         if (!onMissionCompleteVoiceOver[level].IsNullOrEmpty())
         {
-            yield return StartCoroutine(PlayVoiceWhenOtherAreFinished(onMissionCompleteVoiceOver[level], 1));
+            yield return StartCoroutine(PlayVoiceWhenOtherAreFinished(onMissionCompleteVoiceOver[level], VoicePriority.Highest));
         }
 
         if (level == 10)
         {
             if (!opLevelProgressionFinishingPaths[8].IsNullOrEmpty() && Manager<GameManager>.Instance.IsVoiceOverEnabled)
             {
-                yield return StartCoroutine(PlayVoiceWhenOtherAreFinished(opLevelProgressionFinishingPaths[8], 1));
+                yield return StartCoroutine(PlayVoiceWhenOtherAreFinished(opLevelProgressionFinishingPaths[8], VoicePriority.Highest));
             }
 
             if (!opLevelProgressionFinishingPaths[9].IsNullOrEmpty() && Manager<GameManager>.Instance.IsVoiceOverEnabled)
             {
-                yield return StartCoroutine(PlayVoiceWhenOtherAreFinished(opLevelProgressionFinishingPaths[9], 1));
+                yield return StartCoroutine(PlayVoiceWhenOtherAreFinished(opLevelProgressionFinishingPaths[9], VoicePriority.Highest));
             }
 
             if (!opLevelProgressionFinishingPaths[10].IsNullOrEmpty())
             {
-                yield return StartCoroutine(PlayQuote(opLevelProgressionFinishingPaths[10], endlessModeUnlocked, 1));
+                yield return StartCoroutine(PlayQuote(opLevelProgressionFinishingPaths[10], endlessModeUnlocked, VoicePriority.Highest));
             }
 
             if (!opLevelProgressionFinishingPaths[11].IsNullOrEmpty())
             {
                 var textCongratulation = Manager<GameManager>.Instance.GetDifficulty == GameManager.Difficulty.MEDIUM ? mediumUnlocked : hardUnlocked;
-                yield return StartCoroutine(PlayQuote(opLevelProgressionFinishingPaths[11], textCongratulation, 1));
+                yield return StartCoroutine(PlayQuote(opLevelProgressionFinishingPaths[11], textCongratulation, VoicePriority.Highest));
             }
 
             bool checkPlaying = true;
@@ -1636,7 +1636,7 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
             var idStoryMoment = level - 2;
             if (!opLevelProgressionFinishingPaths[idStoryMoment].IsNullOrEmpty() && Manager<GameManager>.Instance.IsVoiceOverEnabled)
             {
-                yield return StartCoroutine(PlayVoice(opLevelProgressionFinishingPaths[idStoryMoment], 1));
+                yield return StartCoroutine(PlayVoice(opLevelProgressionFinishingPaths[idStoryMoment], VoicePriority.Highest));
                 yield return Yielders.WaitForSeconds(playedVoices[opLevelProgressionFinishingPaths[idStoryMoment]].Asset.subItems[0].audioClip.length);
             }
         }
