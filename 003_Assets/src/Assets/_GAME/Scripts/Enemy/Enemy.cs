@@ -521,7 +521,7 @@ public class Enemy : Killable
         targetBase = Manager<BaseManager>.Instance.GetClosest(cachedTransform.position);
 
         Waypoint targetWaypoint = GetRandomBaseWaypoint();
-        List<Vector3> vectors = new List<Vector3>();
+        List<Vector3> pathPoints = new List<Vector3>();
 
         if (targetWaypoint == null) return;
 
@@ -536,14 +536,14 @@ public class Enemy : Killable
 
             if (isMidPoint)
             {
-                vectors.Add(AbstractScopedManager<EnemyManager>.Instance.MidPoint.RandomizedPosition);
-                vectors.Add(AbstractScopedManager<EnemyManager>.Instance.TopPoint.RandomizedPosition);
-                vectors.Add(targetWaypoint.RandomizedPosition);
+                pathPoints.Add(AbstractScopedManager<EnemyManager>.Instance.MidPoint.RandomizedPosition);
+                pathPoints.Add(AbstractScopedManager<EnemyManager>.Instance.TopPoint.RandomizedPosition);
+                pathPoints.Add(targetWaypoint.RandomizedPosition);
             }
             else
             {
-                vectors.Add(AbstractScopedManager<EnemyManager>.Instance.MidPoint.RandomizedPosition);
-                vectors.Add(targetWaypoint.RandomizedPosition);
+                pathPoints.Add(AbstractScopedManager<EnemyManager>.Instance.MidPoint.RandomizedPosition);
+                pathPoints.Add(targetWaypoint.RandomizedPosition);
             }
         }
         else
@@ -560,21 +560,21 @@ public class Enemy : Killable
                 Quaternion rot = Quaternion.AngleAxis(Random.Range(0, 360), normalized);
                 Vector3 randPos = pos + rot * Vector3.Cross(cachedTransform.position, waypointPosition).normalized * spread;
 
-                vectors.Add(randPos);
+                pathPoints.Add(randPos);
             }
 
-            vectors.Add(waypointPosition);
+            pathPoints.Add(waypointPosition);
         }
 
-        float totalDistance = (cachedTransform.position - vectors.ElementAt(0)).magnitude;
-        for (int i = 0; i < vectors.Count - 1; i++)
+        float totalDistance = (cachedTransform.position - pathPoints.ElementAt(0)).magnitude;
+        for (int i = 0; i < pathPoints.Count - 1; i++)
         {
-            totalDistance += (vectors.ElementAt(i + 1) - vectors.ElementAt(i)).magnitude;
+            totalDistance += (pathPoints.ElementAt(i + 1) - pathPoints.ElementAt(i)).magnitude;
         }
 
         float duration = isFirstMove ? 2.5f : 2f;
         moveSequence = DOTween.Sequence();
-        TweenerCore<Vector3, Path, PathOptions> pathTween = cachedTransform.DOPath(vectors.ToArray(),
+        TweenerCore<Vector3, Path, PathOptions> pathTween = cachedTransform.DOPath(pathPoints.ToArray(),
                 totalDistance / (baseEnemy.Speed * Manager<TimeManager>.Instance.DeltaTime) * duration,
                 PathType.CatmullRom, PathMode.Full3D)
             .SetLookAt(targetBase.transform)

@@ -84,7 +84,7 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 
 	public int level = 0;
 	private int enemysKillThisLevel = 0;
-	private BaseEnemyWaveChunk currentChuckIndex;
+	private BaseEnemyWaveChunk currentChunk;
 	
 	public bool CanAttackPlayer
 	{
@@ -198,8 +198,8 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 			enemy.IsEnergon = true;
 		}
 
-		if(enemySpawner != null && currentChuckIndex != enemySpawner.CurrentChunk) {
-			currentChuckIndex = enemySpawner.CurrentChunk;
+		if(enemySpawner != null && currentChunk != enemySpawner.CurrentChunk) {
+			currentChunk = enemySpawner.CurrentChunk;
 			if(!opNewWavePath.IsNullOrEmpty()) {
 				StartCoroutine(GameplayManager.Instance.PlayVoice(opNewWavePath, 8));
 			}
@@ -240,9 +240,7 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 	public Vector3 SpawnPosition()
 	{
 		int i = Random.Range(0, spawnpoints.Count);
-		Vector3 pos = this.spawnpoints[i].RandomizedPosition;
-
-		return pos;
+		return this.spawnpoints[i].RandomizedPosition;
 	}
 
 	public void SpawnTutorial1Wave()
@@ -474,7 +472,7 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 	{
 		enemySpawner = HeroCore.EnemyModule.CreateEnemySpawner(currentWaveId);
 		spawningCoroutine = this.StartCoroutine(this.enemySpawner);
-		currentChuckIndex = enemySpawner.CurrentChunk;
+		currentChunk = enemySpawner.CurrentChunk;
 		yield return spawningCoroutine;
 
 		if (this.OnLevelWavesDone != null)
