@@ -252,38 +252,37 @@ public abstract class Hand : MonoBehaviour
                 }
             }
 
-            int target = 0;
+            int targetIndex = 0;
             int nbMissileForTarget = 0;
             int indexPosStart = 0;
 
             GameplayManager.Instance.ResetVolley();
 
-            while (target < nbTargets)
+            while (targetIndex < nbTargets)
             {
-                if (!targets[target].isTagged)
+                if (!targets[targetIndex].isTagged)
                 {
-                    targets[target].isTagged = true;
+                    targets[targetIndex].isTagged = true;
                     nbMissileForTarget = nbMissilePerTarget;
-                    if (missileExtraTargetIndex.Contains(target))
+                    if (missileExtraTargetIndex.Contains(targetIndex))
                     {
                         nbMissileForTarget++;
                     }
 
                     for (int i = 0; i < nbMissileForTarget; i++)
                     {
-                        int index = indexPosStart;
-                        if (targets[target] == null)
+                        if (targets[targetIndex] == null)
                         {
-                            Targeting.Instance.UnlockTarget(targets[target]);
+                            Targeting.Instance.UnlockTarget(targets[targetIndex]);
                         }
                         else
                         {
-                            FireProjectile(targets[target].transform, index);
+                            FireProjectile(targets[targetIndex].transform, indexPosStart);
                         }
                         indexPosStart = (indexPosStart + 1) >= pathStartPoint.Length ? 0 : indexPosStart + 1;
                     }
                 }
-                target++;
+                targetIndex++;
             }
         }
         else

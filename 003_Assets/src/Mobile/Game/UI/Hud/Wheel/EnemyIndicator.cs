@@ -88,8 +88,8 @@ public class EnemyIndicator : MonoBehaviour
 
             plane.Raycast(ray, out enter);
             Vector3 intersection = ray.GetPoint(enter);
-            Vector3 v = player.transform.InverseTransformPoint(intersection);
-            angle = Mathf.Atan2(v.y, v.x);
+            Vector3 localIntersection = player.transform.InverseTransformPoint(intersection);
+            angle = Mathf.Atan2(localIntersection.y, localIntersection.x);
 
             Vector3 dir = (EnemyManager.Instance.Enemies[i].transform.position - player.transform.position).normalized;
             float forwardness = Vector3.Dot(dir, plane.normal);
