@@ -48,10 +48,10 @@ public class ScanGauntletManager : MonoBehaviour
 
         gloveDetected = true;
 
-        Dictionary<string, string> dictionary = new Dictionary<string, string>();
-        dictionary.Add("status", "success");
-        dictionary.Add("fail-reasons", "gauntlet-detected");
-        AnalyticManager.Instance.tagEventWithAttributes("roleplay-item-scanned", dictionary);
+        Dictionary<string, string> attributes = new Dictionary<string, string>();
+        attributes.Add("status", "success");
+        attributes.Add("fail-reasons", "gauntlet-detected");
+        AnalyticManager.Instance.tagEventWithAttributes("roleplay-item-scanned", attributes);
 
         ScanDone();
     }

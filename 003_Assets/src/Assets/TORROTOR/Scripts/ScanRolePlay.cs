@@ -46,10 +46,10 @@ public class ScanRolePlay : MonoBehaviour
         isRolePlay = true;
         GameManager.Instance.IsRolePlay = true;
 
-        Dictionary<string, string> dictionary = new Dictionary<string, string>();
-        dictionary.Add("status", "success");
-        dictionary.Add("fail-reasons", "stinger-detected");
-        AnalyticManager.Instance.tagEventWithAttributes("roleplay-item-scanned", dictionary);
+        Dictionary<string, string> attributes = new Dictionary<string, string>();
+        attributes.Add("status", "success");
+        attributes.Add("fail-reasons", "stinger-detected");
+        AnalyticManager.Instance.tagEventWithAttributes("roleplay-item-scanned", attributes);
 
         ScanDone();
     }

@@ -95,18 +95,18 @@ public class WeaponManager : Manager<WeaponManager>
 
             if (WeaponsAvailables == null)
                 WeaponsAvailables = weaponPowerUpList;
-            WeaponPowerUpGroup.WeaponPowerUpInstance[] test = new WeaponPowerUpGroup.WeaponPowerUpInstance[WeaponsAvailables.Length - 1];
+            WeaponPowerUpGroup.WeaponPowerUpInstance[] remainingWeapons = new WeaponPowerUpGroup.WeaponPowerUpInstance[WeaponsAvailables.Length - 1];
             int index = 0;
             foreach (var weapon in WeaponsAvailables)
             {
                 if ((Gameplay.Powerup.WeaponPowerUp)weapon.Template != remove)
                 {
-                    if (index < test.Length)
-                        test[index] = weapon;
+                    if (index < remainingWeapons.Length)
+                        remainingWeapons[index] = weapon;
                     index++;
                 }
             }
-            ((PowerUpSpawner)PowerupManager.Instance.PowerUpSpawner).Groups[1].Members = test;
+            ((PowerUpSpawner)PowerupManager.Instance.PowerUpSpawner).Groups[1].Members = remainingWeapons;
         }
     }
 

@@ -155,30 +155,30 @@ namespace Gameplay.Powerup
 
         protected IEnumerator WaitActivation(float time, Action callback)
         {
-            string colorStone = "error";
+            string tokenType = "error";
 
             switch(type)
             {
                 case WeaponType.ALLSPARK:
-                    colorStone = "allspark-weapon";
+                    tokenType = "allspark-weapon";
                     break;
                 case WeaponType.AUTO:
-                    colorStone = "automatic-weapon";
+                    tokenType = "automatic-weapon";
                     break;
                 case WeaponType.BEAM:
-                    colorStone = "constant-beam-weapon";
+                    tokenType = "constant-beam-weapon";
                     break;
                 case WeaponType.BLACK:
-                    colorStone = "enemy-seeking-weapon";
+                    tokenType = "enemy-seeking-weapon";
                     break;
                 case WeaponType.ENERGON:
-                    colorStone = "energon-weapon";
+                    tokenType = "energon-weapon";
                     break;
                 case WeaponType.SUPER:
-                    colorStone = "super-weapon";
+                    tokenType = "super-weapon";
                     break;
             }
-            AnalyticManager.Instance.AnalyticEvent("transformation-token-activated", "transformation-token-by-type", colorStone);
+            AnalyticManager.Instance.AnalyticEvent("transformation-token-activated", "transformation-token-by-type", tokenType);
 
             yield return Yielders.WaitForSeconds(time);
             if (callback != null)
