@@ -550,14 +550,14 @@ public class Enemy : Killable
         {
             Vector3 waypointPosition = targetWaypoint.RandomizedPosition;
 
-            Vector3 normalized = (waypointPosition - cachedTransform.position).normalized;
+            Vector3 direction = (waypointPosition - cachedTransform.position).normalized;
             float distance = (waypointPosition - cachedTransform.position).magnitude;
 
             for (int i = Mathf.CeilToInt(Random.Range(erraticPoint.x, erraticPoint.y)), j = 0; j < i; j++)
             {
                 float spread = baseEnemy.EraticMovement ? Random.Range(erraticRadius.x, erraticRadius.y) : 0;
-                Vector3 pos = cachedTransform.position + (j + 1) * (distance / (i + 1)) * normalized;
-                Quaternion rot = Quaternion.AngleAxis(Random.Range(0, 360), normalized);
+                Vector3 pos = cachedTransform.position + (j + 1) * (distance / (i + 1)) * direction;
+                Quaternion rot = Quaternion.AngleAxis(Random.Range(0, 360), direction);
                 Vector3 randPos = pos + rot * Vector3.Cross(cachedTransform.position, waypointPosition).normalized * spread;
 
                 pathPoints.Add(randPos);

@@ -14,12 +14,12 @@ public class AutoShooting : TimingShooting
     {
         Animators.Play(Hand.attackAnimation);
 
-        var targetPos = new GameObject();
+        var targetObject = new GameObject();
 
-        targetPos.transform.position = ProjectilePositionUp.position +
+        targetObject.transform.position = ProjectilePositionUp.position +
                            MyCamera.transform.forward * 20f;
 
-        FireProjectile(damageAutoGun, targetPos.transform, 0);
+        FireProjectile(damageAutoGun, targetObject.transform, 0);
     }
 
     #endregion

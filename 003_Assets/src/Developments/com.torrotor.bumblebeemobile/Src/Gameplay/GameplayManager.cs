@@ -979,12 +979,12 @@ public class GameplayManager : AbstractScopedManager<GameplayManager>
 
         if (playedVoices[voicePath].Asset.pickMode == AudioPickSubItemMode.Sequence)
         {
-            int cpt = 1;
-            while (cpt < playedVoices[voicePath].Asset.subItems.Length)
+            int subItemIndex = 1;
+            while (subItemIndex < playedVoices[voicePath].Asset.subItems.Length)
             {
                 yield return PlayVoice(voicePath, VoicePriority.Highest);
-                yield return Yielders.WaitForSeconds(playedVoices[voicePath].Asset.subItems[cpt].audioClip.length);
-                cpt++;
+                yield return Yielders.WaitForSeconds(playedVoices[voicePath].Asset.subItems[subItemIndex].audioClip.length);
+                subItemIndex++;
             }
         }
 
