@@ -84,7 +84,7 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 
 	public int level = 0;
 	private int enemysKillThisLevel = 0;
-	private BaseEnemyWaveChunk currentChuckIndex;
+	private BaseEnemyWaveChunk currentChunk;
 	
 	public bool CanAttackPlayer
 	{
@@ -198,8 +198,8 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 			enemy.IsEnergon = true;
 		}
 
-		if(enemySpawner != null && currentChuckIndex != enemySpawner.CurrentChunk) {
-			currentChuckIndex = enemySpawner.CurrentChunk;
+		if(enemySpawner != null && currentChunk != enemySpawner.CurrentChunk) {
+			currentChunk = enemySpawner.CurrentChunk;
 			if(!opNewWavePath.IsNullOrEmpty()) {
 				StartCoroutine(GameplayManager.Instance.PlayVoice(opNewWavePath, 8));
 			}
@@ -240,9 +240,7 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 	public Vector3 SpawnPosition()
 	{
 		int i = Random.Range(0, spawnpoints.Count);
-		Vector3 pos = this.spawnpoints[i].RandomizedPosition;
-
-		return pos;
+		return this.spawnpoints[i].RandomizedPosition;
 	}
 
 	public void SpawnTutorial1Wave()
@@ -474,7 +472,7 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 	{
 		enemySpawner = HeroCore.EnemyModule.CreateEnemySpawner(currentWaveId);
 		spawningCoroutine = this.StartCoroutine(this.enemySpawner);
-		currentChuckIndex = enemySpawner.CurrentChunk;
+		currentChunk = enemySpawner.CurrentChunk;
 		yield return spawningCoroutine;
 
 		if (this.OnLevelWavesDone != null)
@@ -528,13 +526,13 @@ public class EnemyManager : AbstractScopedManager<EnemyManager>
 	{
 		currentNumberOfWave++;
 		if(currentNumberOfWave == 2 && !GameplayManager.Instance.beforeWave2VO[Manager<GameManager>.Instance.CurrentLevel].IsNullOrEmpty()) {
-			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.beforeWave2VO[levelNumber], 1));
+			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.beforeWave2VO[levelNumber], VoicePriority.Highest));
 		}
 		else if (currentNumberOfWave == 3 && !GameplayManager.Instance.beforeWave3VO[Manager<GameManager>.Instance.CurrentLevel].IsNullOrEmpty()) {
-			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.beforeWave3VO[levelNumber], 1));
+			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.beforeWave3VO[levelNumber], VoicePriority.Highest));
 		}
 		else if (currentNumberOfWave == totalNumberOfWave && !GameplayManager.Instance.tauntBeforeLastWaveSound[Manager<GameManager>.Instance.CurrentLevel].IsNullOrEmpty()) {
-			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.tauntBeforeLastWaveSound[levelNumber], 1, () => {
+			StartCoroutine(GameplayManager.Instance.PlayVoiceWhenOtherAreFinished(GameplayManager.Instance.tauntBeforeLastWaveSound[levelNumber], VoicePriority.Highest, () => {
 				((BumblebeeHud)HudScreen.instance).ShowGeneral(GameplayManager.Instance.LevelGeneral(Manager<GameManager>.Instance.CurrentLevel));
 			}, () => {
 				((BumblebeeHud)HudScreen.instance).HideTransformersPanel();
