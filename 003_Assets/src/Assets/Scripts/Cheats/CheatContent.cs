@@ -16,18 +16,18 @@ public class CheatContent : MonoBehaviour
     {
         this.cheatInfo = cheatInfo;
         
-        string textC = cheatInfo.cheatAttribute.CheatName;
+        string label = cheatInfo.cheatAttribute.CheatName;
         if (cheatInfo.cheatAttribute.CheatKey != KeyCode.None &&
             cheatInfo.cheatAttribute.CheatModifierKey != KeyCode.None)
         {
-            textC += $"({cheatInfo.cheatAttribute.CheatModifierKey}+{cheatInfo.cheatAttribute.CheatKey})";
+            label += $"({cheatInfo.cheatAttribute.CheatModifierKey}+{cheatInfo.cheatAttribute.CheatKey})";
         }
         else if (cheatInfo.cheatAttribute.CheatKey != KeyCode.None)
         {
-            textC += $"({cheatInfo.cheatAttribute.CheatKey})";
+            label += $"({cheatInfo.cheatAttribute.CheatKey})";
         }
 
-        text.text = textC;
+        text.text = label;
 
         if (cheatInfo.cheatType == CheatManager.ECheatType.Property)
         {

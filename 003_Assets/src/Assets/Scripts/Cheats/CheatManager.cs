@@ -48,7 +48,6 @@ public class CheatManager : Manager<CheatManager>
 
 		public void Execute(object param)
 		{
-			Type propertyType = propertyInfo.PropertyType;
 			propertyInfo.SetValue(null, param, null);
 		}
 
