@@ -61,11 +61,11 @@ public class Megatron : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		Base componentInParent = GetComponentInParent<Base>();
-		if (componentInParent != null)
+		Base parentBase = GetComponentInParent<Base>();
+		if (parentBase != null)
 		{
-			componentInParent.OnHit -= Hit;
-			componentInParent.OnDied -= Die;
+			parentBase.OnHit -= Hit;
+			parentBase.OnDied -= Die;
 		}
 		if (GameplayManager.Instance != null)
 		{
@@ -109,8 +109,8 @@ public class Megatron : MonoBehaviour
 	private IEnumerator Taunt()
 	{
 		yield return Yielders.WaitForSeconds(10f);
-		Base thanosBase = GetComponentInParent<Base>();
-		while (!thanosBase.IsDeath)
+		Base megatronBase = GetComponentInParent<Base>();
+		while (!megatronBase.IsDeath)
 		{
 			canAttack = false;
 			yield return Yielders.WaitForSeconds(5f);
@@ -156,7 +156,7 @@ public class Megatron : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		if (!(viewCamera == null))
+		if (viewCamera != null)
 		{
 			base.transform.LookAt(viewCamera.position);
 			base.transform.Rotate(0f, 180f, 0f);

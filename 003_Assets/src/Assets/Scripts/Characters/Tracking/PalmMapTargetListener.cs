@@ -107,9 +107,9 @@ public class PalmMapTargetListener : MapTargetListener
     {
 		ZS.zs_getFrameMapTransformation(mapIndex, zsTransformPosition, zsTransformRotation);
 		ZS.zs_getFrameTransformation(zsFrameTransformation);
-		float num = ((zsTransformPosition[0] * zsFrameTransformation[0]) + (zsTransformPosition[1] * zsFrameTransformation[1]));
-		float num2 = ((zsTransformPosition[0] * zsFrameTransformation[2]) + (zsTransformPosition[1] * zsFrameTransformation[3]));
-		transform.localPosition = new Vector3(num, -num2, zsTransformPosition[2]);
+		float x = ((zsTransformPosition[0] * zsFrameTransformation[0]) + (zsTransformPosition[1] * zsFrameTransformation[1]));
+		float y = ((zsTransformPosition[0] * zsFrameTransformation[2]) + (zsTransformPosition[1] * zsFrameTransformation[3]));
+		transform.localPosition = new Vector3(x, -y, zsTransformPosition[2]);
     }
 
 	private void Cheats()
