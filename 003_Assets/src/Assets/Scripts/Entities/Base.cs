@@ -162,7 +162,7 @@ public class Base : Killable
             return;
         }
 
-        var pastHealthPoints = HealthPercent;
+        var lastHealthPercent = HealthPercent;
 
         if (!isDeath)
         {
@@ -197,20 +197,20 @@ public class Base : Killable
 
         if (!isEnemyBase)
         {
-            if (pastHealthPoints >= 1 || Random.Range(0, 100) < 5)
+            if (lastHealthPercent >= 1 || Random.Range(0, 100) < 5)
             {
                 if(opProtectX != null)
                 {
                     GameplayManager.Instance.PlayNewVoice(opProtectX.Asset, 5);
                 }
             }
-            else if (pastHealthPoints > 0.25f && HealthPercent <= 0.25f && !opAboutDestroyed.IsNullOrEmpty())
+            else if (lastHealthPercent > 0.25f && HealthPercent <= 0.25f && !opAboutDestroyed.IsNullOrEmpty())
             {
 		        StartCoroutine(GameplayManager.Instance.PlayVoice(opAboutDestroyed, 9));
             }
         }
 
-        healthBar.PlayHealthBarAnimAfterHit(pastHealthPoints, HealthPercent);
+        healthBar.PlayHealthBarAnimAfterHit(lastHealthPercent, HealthPercent);
     }
 
     public override void Heal(int healValue)
