@@ -22,47 +22,47 @@ namespace Managers
         public AudioObject Play(AudioItem audioItem, bool applyTimeScale)
         {
 
-            var obj = AudioManager.Play(audioItem);
+            var audioObject = AudioManager.Play(audioItem);
 
             if(applyTimeScale)
             {
-                managedAudio.Add(obj);
+                managedAudio.Add(audioObject);
             }
-            return obj;
+            return audioObject;
         }
 
         public AudioObject Play(AudioItem audioItem, Vector3 position, bool applyTimeScale)
         {
 
-            var obj = AudioManager.Play(audioItem, position);
+            var audioObject = AudioManager.Play(audioItem, position);
 
             if (applyTimeScale)
             {
-                managedAudio.Add(obj);
+                managedAudio.Add(audioObject);
             }
-            return obj;
+            return audioObject;
         }
 
         public AudioObject Play(AudioItem audioItem, Transform parentObj, bool applyTimeScale)
         {
 
-            var obj = AudioManager.Play(audioItem, parentObj);
+            var audioObject = AudioManager.Play(audioItem, parentObj);
 
             if (applyTimeScale)
             {
-                managedAudio.Add(obj);
+                managedAudio.Add(audioObject);
             }
-            return obj;
+            return audioObject;
         }
 
         public AudioObject PlayMusic(AudioItem instanceMusic, bool applyTimeScale)
         {
-            var obj = AudioManager.PlayMusic(instanceMusic);
+            var audioObject = AudioManager.PlayMusic(instanceMusic);
             if (applyTimeScale)
             {
-                managedAudio.Add(obj);
+                managedAudio.Add(audioObject);
             }
-            return obj;
+            return audioObject;
         }
 
 

@@ -65,8 +65,8 @@ namespace Managers
             public bool Evaluate(ref float current)
             {
                 remainingTime -= Time.deltaTime;
-                var today = 1 - (remainingTime / time);
-                var relativeDelta = curve.Evaluate(today);
+                var progress = 1 - (remainingTime / time);
+                var relativeDelta = curve.Evaluate(progress);
                 current = startingScale + totalScalingDelta * relativeDelta;
                 return remainingTime <= 0f || Math.Abs(current - scaleTarget) < 0.0001f;
             }
