@@ -110,7 +110,7 @@ public class PlayerInfo : ScriptableObject
 
     public int Energy => energy;
 
-    public float EnergyPercent => (float)(energy > maxEnergy ? maxEnergy : energy) / (float)maxEnergy;
+    public float EnergyPercent => (float)(energy > maxEnergy ? maxEnergy : energy) / maxEnergy;
 
     public bool HasSeenMandatoryBreak
     {
@@ -268,11 +268,11 @@ public class PlayerInfo : ScriptableObject
 
     public void AchievementUpgrade()
     {
-        if (AchievementManager.Instance.AchievementsList.PlayerAchivements[(int)AchievementManager.Achievement.TECH_100_SHARDS].AddProgression(1))
+        if (AchievementManager.Instance.AchievementsList.PlayerAchivements[AchievementManager.Achievement.TECH_100_SHARDS].AddProgression(1))
         {
             AchievementManager.Instance.NewAchievement = AchievementManager.Achievement.TECH_100_SHARDS;
         }
-        if (AchievementManager.Instance.AchievementsList.PlayerAchivements[(int)AchievementManager.Achievement.TECH_FIRST_UPGRADE].AddProgression(1))
+        if (AchievementManager.Instance.AchievementsList.PlayerAchivements[AchievementManager.Achievement.TECH_FIRST_UPGRADE].AddProgression(1))
         {
             AchievementManager.Instance.NewAchievement = AchievementManager.Achievement.TECH_FIRST_UPGRADE;
         }
@@ -280,7 +280,7 @@ public class PlayerInfo : ScriptableObject
 
     public void AchievementMax()
     {
-        if (AchievementManager.Instance.AchievementsList.PlayerAchivements[(int)AchievementManager.Achievement.TECH_MAXED_UPGRADE].AddProgression(1))
+        if (AchievementManager.Instance.AchievementsList.PlayerAchivements[AchievementManager.Achievement.TECH_MAXED_UPGRADE].AddProgression(1))
         {
             AchievementManager.Instance.NewAchievement = AchievementManager.Achievement.TECH_MAXED_UPGRADE;
         }

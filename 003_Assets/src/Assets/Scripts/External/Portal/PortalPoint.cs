@@ -216,7 +216,7 @@ public class PortalPoint : MonoBehaviour
 		float chanceMoreThanOne = Manager<GameManager>.Instance.CurrentLevel == 10 ? 0.4f : 0.35f;
 		enemySpawner = HeroCore.EnemyModule.CreateEnemySpawner (currentWaveId, false, true, 0.5f, chanceMoreThanOne);  
 
-		spawningCoroutine = StartCoroutine((IEnumerator)enemySpawner);
+		spawningCoroutine = StartCoroutine(enemySpawner);
 
 		yield return spawningCoroutine;
 	}
