@@ -51,9 +51,9 @@ namespace procedural
                 Vector3 position = Vector3.Lerp(Vector3.Lerp(vert1, vert2, Random.value), vert3, Random.value);
                 Vector3 Normal = Vector3.Lerp( Vector3.Lerp(norm1,norm2, Random.value),norm3,Random.value);
                 Vector3 tangent = Vector3.Lerp(Vector3.Lerp(tan1, tan2, Random.value), tan3, Random.value);
-                int random = Random.Range(0, objects.Count);
-                GameObject obj = Instantiate(objects[random]) as GameObject;
-                obj.name = "Scatter"+ objects[random].name;
+                int objectIndex = Random.Range(0, objects.Count);
+                GameObject obj = Instantiate(objects[objectIndex]);
+                obj.name = "Scatter"+ objects[objectIndex].name;
                 Vector3 scale = target.transform.localScale;
                 Vector3 pos = target.transform.TransformPoint(position);
                 Vector3 dir = target.transform.TransformDirection(tangent);

@@ -59,10 +59,10 @@ public class ItemsSpawnManager : AbstractScopedManager<ItemsSpawnManager>
             float rdmPhi = Random.Range(0, 2 * Mathf.PI);
 
             Vector3 rdmOffset = new Vector3(radius * Mathf.Sin(rdmTheta) * Mathf.Cos(rdmPhi), radius * Mathf.Sin(rdmTheta) * Mathf.Sin(rdmPhi), radius * Mathf.Cos(rdmTheta));
-            var coinWalPrefab = SpawnItem(spawnItemType);
+            var spawnedItem = SpawnItem(spawnItemType);
 
-            coinWalPrefab.transform.position = position;
-            coinWalPrefab.GetComponent<AutoCollectItem>().Init(position + rdmOffset);
+            spawnedItem.transform.position = position;
+            spawnedItem.GetComponent<AutoCollectItem>().Init(position + rdmOffset);
             yield return waitForSeconds;
         }
 
