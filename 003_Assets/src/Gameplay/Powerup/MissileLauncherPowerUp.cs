@@ -7,7 +7,7 @@ namespace Gameplay.Powerup
 {
     public class MissileLauncherPowerUp : UpgradablePowerUp
     {
-        #region Public Constructors
+        #region Public Properties
 
         public int TargetCount { get => targetCount; }
         public float DamagePerHit { get => damagePerHit; }

@@ -29,7 +29,6 @@ namespace HeroVisionCore.Engine.Targetable
 
         protected abstract void Done();
 
-	    [SerializeField]
 		protected virtual void UpdateLoading()
 		{
 		    if (isDone) return;

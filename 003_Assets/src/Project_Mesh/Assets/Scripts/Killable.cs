@@ -84,7 +84,7 @@ public abstract class Killable : MonoBehaviour
 
 	public float HealthPercent 
 	{
-		get { return (float) healthPoints / (float) healthPointsTotal; }
+		get { return (float) healthPoints / healthPointsTotal; }
 	}
 
 	public bool IsUsingHealthBar()

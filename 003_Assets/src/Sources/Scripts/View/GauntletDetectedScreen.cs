@@ -22,7 +22,6 @@ public class GauntletDetectedScreen : View
     private AssetPath opSpecialStingerPath;
 
     private IAssetRequest<AudioItem> opSpecialStinger;
-    private static System.Action kk;
 
     private float waitMash = 0.3f;
 

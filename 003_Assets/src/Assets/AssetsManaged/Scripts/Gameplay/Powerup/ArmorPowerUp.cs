@@ -7,7 +7,7 @@ namespace Gameplay.Powerup
 {
     public class ArmorPowerUp : UpgradablePowerUp
     {
-        #region Public Constructors
+        #region Public Properties
 
         public float HealthPoint { get => healthPoint; }
 
